@@ -33,6 +33,7 @@ using System.Windows.Interop;
 using CommonControl;
 using Common;
 using Form = System.Windows.Forms.Form;
+using Log = Common.Log;
 
 namespace AutoScale
 {

@@ -1,7 +1,7 @@
 using AutoScale.ComposeParts;
 using ComponentParts;
 using FilesOperation;
-using Mtd;
+using AutoScale.CommonClass.Mtd;
 using System;
 using System.Collections;
 using System.Collections.Generic;

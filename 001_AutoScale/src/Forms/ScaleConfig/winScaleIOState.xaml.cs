@@ -21,6 +21,7 @@ using Opc.Ua.Reference.Client.Event;
 using AutoScale.SystemConfig;
 using Common;
 using ControllerDAL;
+using Log = Common.Log;
 
 namespace AutoScale.Forms.ScaleConfig
 {
