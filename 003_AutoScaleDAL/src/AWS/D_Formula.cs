@@ -149,10 +149,10 @@ namespace AutoScale.DAL.AWS
                                 if (ss[0] == "P") return 2;
                                 break;
                             case "2":
-                                if (ss[0] == "P") return 2;
+                                if (ss[1] == "P") return 2;
                                 break;
                             case "3":
-                                if (ss[0] == "P") return 2;
+                                if (ss[2] == "P") return 2;
                                 break;
                         }
                     }
