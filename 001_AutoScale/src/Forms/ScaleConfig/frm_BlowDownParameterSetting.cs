@@ -73,7 +73,7 @@ namespace AutoScale.Forms.ScaleConfig
                 }
                 // Only the server entry named "1" with Num 100 and the configured CommType is
                 // used.
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 100).FirstOrDefault();
+                OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 100).FirstOrDefault();
                 // CommType 0 or any value of 10 and up opens a ZJSession. Every other value opens
                 // an OpcuaSession under the group name "BlowDownParameter".
                 if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)

@@ -209,7 +209,7 @@ namespace AutoScale.Forms.ScaleConfig
                 {
                     int.TryParse(dicConfig["CommType"], out CommType);
                 }
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
+                OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
                 if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
                 {
                     this.OpcuaSession = new Opc.Ua.Reference.Client.ZJSession(OPCConfig, OpcServer);
@@ -232,19 +232,19 @@ namespace AutoScale.Forms.ScaleConfig
                         }
                         else
                         {
-                            OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 2).FirstOrDefault();
+                            OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 2).FirstOrDefault();
                             UCChannelSwitchEnable ucScal = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "2");
                             ucScal.Dock = DockStyle.Fill;
                             DeputyScalepanel.Controls.Add(ucScal);
                         }
                     }
                 }
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
+                OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
                 UCChannelSwitchEnable uc = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "1");
                 uc.Dock = DockStyle.Fill;
                 HostScalepanel.Controls.Add(uc);
 
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType&&g.Num==100).FirstOrDefault();
+                OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType&&g.Num==100).FirstOrDefault();
                 UCDeviceScale ucDevice = new UCDeviceScale(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, 4);
                 ucDevice.Dock = DockStyle.Fill;
                 PressesPanel.Controls.Add(ucDevice);

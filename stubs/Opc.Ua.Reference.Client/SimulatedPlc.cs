@@ -1,0 +1,89 @@
+// STAND-IN: the simulated PLC behind the client library stand-in. One tag store for the whole
+// process, keyed by NodeId: a write keeps the value (in the tag's own type: bool, Int16 or Int32),
+// a read answers with it, and every subscription that holds a changed tag is called. A test plays
+// the PLC by writing a tag with Write.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Opc.Ua.Reference.Client.Device;
+
+namespace Opc.Ua.Reference.Client
+{
+    public static class SimulatedPlc
+    {
+        private static readonly object locker = new object();
+        private static readonly Dictionary<string, object> tags = new Dictionary<string, object>();
+        private static readonly List<Subscription> subscriptions = new List<Subscription>();
+
+        /// <summary>Makes a configured tag known, with its configured value, unless it already is.</summary>
+        internal static void Register(Item item)
+        {
+            if (item == null || string.IsNullOrEmpty(item.NodeId)) return;
+            lock (locker)
+            {
+                if (!tags.ContainsKey(item.NodeId)) tags[item.NodeId] = item.Value;
+            }
+        }
+
+        /// <summary>The tag's value, or null when nothing was ever written to it.</summary>
+        public static object Read(string nodeId)
+        {
+            lock (locker)
+            {
+                object value;
+                return tags.TryGetValue(nodeId, out value) ? value : null;
+            }
+        }
+
+        /// <summary>
+        /// Sets the tag, converted to the type it already holds, and calls the subscriptions that
+        /// watch it when the value changed.
+        /// </summary>
+        public static void Write(string nodeId, object value)
+        {
+            Subscription[] notify;
+            lock (locker)
+            {
+                object old;
+                tags.TryGetValue(nodeId, out old);
+                if (old != null && value != null && old.GetType() != value.GetType() && value is IConvertible)
+                    value = Convert.ChangeType(value, old.GetType());
+                tags[nodeId] = value;
+                if (Equals(old, value)) return;
+                notify = subscriptions.Where(s => s.Watches(nodeId)).ToArray();
+            }
+            foreach (Subscription s in notify) s.Changed(nodeId);
+        }
+
+        internal static void Add(Subscription subscription)
+        {
+            lock (locker) subscriptions.Add(subscription);
+        }
+
+        internal static void Remove(Subscription subscription)
+        {
+            lock (locker) subscriptions.Remove(subscription);
+        }
+
+        /// <summary>Fills the items from the store and marks them read.</summary>
+        internal static Item[] Fill(Item[] items)
+        {
+            foreach (Item item in items)
+            {
+                if (item == null) continue;
+                Register(item);
+                item.Value = Read(item.NodeId);
+                item.ResultID = true;
+                item.StatusCode = "Good";
+            }
+            return items;
+        }
+
+        /// <summary>Runs a callback on a worker thread, as the PLC's answers arrive.</summary>
+        internal static void Raise(Action callback)
+        {
+            Task.Run(callback);
+        }
+    }
+}
