@@ -49,6 +49,8 @@ CREATE TABLE dbo.t_BAS_Buckets (
     MaterialNo nvarchar(50) NULL,
     EditTime datetime NULL,
     MaterialEditTime datetime NULL,
+    SharedPipeline bit NOT NULL DEFAULT (0),
+    BucketChannel nvarchar(50) NULL,
     CONSTRAINT UQ_t_BAS_Buckets UNIQUE (AreaNo, BucketNo)
 );
 CREATE TABLE dbo.t_BAS_MachineChannels (
@@ -321,13 +323,18 @@ CREATE TABLE dbo.t_MFG_WeighingRecord (
     id int IDENTITY(1,1) PRIMARY KEY,
     WorkOrderNo nvarchar(50) NOT NULL,
     Batch int NOT NULL,
-    ScaleNo int NULL,
+    ScaleNo nvarchar(10) NULL,
     StepNo int NULL,
+    ChannelNo int NULL,
+    AreaNo int NULL,
+    BucketNo int NULL,
+    BucketGroupNo nvarchar(50) NULL,
     MaterialNo nvarchar(50) NULL,
-    BucketNo nvarchar(50) NULL,
-    SetValue decimal(18,3) NULL,
     WeighingValue decimal(18,3) NULL,
-    Tolerance decimal(18,3) NULL,
+    StartTime datetime NULL,
+    HighSpeedTime int NULL,
+    LowSpeedTime int NULL,
+    OperatorID nvarchar(50) NULL,
     WeighTime datetime NOT NULL DEFAULT (getdate()),
     IsValid bit NOT NULL DEFAULT (1),
     IsError int NOT NULL DEFAULT (0)

@@ -1,5 +1,5 @@
 // STAND-IN for the maker's PLC client library: sessions, groups and subscriptions over the
-// simulated PLC (SimulatedPlc.cs). Answers arrive on worker threads, as from a real PLC.
+// simulated PLC (SimulatedPlc.cs). Answers arrive later, on the asking screen's thread or a worker thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -146,6 +146,7 @@ namespace Opc.Ua.Reference.Client
     {
         private readonly List<Item> items;
         private readonly ReceiveEvent.DataChangeEventHandler onDataChange;
+        private readonly System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
 
         protected Subscription(IOpcuaSession session, List<Item> items, string subscriptionName, ReceiveEvent.DataChangeEventHandler onDataChange)
         {
@@ -169,7 +170,7 @@ namespace Opc.Ua.Reference.Client
         internal void Changed(string nodeId)
         {
             Item[] changed = SimulatedPlc.Fill(items.Where(i => i.NodeId == nodeId).ToArray());
-            SimulatedPlc.Raise(() => onDataChange?.Invoke(changed, Name));
+            SimulatedPlc.Raise(context, () => onDataChange?.Invoke(changed, Name));
         }
     }
 

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Opc.Ua.Reference.Client.Device;
 
@@ -80,10 +81,19 @@ namespace Opc.Ua.Reference.Client
             return items;
         }
 
-        /// <summary>Runs a callback on a worker thread, as the PLC's answers arrive.</summary>
+        /// <summary>
+        /// Runs a callback later, as the PLC's answers arrive: on the asking thread's
+        /// synchronization context (a screen's thread) when it has one, else on a worker thread.
+        /// </summary>
         internal static void Raise(Action callback)
         {
-            Task.Run(callback);
+            Raise(SynchronizationContext.Current, callback);
+        }
+
+        internal static void Raise(SynchronizationContext context, Action callback)
+        {
+            if (context != null) context.Post(o => callback(), null);
+            else Task.Run(callback);
         }
     }
 }

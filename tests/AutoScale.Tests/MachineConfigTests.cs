@@ -44,71 +44,83 @@ namespace AutoScale.Tests
         [MemberData(nameof(Dialogs))]
         public void DialogChangesItsKeyAndSetsIsSaveButAddsNoKey(string dialog, string key, string before, string control, string after, string absentKey)
         {
-            var dicConfig = new Dictionary<string, string>();
-            foreach (string k in ConfigurationManager.AppSettings.AllKeys) dicConfig[k] = ConfigurationManager.AppSettings[k];
-            dicConfig[key] = before;
-            dicConfig.Remove(absentKey);
-            var model = new ConfigModel();
-            Type type = typeof(ConfigModel).Assembly.GetType("AutoScale.Forms.MachineConfig." + dialog);
-            var form = (Form)Activator.CreateInstance(type, dicConfig, model);
-
-            EditAndSave(form, f =>
+            Screens.OnUiThread(() =>
             {
-                Control c = f.Controls.Find(control, true).Single();
-                if (c is CheckBox) ((CheckBox)c).Checked = !((CheckBox)c).Checked;
-                else c.Text = after.Split(':').Last();
-            });
+                var dicConfig = new Dictionary<string, string>();
+                foreach (string k in ConfigurationManager.AppSettings.AllKeys) dicConfig[k] = ConfigurationManager.AppSettings[k];
+                dicConfig[key] = before;
+                dicConfig.Remove(absentKey);
+                var model = new ConfigModel();
+                Type type = typeof(ConfigModel).Assembly.GetType("AutoScale.Forms.MachineConfig." + dialog);
+                var form = (Form)Activator.CreateInstance(type, dicConfig, model);
 
-            Assert.Equal(after, dicConfig[key]);
-            Assert.True(model.IsSave);
-            Assert.False(dicConfig.ContainsKey(absentKey));
+                EditAndSave(form, f =>
+                {
+                    Control c = f.Controls.Find(control, true).Single();
+                    if (c is CheckBox) ((CheckBox)c).Checked = !((CheckBox)c).Checked;
+                    else c.Text = after.Split(':').Last();
+                });
+
+                Assert.Equal(after, dicConfig[key]);
+                Assert.True(model.IsSave);
+                Assert.False(dicConfig.ContainsKey(absentKey));
+            });
         }
 
         [Fact]
         public void OtherConfigWritesTheMqttServerToMqttIni()
         {
-            var form = new OtherConfig(new Dictionary<string, string>(), new ConfigModel());
-            string ini = form.path;
-            File.WriteAllText(ini, "[MQTT]\nIP=127.0.0.1\nport=1883\n");
+            Screens.OnUiThread(() =>
+            {
+                var form = new OtherConfig(new Dictionary<string, string>(), new ConfigModel());
+                string ini = form.path;
+                File.WriteAllText(ini, "[MQTT]\nIP=127.0.0.1\nport=1883\n");
 
-            EditAndSave(form, f => Find<TextBox>(f, "txtIP").Text = "127.0.0.2");
+                EditAndSave(form, f => Find<TextBox>(f, "txtIP").Text = "127.0.0.2");
 
-            Assert.Equal("127.0.0.2", Common.INIHelper.Read("MQTT", "IP", ini));
-            Assert.Equal("1883", Common.INIHelper.Read("MQTT", "port", ini));
-            Assert.Equal("mqtt_user", Common.INIHelper.Read("MQTT", "uid", ini));
+                Assert.Equal("127.0.0.2", Common.INIHelper.Read("MQTT", "IP", ini));
+                Assert.Equal("1883", Common.INIHelper.Read("MQTT", "port", ini));
+                Assert.Equal("mqtt_user", Common.INIHelper.Read("MQTT", "uid", ini));
+            });
         }
 
         [Fact]
         public void ScaleSharedPipeConfigRewritesEveryDeviceServiceIp()
         {
-            string xml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BucketService.xml");
-            File.WriteAllText(xml, "<?xml version=\"1.0\"?><Root><!-- c --><DeviceService IP=\"127.0.0.1\"/><Group><DeviceService IP=\"127.0.0.3\"/></Group><DeviceService Name=\"x\"/></Root>");
-            var form = new ScaleSharedPipeConfig(new Dictionary<string, string> { { "MachineID", "2" } }, new ConfigModel());
-
-            EditAndSave(form, f =>
+            Screens.OnUiThread(() =>
             {
-                Assert.Equal("127.0.0.3", Find<TextBox>(f, "txtServerIP").Text);
-                Find<TextBox>(f, "txtServerIP").Text = "127.0.0.9";
-            });
+                string xml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BucketService.xml");
+                File.WriteAllText(xml, "<?xml version=\"1.0\"?><Root><!-- c --><DeviceService IP=\"127.0.0.1\"/><Group><DeviceService IP=\"127.0.0.3\"/></Group><DeviceService Name=\"x\"/></Root>");
+                var form = new ScaleSharedPipeConfig(new Dictionary<string, string> { { "MachineID", "2" } }, new ConfigModel());
 
-            var services = XDocument.Load(xml).Descendants("DeviceService").ToList();
-            Assert.Equal(new[] { "127.0.0.9", "127.0.0.9", null }, services.Select(s => (string)s.Attribute("IP")));
+                EditAndSave(form, f =>
+                {
+                    Assert.Equal("127.0.0.3", Find<TextBox>(f, "txtServerIP").Text);
+                    Find<TextBox>(f, "txtServerIP").Text = "127.0.0.9";
+                });
+
+                var services = XDocument.Load(xml).Descendants("DeviceService").ToList();
+                Assert.Equal(new[] { "127.0.0.9", "127.0.0.9", null }, services.Select(s => (string)s.Attribute("IP")));
+            });
         }
 
         [Fact]
         public void AppConfigLoadsEveryAppSettingsKey()
         {
-            var form = new AppConfig();
-            form.Show();
-            var dicConfig = (Dictionary<string, string>)typeof(AppConfig).GetField("dicConfig", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-            form.ConfigModel.IsSave = false;
-            form.Dispose();
+            Screens.OnUiThread(() =>
+            {
+                var form = new AppConfig();
+                form.Show();
+                var dicConfig = (Dictionary<string, string>)typeof(AppConfig).GetField("dicConfig", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                form.ConfigModel.IsSave = false;
+                form.Dispose();
 
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "001_AutoScale", "App.config");
-            var keys = XDocument.Load(shipped).Descendants("add").Select(a => (string)a.Attribute("key")).ToList();
-            Assert.NotEmpty(keys);
-            Assert.Equal(keys.OrderBy(k => k), dicConfig.Keys.OrderBy(k => k));
-            Assert.Equal(ConfigurationManager.AppSettings["LogoutSeconds"], dicConfig["LogoutSeconds"]);
+                string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "001_AutoScale", "App.config");
+                var keys = XDocument.Load(shipped).Descendants("add").Select(a => (string)a.Attribute("key")).ToList();
+                Assert.NotEmpty(keys);
+                Assert.Equal(keys.OrderBy(k => k), dicConfig.Keys.OrderBy(k => k));
+                Assert.Equal(ConfigurationManager.AppSettings["LogoutSeconds"], dicConfig["LogoutSeconds"]);
+            });
         }
     }
 }

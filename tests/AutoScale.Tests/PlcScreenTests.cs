@@ -47,82 +47,91 @@ namespace AutoScale.Tests
         [Fact]
         public void BlowDownScreenShowsThePlcValuesAndSavesTheEditedOnes()
         {
-            string scale1 = Tag(100, "BlowDownParameter", 1).NodeId, scale2 = Tag(100, "BlowDownParameter", 2).NodeId;
-            SimulatedPlc.Write(scale1, false);
-            SimulatedPlc.Write(scale2, true);
-            using (var form = new frm_BlowDownParameterSetting(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
+            Screens.OnUiThread(() =>
             {
-                form.Show();
-                var grid = Screens.Find<DataGridView>(form, "dgv");
-                Screens.Until(() => grid.Rows.Count == 3 && Equals(GridValue(grid, 2), true), "the PLC's values in the grid");
-                Assert.Equal(false, GridValue(grid, 1));
+                string scale1 = Tag(100, "BlowDownParameter", 1).NodeId, scale2 = Tag(100, "BlowDownParameter", 2).NodeId;
+                SimulatedPlc.Write(scale1, false);
+                SimulatedPlc.Write(scale2, true);
+                using (var form = new frm_BlowDownParameterSetting(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
+                {
+                    form.Show();
+                    var grid = Screens.Find<DataGridView>(form, "dgv");
+                    Screens.Until(() => grid.Rows.Count == 3 && Equals(GridValue(grid, 2), true), "the PLC's values in the grid");
+                    Assert.Equal(false, GridValue(grid, 1));
 
-                Screens.Edit(grid, Row(grid, 1), "IOValue", true);
-                Screens.Menu(grid, "tsmiSave");
-                Screens.Until(() => Equals(SimulatedPlc.Read(scale1), true), "the write to the PLC");
-                Assert.Equal(true, SimulatedPlc.Read(scale2));
-                form.Close();
-            }
+                    Screens.Edit(grid, Row(grid, 1), "IOValue", true);
+                    Screens.Menu(grid, "tsmiSave");
+                    Screens.Until(() => Equals(SimulatedPlc.Read(scale1), true), "the write to the PLC");
+                    Assert.Equal(true, SimulatedPlc.Read(scale2));
+                    form.Close();
+                }
+            });
         }
 
         [Fact]
         public void ChannelSwitchArchiveRestoresTheSavedValuesToThePlc()
         {
-            string channel3 = Tag(1, "ChannelSwitchEnable", 3).NodeId;
-            SimulatedPlc.Write(channel3, true);
-            File.Delete(Common.Mtd.FilePathSwitchParameters);
-            using (var form = new frm_ChannelSwitchEnable(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
+            Screens.OnUiThread(() =>
             {
-                form.Show();
-                var host = Screens.Find<UCChannelSwitchEnable>(form, "UCChannelSwitchEnable");
-                var grid = Screens.Find<DataGridView>(host, "dgv");
-                Screens.Until(() => grid.Rows.Count == 12 && Equals(GridValue(grid, 3), true), "the channels read from the PLC");
-
-                Screens.Edit(grid, Row(grid, 3), "IOValue", false);
-                Screens.Menu(grid, "tsmiSave");
-                Screens.Until(() => Equals(SimulatedPlc.Read(channel3), false), "the channel switched off in the PLC");
-                Assert.True(File.Exists(Common.Mtd.FilePathSwitchParameters));
-
+                string channel3 = Tag(1, "ChannelSwitchEnable", 3).NodeId;
                 SimulatedPlc.Write(channel3, true);
-                Screens.Menu(grid, "tsmiReset");
-                Screens.Until(() => Equals(SimulatedPlc.Read(channel3), false), "the archived value back in the PLC");
-                form.Close();
-            }
+                File.Delete(Common.Mtd.FilePathSwitchParameters);
+                using (var form = new frm_ChannelSwitchEnable(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
+                {
+                    form.Show();
+                    var host = Screens.Find<UCChannelSwitchEnable>(form, "UCChannelSwitchEnable");
+                    var grid = Screens.Find<DataGridView>(host, "dgv");
+                    Screens.Until(() => grid.Rows.Count == 12 && Equals(GridValue(grid, 3), true), "the channels read from the PLC");
+
+                    Screens.Edit(grid, Row(grid, 3), "IOValue", false);
+                    Screens.Menu(grid, "tsmiSave");
+                    Screens.Until(() => Equals(SimulatedPlc.Read(channel3), false), "the channel switched off in the PLC");
+                    Assert.True(File.Exists(Common.Mtd.FilePathSwitchParameters));
+
+                    SimulatedPlc.Write(channel3, true);
+                    Screens.Menu(grid, "tsmiReset");
+                    Screens.Until(() => Equals(SimulatedPlc.Read(channel3), false), "the archived value back in the PLC");
+                    form.Close();
+                }
+            });
         }
 
         [Fact]
         public void DeviceScaleRefusesAStabilityTimeBelowTwoSecondsAndWritesNothing()
         {
-            Item stability = Tag(100, "ScaleParameter", 3);
-            SimulatedPlc.Write(stability.NodeId, (short)3);
-            using (var form = new frm_ChannelSwitchEnable(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
+            Screens.OnUiThread(() =>
             {
-                form.Show();
-                var panel = Screens.Find<UCDeviceScale>(form, "UCDeviceScale");
-                var grid = Screens.Find<DataGridView>(panel, "dgv");
-                Screens.Until(() => grid.Rows.Count > 0 && Convert.ToDouble(GridValue(grid, 3)) == 3d, "the stability time read from the PLC");
-
-                var shown = new List<string>();
-                var closer = new Timer { Interval = 50 };
-                closer.Tick += (s, e) =>
+                Item stability = Tag(100, "ScaleParameter", 3);
+                SimulatedPlc.Write(stability.NodeId, (short)3);
+                using (var form = new frm_ChannelSwitchEnable(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
-                    {
-                        var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                        shown.Add(text == null ? box.Text : (string)text.GetValue(box));
-                        box.Close();
-                    }
-                };
-                closer.Start();
-                grid.Rows[Row(grid, 3)].Cells["IOValue"].Value = 1.5;
-                Screens.Menu(grid, "tsmiSave");
-                Screens.Settle();
-                closer.Stop();
+                    form.Show();
+                    var panel = Screens.Find<UCDeviceScale>(form, "UCDeviceScale");
+                    var grid = Screens.Find<DataGridView>(panel, "dgv");
+                    Screens.Until(() => grid.Rows.Count > 0 && Convert.ToDouble(GridValue(grid, 3)) == 3d, "the stability time read from the PLC");
 
-                Assert.Contains("计量稳定时间不能小于2秒", shown);
-                Assert.Equal((short)3, SimulatedPlc.Read(stability.NodeId));
-                form.Close();
-            }
+                    var shown = new List<string>();
+                    var closer = new Timer { Interval = 50 };
+                    closer.Tick += (s, e) =>
+                    {
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
+                        {
+                            var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                            shown.Add(text == null ? box.Text : (string)text.GetValue(box));
+                            box.Close();
+                        }
+                    };
+                    closer.Start();
+                    grid.Rows[Row(grid, 3)].Cells["IOValue"].Value = 1.5;
+                    Screens.Menu(grid, "tsmiSave");
+                    Screens.Settle();
+                    closer.Stop();
+
+                    Assert.Contains("计量稳定时间不能小于2秒", shown);
+                    Assert.Equal((short)3, SimulatedPlc.Read(stability.NodeId));
+                    form.Close();
+                }
+            });
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Runtime.ExceptionServices;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,6 +12,37 @@ namespace AutoScale.Tests
     /// <summary>Drives Windows Forms screens from a test: finds controls, clicks menu items, waits for the PLC's answers.</summary>
     internal static class Screens
     {
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static Screens()
+        {
+            // Mono's Windows Forms serves each control on the thread that made it: every screen of
+            // the tests lives on this one thread, which keeps serving the PLC's late answers.
+            var ui = new Thread(() =>
+            {
+                foreach (Action job in work.GetConsumingEnumerable()) job();
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
+
+        /// <summary>Runs a test's screen work on the screens' thread and passes on its failure.</summary>
+        public static void OnUiThread(Action body)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception ex) { failure = ExceptionDispatchInfo.Capture(ex); }
+                    finally { Settle(); done.Set(); }
+                });
+                done.Wait();
+            }
+            failure?.Throw();
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).First();
