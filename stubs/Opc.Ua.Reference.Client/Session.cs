@@ -141,7 +141,7 @@ namespace Opc.Ua.Reference.Client
         }
     }
 
-    /// <summary>Calls back with the items whose values changed in the PLC.</summary>
+    /// <summary>Calls back with every item at first, then with the items whose values changed in the PLC.</summary>
     public abstract class Subscription : IOpcuaSubscription
     {
         private readonly List<Item> items;
@@ -158,6 +158,9 @@ namespace Opc.Ua.Reference.Client
             if (owner != null && owner.Disposed) return;
             owner?.Subscriptions.Add(this);
             SimulatedPlc.Add(this);
+            // As an OPC UA subscription does, the first notification carries every item's value.
+            Item[] first = SimulatedPlc.Fill(this.items.ToArray());
+            SimulatedPlc.Raise(context, () => onDataChange?.Invoke(first, Name));
         }
 
         public string Name { get; private set; }
@@ -188,5 +191,14 @@ namespace Opc.Ua.Reference.Client
             : base(session, items, subscriptionName, onDataChange)
         {
         }
+    }
+}
+
+namespace Opc.Ua.Reference.Client
+{
+    /// <summary>The settings a session connects with (application name); the simulated PLC needs no more.</summary>
+    public class OpcuaConfig : IOpcuaConfig
+    {
+        public string ApplicationName { get; set; }
     }
 }

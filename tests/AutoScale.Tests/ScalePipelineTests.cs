@@ -123,8 +123,8 @@ namespace AutoScale.Tests
                 Assert.Equal(325, SimulatedPlc.Read(Tag(ScalePlc, "Formula", 2)));
                 Assert.Equal(2, plc.Asks);
                 Assert.Equal((short)7, SimulatedPlc.Read(BucketNo));
-                Until(() => { lock (plc.Sequences) return plc.Sequences.Count == 3; }, 5, "the sequences written");
-                lock (plc.Sequences) Assert.Equal(new object[] { (short)1, (short)2, (short)0 }, plc.Sequences);
+                Until(() => { lock (plc.Sequences) return plc.Sequences.Count == 4; }, 5, "the sequences written");
+                lock (plc.Sequences) Assert.Equal(new object[] { (short)-1, (short)1, (short)2, (short)0 }, plc.Sequences);
                 Assert.All(section.FormulaDetailModels, l => Assert.Equal(MeteringEnum.MeteringComplete, l.MeteringEnum));
                 Assert.Equal(new[] { 10.01m, 10.02m }, section.FormulaDetailModels.Select(l => l.ActualValue));
                 Assert.Equal(new[] { 11, 12 }, section.FormulaDetailModels.Select(l => l.HighSpeedTime));

@@ -10,11 +10,24 @@ namespace AutoScale.SystemConfig
 {
     /// <summary>
     /// The PLCs the program talks to, read once from OPCServers.xml beside the program: each
-    /// server with its groups of tags (see the file's head for its layout).
+    /// server with its groups of tags (see the file's head for its layout), and the Redis servers.
     /// </summary>
     public static class OPCServers
     {
-        public static List<Server> opcServices = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OPCServers.xml"));
+        private static readonly string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OPCServers.xml");
+
+        public static List<Server> opcServices = Load(file);
+
+        /// <summary>The Redis servers of the same file (its Redis elements).</summary>
+        public static RedisService.RedisServices RedisServices = LoadRedis(file);
+
+        public static RedisService.RedisServices LoadRedis(string path)
+        {
+            var redis = new RedisService.RedisServices();
+            if (File.Exists(path))
+                redis.Endpoints.AddRange(XDocument.Load(path).Root.Elements("Redis").Select(r => (string)r.Attribute("Endpoint")));
+            return redis;
+        }
 
         /// <summary>The servers of the file; none when the file is missing.</summary>
         public static List<Server> Load(string path)

@@ -9,7 +9,11 @@ namespace ControllerLib.Business.Model
     {
         public string WorkOrderNo { get; set; }
         public int CurrentBatch { get; set; }
+        public int TargetBatchNum { get; set; }
+        public string FormulaGUID { get; set; }
         public List<FormulaDetailModel> FormulaDetailModels { get; set; } = new List<FormulaDetailModel>();
+        /// <summary>The mixing steps shown for the order.</summary>
+        public System.Data.DataTable ShowProcessModels { get; set; }
     }
 
     /// <summary>The section (step) of the current batch that one scale weighs.</summary>
@@ -64,5 +68,20 @@ namespace ControllerLib.Business.Model
         public int HighSpeedTime { get; set; }
         public int LowSpeedTime { get; set; }
         public string OperatorID { get; set; }
+    }
+}
+
+namespace ControllerLib.Business.Model
+{
+    /// <summary>One sample of a mixing curve.</summary>
+    public class MixerProcessModel
+    {
+        public double OrderRank { get; set; }
+        public System.TimeSpan OrderRankTimeSpan { get; set; }
+        public double ActualPressure { get; set; }
+        public double ActualSpeed { get; set; }
+        public double ActualTemperature { get; set; }
+        public double ActualCurrent { get; set; }
+        public double ActualPower { get; set; }
     }
 }

@@ -21,7 +21,7 @@ namespace ControllerLib.Business.Scales
     public class ScaleEx : IDisposable
     {
         public ScaleAttribute ScaleProperty { get; protected set; }
-        public WorkOrderModel CurrentWorkOrder { get; protected set; }
+        public WorkOrderModel CurrentWorkOrder { get; set; }
         public MeasuringSectionModel MeasuringSection { get; protected set; }
 
         /// <summary>The values weighed so far, newest last.</summary>

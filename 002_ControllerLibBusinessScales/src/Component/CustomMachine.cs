@@ -1,0 +1,502 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using ControllerLib.Business.Enum;
+using ControllerLib.Business.Model;
+using ControllerLib.Business.Scales;
+using ControllerModel;
+using Opc.Ua.Reference.Client;
+using Opc.Ua.Reference.Client.Device;
+using RedisService;
+
+namespace ControllerLib.Business.Component
+{
+    /// <summary>
+    /// The batching machine: its scales (one per ScaleType character), the parts its kind has,
+    /// the work orders it produces, and the main PLC's commands (group "SystemCommand": 1 Start,
+    /// 2 Pause, 3 Restart, 4 AM) and state (group "SystemState": Auto, Remote, Running).
+    /// </summary>
+    public abstract class CustomMachine : IDisposable
+    {
+        public event Action<IOpcuaConfig, ScaleChannel> ManualWinShow;
+        public event Action<WorkOrderModel> RefreshWorkOrder;
+        public event Action<List<KeyValuePair<int, bool>>> RefreshScaleMetering;
+        public event Action<string, int> WorkOrderBatchChange;
+
+        protected readonly Dictionary<string, string> dicConfig;
+        protected readonly List<Server> opcServices;
+        protected readonly Dictionary<int, Dictionary<string, string>> AlarmLanguage;
+        protected readonly Dictionary<string, Hashtable> dicLanguages;
+        protected readonly int CommType;
+        protected readonly ScaleChannel ScaleChannel = new ScaleChannel();
+        private readonly List<IOpcuaSession> sessions = new List<IOpcuaSession>();
+        private IOpcuaGroup systemCommand;
+
+        protected CustomMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices,
+            Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
+        {
+            this.dicConfig = dicConfig ?? new Dictionary<string, string>();
+            this.opcServices = opcServices ?? new List<Server>();
+            RedisServices = redisServices;
+            AlarmLanguage = alarmLanguage ?? new Dictionary<int, Dictionary<string, string>>();
+            this.dicLanguages = dicLanguages ?? new Dictionary<string, Hashtable>();
+            string commType;
+            int parsed;
+            CommType = this.dicConfig.TryGetValue("CommType", out commType) && int.TryParse(commType, out parsed) ? parsed : 0;
+            OpcuaConfig = new OpcuaConfig { ApplicationName = "AutoScale" };
+
+            Server main = Server(100);
+            if (main != null)
+            {
+                IOpcuaSession session = Session(main, "Machine");
+                session.ConnectComplete += status => MainConnected(session, main);
+                session.Create();
+            }
+            CreateScales();
+            foreach (Server server in this.opcServices.Where(s => s.CommType == CommType || s.Num == 1000))
+                WatchAlarms(server);
+        }
+
+        public IOpcuaConfig OpcuaConfig { get; private set; }
+        public RedisServices RedisServices { get; private set; }
+        public SystemStateModel SystemState { get; } = new SystemStateModel();
+        public AlarmMsgModel AlarmMsg { get; } = new AlarmMsgModel();
+        /// <summary>The work orders of the day's schedule.</summary>
+        public DataTable ScheduleModels { get; protected set; }
+        /// <summary>The bins that hold material, with their stock.</summary>
+        public DataTable BucketStockModels { get; protected set; }
+        /// <summary>The order being produced; the schedule gives it, or a caller hands it in.</summary>
+        public WorkOrderModel CurrentWorkOrder { get; set; }
+        public List<ScaleEx> HostScales { get; } = new List<ScaleEx>();
+        public ManualScanScale RubberScaleScan { get; protected set; }
+        public ManualScanScale ManualScale { get; protected set; }
+        public RubberScale RubberScale { get; protected set; }
+        public MixerMachineModel MixerMachine { get; protected set; }
+        public MixerMachineModel MixerMachine1 { get; protected set; }
+        public MixerMachineModel MixerMachine2 { get; protected set; }
+        public BeltingModel BeltingRealTimeValue { get; } = new BeltingModel();
+        public List<WorkOrderModel> listWorkOrders { get; } = new List<WorkOrderModel>();
+
+        /// <summary>The configured PLC of number <paramref name="num"/> for this machine's transport.</summary>
+        protected Server Server(int num)
+        {
+            return opcServices.FirstOrDefault(s => s.Name == "1" && s.CommType == CommType && s.Num == num);
+        }
+
+        private IOpcuaSession Session(Server server, string name)
+        {
+            IOpcuaSession session = server.CommType == 0 || server.CommType >= 10 ? (IOpcuaSession)new ZJSession(OpcuaConfig, server) : new OpcuaSession(OpcuaConfig, server, name);
+            lock (sessions) sessions.Add(session);
+            return session;
+        }
+
+        private static void Subscribe(IOpcuaSession session, Server server, Group group, Opc.Ua.Reference.Client.Event.ReceiveEvent.DataChangeEventHandler handler)
+        {
+            if (group == null || group.Items == null) return;
+            if (server.CommType == 0 || server.CommType >= 10) new ZJSubscription(session, group.Items, group.Name, handler);
+            else new OpcuaSubscription(session, group.Items, group.Name, handler);
+        }
+
+        private void MainConnected(IOpcuaSession session, Server main)
+        {
+            systemCommand = session.CreateGroup(main.Groups.FirstOrDefault(g => g.Name == "SystemCommand"));
+            Subscribe(session, main, main.Groups.FirstOrDefault(g => g.Name == "SystemState"), (values, handle) =>
+            {
+                foreach (Item item in values.Where(v => v.ResultID && v.Value is bool))
+                {
+                    if (item.Name == "Auto") SystemState.Auto = (bool)item.Value;
+                    else if (item.Name == "Remote") SystemState.Remote = (bool)item.Value;
+                    else if (item.Name == "Running") SystemState.Running = (bool)item.Value;
+                }
+            });
+        }
+
+        /// <summary>Keeps AlarmMsg in step with the alarm bits of a PLC's "Alarm" group.</summary>
+        private void WatchAlarms(Server server)
+        {
+            Group alarms = server.Groups.FirstOrDefault(g => g.Name == "Alarm");
+            if (alarms == null || alarms.Items == null) return;
+            IOpcuaSession session = Session(server, "Alarm" + server.Num);
+            session.ConnectComplete += status => Subscribe(session, server, alarms, (values, handle) =>
+            {
+                foreach (Item item in values.Where(v => v.ResultID && v.Value is bool))
+                {
+                    lock (AlarmMsg.AlarmLists)
+                    {
+                        AlarmItem standing = AlarmMsg.AlarmLists.FirstOrDefault(a => a.ServerNum == server.Num && a.AlarmCode == item.LanguageCode);
+                        if ((bool)item.Value && standing == null)
+                            AlarmMsg.AlarmLists.Add(new AlarmItem { ServerNum = server.Num, AlarmCode = item.LanguageCode, AlarmMsg = AlarmText(server.Num, item), AlarmTime = DateTime.Now });
+                        else if (!(bool)item.Value && standing != null)
+                            AlarmMsg.AlarmLists.Remove(standing);
+                    }
+                }
+            });
+            session.Create();
+        }
+
+        private string AlarmText(int serverNum, Item item)
+        {
+            Dictionary<string, string> texts;
+            string text;
+            if (item.LanguageCode != null && AlarmLanguage.TryGetValue(serverNum, out texts) && texts != null && texts.TryGetValue(item.LanguageCode, out text))
+                return text;
+            return item.Description;
+        }
+
+        /// <summary>One scale per ScaleType character: a shared-pipeline scale where SamePipeline is Y.</summary>
+        private void CreateScales()
+        {
+            string scaleTypes = Setting("ScaleType"), samePipeline = Setting("SamePipeline");
+            string[] digits = Setting("DecimalDigit").Split('-');
+            Server area = Server(100);
+            for (int i = 0; i < scaleTypes.Length && i < 4; i++)
+            {
+                Server server = Server(i + 1);
+                int digit;
+                ScaleAttribute attribute = new ScaleAttribute
+                {
+                    ScaleType = (ScaleTypeEnum)(i + 1),
+                    SharedPipeline = samePipeline.Length > i && samePipeline[i] == 'Y',
+                    DecimalDigit = digits.Length > i && int.TryParse(digits[i], out digit) ? digit : 2
+                };
+                ScaleEx scale = attribute.SharedPipeline && area != null
+                    ? new ScaleSamePipeline(CurrentWorkOrder, dicConfig, attribute, OpcuaConfig, server, OpcuaConfig, area)
+                    : new ScaleEx(CurrentWorkOrder, dicConfig, attribute, OpcuaConfig, server);
+                scale.SectionComplete += ScaleSectionComplete;
+                HostScales.Add(scale);
+            }
+        }
+
+        protected string Setting(string key)
+        {
+            string value;
+            return dicConfig.TryGetValue(key, out value) && value != null ? value : string.Empty;
+        }
+
+        /// <summary>The rubber scale with its scan, and the manual scale where ManualScaleConfig uses one.</summary>
+        protected void CreateRubberParts()
+        {
+            RubberScale = new RubberScale(CurrentWorkOrder, dicConfig, new ScaleAttribute { ScaleType = ScaleTypeEnum.LiquidScale }, OpcuaConfig, null);
+            RubberScaleScan = new ManualScanScale(dicConfig);
+            ManualScale = new ManualScanScale(dicConfig);
+        }
+
+        private string ConnStr()
+        {
+            return string.Format(Setting("connstring"), Setting("DBIP"), 15);
+        }
+
+        /// <summary>Runs a data-access job; without a database it is only logged.</summary>
+        private T Data<T>(Func<AutoScale.DAL.AWS.D_MainForm, T> job, T fallback)
+        {
+            try
+            {
+                return job(new AutoScale.DAL.AWS.D_MainForm(Setting("connstring"), Setting("DBIP")));
+            }
+            catch (Exception ex)
+            {
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.DB);
+                return fallback;
+            }
+        }
+
+        private void Command(int clientHandle, bool value)
+        {
+            Item item = systemCommand == null ? null : systemCommand.Items.FirstOrDefault(i => i.ClientHandle == clientHandle);
+            if (item != null) systemCommand.AsyncWrite(new[] { new Item { NodeId = item.NodeId, ClientHandle = clientHandle, Value = value } }, clientHandle);
+        }
+
+        public void GetCurrentWorkOrder(out string workOrderNo, out int currentBatch)
+        {
+            workOrderNo = CurrentWorkOrder == null ? string.Empty : CurrentWorkOrder.WorkOrderNo;
+            currentBatch = CurrentWorkOrder == null ? 0 : CurrentWorkOrder.CurrentBatch;
+        }
+
+        /// <summary>Logs the operator's changes (t_SYS_OperationLog) in the background.</summary>
+        public void AddOperationLogs(string userName, string operatingForm, string operatingType, List<OperationLog> logs)
+        {
+            OperationLog header = new OperationLog { Operator = userName, OperatingForm = operatingForm, OperatingType = operatingType, OperatingTime = DateTime.Now };
+            string connStr = ConnStr();
+            Task.Run(() =>
+            {
+                try { new ControllerDAL.D_OperationLog(connStr).AddOperationLogs(logs, header); }
+                catch (Exception ex) { Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.DB); }
+            });
+        }
+
+        /// <summary>Opens the manual screen of the scales.</summary>
+        public void OnManualShow()
+        {
+            ManualWinShow?.Invoke(OpcuaConfig, ScaleChannel);
+        }
+
+        /// <summary>
+        /// Starts batching: loads the next work order when none is handed in, tells the PLC to
+        /// start and gives every scale its lines of the order's first section.
+        /// </summary>
+        public void SystemStart()
+        {
+            try
+            {
+                if (CurrentWorkOrder == null) CurrentWorkOrder = LoadNextWorkOrder();
+                if (CurrentWorkOrder == null) return;
+                if (CurrentWorkOrder.CurrentBatch < 1) CurrentWorkOrder.CurrentBatch = 1;
+                Command(1, true);
+                SystemState.Running = true;
+                List<KeyValuePair<int, bool>> metering = new List<KeyValuePair<int, bool>>();
+                foreach (ScaleEx scale in HostScales)
+                {
+                    scale.CurrentWorkOrder = CurrentWorkOrder;
+                    int scaleNo = (int)scale.ScaleProperty.ScaleType;
+                    List<FormulaDetailModel> lines = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo).ToList();
+                    metering.Add(new KeyValuePair<int, bool>(scaleNo, lines.Count > 0));
+                    if (lines.Count == 0) continue;
+                    int section = lines.Min(l => l.Section);
+                    scale.WriteFormula(new MeasuringSectionModel
+                    {
+                        WorkOrderNo = CurrentWorkOrder.WorkOrderNo,
+                        CurrentBatch = CurrentWorkOrder.CurrentBatch,
+                        Section = section,
+                        FormulaDetailModels = lines.Where(l => l.Section == section).ToList()
+                    });
+                }
+                RefreshWorkOrder?.Invoke(CurrentWorkOrder);
+                RefreshScaleMetering?.Invoke(metering);
+            }
+            finally
+            {
+                SystemState.Loading = false;
+            }
+        }
+
+        private WorkOrderModel LoadNextWorkOrder()
+        {
+            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            if (next == null || next.Rows.Count == 0) return null;
+            WorkOrderModel order = new WorkOrderModel { WorkOrderNo = next.Rows[0]["WorkOrderNo"].ToString(), CurrentBatch = 1 };
+            order.FormulaDetailModels = FormulaDetails(order.WorkOrderNo);
+            return order;
+        }
+
+        private List<FormulaDetailModel> FormulaDetails(string workOrderNo)
+        {
+            DataTable rows = Data(d => d.GetWorkingParameter(workOrderNo), null);
+            if (rows == null) return new List<FormulaDetailModel>();
+            int sequence = 0;
+            return rows.AsEnumerable().Select(r => new FormulaDetailModel
+            {
+                WorkOrderNo = workOrderNo,
+                ScaleNo = Convert.ToInt32(r["ScaleNo"]),
+                Section = r["StepNo"] == DBNull.Value ? 1 : Convert.ToInt32(r["StepNo"]),
+                Sequence = r["WeighingSequenceNo"] == DBNull.Value ? ++sequence : Convert.ToInt32(r["WeighingSequenceNo"]),
+                MaterialNo = Convert.ToString(r["MaterialNo"]),
+                MaterialName = rows.Columns.Contains("PartName") ? Convert.ToString(r["PartName"]) : Convert.ToString(r["MaterialNo"]),
+                SetValue = r["MaterialWeight"] == DBNull.Value ? 0m : Convert.ToDecimal(r["MaterialWeight"])
+            }).ToList();
+        }
+
+        private void ScaleSectionComplete(object sender, EventArgs e)
+        {
+            ScaleEx scale = (ScaleEx)sender;
+            if (CurrentWorkOrder == null || scale.MeasuringSection == null) return;
+            int scaleNo = (int)scale.ScaleProperty.ScaleType;
+            List<FormulaDetailModel> next = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo && l.Section > scale.MeasuringSection.Section).ToList();
+            if (next.Count > 0)
+            {
+                int section = next.Min(l => l.Section);
+                scale.WriteFormula(new MeasuringSectionModel { WorkOrderNo = CurrentWorkOrder.WorkOrderNo, CurrentBatch = CurrentWorkOrder.CurrentBatch, Section = section, FormulaDetailModels = next.Where(l => l.Section == section).ToList() });
+            }
+            else
+            {
+                RefreshScaleMetering?.Invoke(new List<KeyValuePair<int, bool>> { new KeyValuePair<int, bool>(scaleNo, false) });
+            }
+        }
+
+        /// <summary>Pauses (true) or resumes (false) batching in the PLC.</summary>
+        public void Pause(bool pause)
+        {
+            Command(2, pause);
+        }
+
+        /// <summary>Resets the batching in the PLC; with <paramref name="clearWorkOrder"/> the order is dropped too.</summary>
+        public void Restart(bool clearWorkOrder)
+        {
+            Command(3, true);
+            SystemState.Running = false;
+            SystemState.Loading = false;
+            if (clearWorkOrder) CurrentWorkOrder = null;
+        }
+
+        /// <summary>Switches the machine between automatic and manual: asks the PLC for the other mode.</summary>
+        public void AM()
+        {
+            Command(4, !SystemState.Auto);
+        }
+
+        private MixerMachineModel Mixer(int index)
+        {
+            return index == 0 ? MixerMachine ?? MixerMachine1 : index == 1 ? MixerMachine1 : MixerMachine2;
+        }
+
+        public void MixerStart(int mixerIndex)
+        {
+            Mixer(mixerIndex)?.Command(1);
+        }
+
+        public void MixerReset(int mixerIndex)
+        {
+            Mixer(mixerIndex)?.Command(2);
+        }
+
+        /// <summary>
+        /// Makes the batches continuous (or not) and sets the order's target: the given number,
+        /// or with 0 the current batch (the order ends after it). Returns the target.
+        /// </summary>
+        public int UpdateWorkOrderBatch(bool continuous, int targetBatchNum)
+        {
+            MachineAttribute.IsContinuousBatch = continuous;
+            if (CurrentWorkOrder == null) return targetBatchNum;
+            CurrentWorkOrder.TargetBatchNum = targetBatchNum > 0 ? targetBatchNum : CurrentWorkOrder.CurrentBatch;
+            WorkOrderBatchChange?.Invoke(CurrentWorkOrder.WorkOrderNo, CurrentWorkOrder.TargetBatchNum);
+            return CurrentWorkOrder.TargetBatchNum;
+        }
+
+        public void UpdateWorkOrder(string workOrderNo, int targetBatchNum)
+        {
+            Data(d => { d.UpdateTargetBatchNum(workOrderNo, targetBatchNum.ToString()); return true; }, false);
+        }
+
+        /// <summary>Reads the schedule again.</summary>
+        public void UpdateWorkOrderSchedule()
+        {
+            DataTable schedule = Data(d => d.GetWorkOrderList(), null);
+            if (schedule == null) return;
+            ScheduleModels = schedule;
+            lock (listWorkOrders)
+            {
+                listWorkOrders.Clear();
+                listWorkOrders.AddRange(schedule.AsEnumerable().Select(r => new WorkOrderModel { WorkOrderNo = Convert.ToString(r["WorkOrderNo"]) }));
+            }
+            RefreshWorkOrder?.Invoke(CurrentWorkOrder);
+        }
+
+        /// <summary>An order can be put forward while another waits in the schedule.</summary>
+        public bool CanJumpOrderQueue()
+        {
+            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            return next != null && next.Rows.Count > 0;
+        }
+
+        /// <summary>The waiting order a jumping order goes ahead of.</summary>
+        public string GetJumpWorkOrderNo()
+        {
+            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            return next != null && next.Rows.Count > 0 ? Convert.ToString(next.Rows[0]["WorkOrderNo"]) : string.Empty;
+        }
+
+        public void UpdateJumpState(string workOrderNo, string referenceOrder)
+        {
+            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            if (next == null || next.Rows.Count == 0) return;
+            int sortId = Convert.ToInt32(next.Rows[0]["SortID"]);
+            Data(d => { d.UpdateSortIDForChaDan(workOrderNo, referenceOrder, sortId); return true; }, false);
+        }
+
+        /// <summary>Reads the order's formula lines again (after their parameters changed).</summary>
+        public void UpdateFormulaDetail(string workOrderNo)
+        {
+            if (CurrentWorkOrder != null && CurrentWorkOrder.WorkOrderNo == workOrderNo)
+                CurrentWorkOrder.FormulaDetailModels = FormulaDetails(workOrderNo);
+        }
+
+        public void UpdateBucketStockList()
+        {
+            try
+            {
+                BucketStockModels = new AutoScale.DAL.AWS.D_BucketStockAdjust(Setting("connstring"), Setting("DBIP")).GetBucketStock();
+            }
+            catch (Exception ex)
+            {
+                Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.DB);
+            }
+        }
+
+        /// <summary>Gives the standing alarms the texts of the language now chosen.</summary>
+        public void ChangeLanguage()
+        {
+            Dictionary<string, string> texts;
+            lock (AlarmMsg.AlarmLists)
+            {
+                foreach (AlarmItem alarm in AlarmMsg.AlarmLists)
+                {
+                    if (alarm.AlarmCode != null && AlarmLanguage.TryGetValue(alarm.ServerNum, out texts) && texts != null && texts.ContainsKey(alarm.AlarmCode))
+                        alarm.AlarmMsg = texts[alarm.AlarmCode];
+                }
+            }
+        }
+
+        /// <summary>Closes every PLC session of the machine and its parts.</summary>
+        public void Dispose()
+        {
+            foreach (ScaleEx scale in HostScales)
+            {
+                if (scale is ScaleSamePipeline) ((ScaleSamePipeline)scale).Dispose();
+                else scale.Dispose();
+            }
+            RubberScale?.Dispose();
+            MixerMachine?.Dispose();
+            MixerMachine1?.Dispose();
+            MixerMachine2?.Dispose();
+            lock (sessions)
+            {
+                foreach (IOpcuaSession session in sessions) session.Dispose();
+                sessions.Clear();
+            }
+        }
+    }
+
+    /// <summary>The scales only, batching for a mixer the PC does not control.</summary>
+    public class PCMachine : CustomMachine
+    {
+        public PCMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices, Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, opcServices, redisServices, alarmLanguage, dicLanguages)
+        {
+        }
+    }
+
+    /// <summary>The scales with the rubber scale, its scan and the manual scale.</summary>
+    public class RubberMachine : CustomMachine
+    {
+        public RubberMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices, Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, opcServices, redisServices, alarmLanguage, dicLanguages)
+        {
+            CreateRubberParts();
+        }
+    }
+
+    /// <summary>The scales with the mixer the PC controls: the internal mixer (10), or the high-speed mixer (20).</summary>
+    public class ProcessMachine : CustomMachine
+    {
+        public ProcessMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices, Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, opcServices, redisServices, alarmLanguage, dicLanguages)
+        {
+            MixerMachine = new MixerMachineModel(new OpcuaConfig { ApplicationName = "Mixer" }, Server(MachineAttribute.UseAutomaticControl ? 10 : 20));
+            if (MachineAttribute.ExistRubberScale) CreateRubberParts();
+        }
+    }
+
+    /// <summary>The scales with a high-speed mixer on each of two lines (21 and 22).</summary>
+    public class TwoHMixerMachine : CustomMachine
+    {
+        public TwoHMixerMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices, Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, opcServices, redisServices, alarmLanguage, dicLanguages)
+        {
+            MixerMachine1 = new MixerMachineModel(new OpcuaConfig { ApplicationName = "Mixer1" }, Server(21));
+            MixerMachine2 = new MixerMachineModel(new OpcuaConfig { ApplicationName = "Mixer2" }, Server(22));
+            if (MachineAttribute.ExistRubberScale) CreateRubberParts();
+        }
+    }
+}

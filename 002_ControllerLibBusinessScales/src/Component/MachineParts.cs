@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using ControllerLib.Business.Model;
+using ControllerLib.Business.Scales;
+using Opc.Ua.Reference.Client;
+
+namespace ControllerLib.Business.Component
+{
+    /// <summary>A notifying object whose changes the screens bind to and the machine logs.</summary>
+    public abstract class NotifyState : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>Raised with the property's name and new value when a value really changes.</summary>
+        public event Action<string, object> ValueChange;
+
+        protected void Set<T>(ref T field, T value, [CallerMemberName] string name = null)
+        {
+            if (Equals(field, value)) return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            ValueChange?.Invoke(name, value);
+        }
+    }
+
+    /// <summary>The machine's state: starting, running, automatic, remote, factory-trial mark.</summary>
+    public class SystemStateModel : NotifyState
+    {
+        private bool loading, running, auto, remote;
+        private object factoryDog;
+        public bool Loading { get { return loading; } set { Set(ref loading, value); } }
+        public bool Running { get { return running; } set { Set(ref running, value); } }
+        public bool Auto { get { return auto; } set { Set(ref auto, value); } }
+        public bool Remote { get { return remote; } set { Set(ref remote, value); } }
+        /// <summary>Whether the factory-trial mark shows (a WPF Visibility).</summary>
+        public object FactoryDog { get { return factoryDog; } set { Set(ref factoryDog, value); } }
+    }
+
+    /// <summary>An alarm the PLC raises.</summary>
+    public class AlarmItem
+    {
+        public int ServerNum { get; set; }
+        public string AlarmCode { get; set; }
+        public string AlarmMsg { get; set; }
+        public DateTime AlarmTime { get; set; }
+    }
+
+    /// <summary>The alarms standing now.</summary>
+    public class AlarmMsgModel : NotifyState
+    {
+        public ObservableCollection<AlarmItem> AlarmLists { get; } = new ObservableCollection<AlarmItem>();
+        private bool isShow;
+        /// <summary>Whether the QR code of the alarm help shows.</summary>
+        public bool IsShow { get { return isShow; } set { Set(ref isShow, value); } }
+    }
+
+    /// <summary>A mixer's mode as its PLC reports it.</summary>
+    public class MixerPropertyModel : NotifyState
+    {
+        private bool auto, remote, running;
+        public bool Auto { get { return auto; } set { Set(ref auto, value); } }
+        public bool Remote { get { return remote; } set { Set(ref remote, value); } }
+        public bool Running { get { return running; } set { Set(ref running, value); } }
+    }
+
+    /// <summary>A mixer's live process values.</summary>
+    public class MixerRealTimeModel : NotifyState
+    {
+        private double temperature, pressure, speed, current, power;
+        public double Temperature { get { return temperature; } set { Set(ref temperature, value); } }
+        public double Pressure { get { return pressure; } set { Set(ref pressure, value); } }
+        public double Speed { get { return speed; } set { Set(ref speed, value); } }
+        public double Current { get { return current; } set { Set(ref current, value); } }
+        public double Power { get { return power; } set { Set(ref power, value); } }
+    }
+
+    /// <summary>A mixer's doors and ram.</summary>
+    public class MixerValveStateModel : NotifyState
+    {
+        private bool feedDoor, dischargeDoor, ram;
+        public bool FeedDoor { get { return feedDoor; } set { Set(ref feedDoor, value); } }
+        public bool DischargeDoor { get { return dischargeDoor; } set { Set(ref dischargeDoor, value); } }
+        public bool Ram { get { return ram; } set { Set(ref ram, value); } }
+    }
+
+    /// <summary>The belt conveyor's live values.</summary>
+    public class BeltingModel : NotifyState
+    {
+        private double weight;
+        private bool running;
+        public double Weight { get { return weight; } set { Set(ref weight, value); } }
+        public bool Running { get { return running; } set { Set(ref running, value); } }
+    }
+
+    /// <summary>A scale weighed by hand or by scanning the material's barcode (rubber scan, manual scale).</summary>
+    public class ManualScanScale
+    {
+        private readonly Dictionary<string, string> dicConfig;
+
+        public ManualScanScale(Dictionary<string, string> dicConfig)
+        {
+            this.dicConfig = dicConfig;
+            GetManualScaleConfigs();
+        }
+
+        public MeasuringSectionModel MeasuringSection { get; set; } = new MeasuringSectionModel();
+
+        /// <summary>The barcodes taken for the current section.</summary>
+        public List<string> Barcodes { get; } = new List<string>();
+
+        /// <summary>Whether the manual scale is used and how it is reached (ManualScaleConfig, "Y-2").</summary>
+        public bool ManualScaleUse { get; private set; }
+        public int ManualScaleCommType { get; private set; }
+
+        /// <summary>Reads the manual scale's settings again.</summary>
+        public void GetManualScaleConfigs()
+        {
+            string value;
+            if (dicConfig == null || !dicConfig.TryGetValue("ManualScaleConfig", out value) || value == null) return;
+            string[] parts = value.Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+            ManualScaleUse = parts.Length > 0 && parts[0] == "Y";
+            int commType;
+            if (parts.Length > 1 && int.TryParse(parts[1], out commType)) ManualScaleCommType = commType;
+        }
+
+        /// <summary>Asks the operator for a barcode the scanner could not read, and takes it.</summary>
+        public void ShowManualInputBarcode()
+        {
+            using (Form form = new Form { Text = "Barcode", Width = 360, Height = 130, StartPosition = FormStartPosition.CenterScreen, TopMost = true })
+            {
+                TextBox box = new TextBox { Dock = DockStyle.Top };
+                Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+                form.Controls.Add(box);
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
+                if (form.ShowDialog() == DialogResult.OK && !string.IsNullOrWhiteSpace(box.Text))
+                    lock (Barcodes) Barcodes.Add(box.Text.Trim());
+            }
+        }
+    }
+
+    /// <summary>The rubber scale: a scale of the line whose materials are also scanned.</summary>
+    public class RubberScale : ScaleEx
+    {
+        private readonly ManualScanScale scan;
+
+        public RubberScale(WorkOrderModel currentWorkOrder, Dictionary<string, string> systemConfig, ScaleAttribute scaleProperty, IOpcuaConfig opcConfig, Opc.Ua.Reference.Client.Device.Server opcServer)
+            : base(currentWorkOrder, systemConfig, scaleProperty, opcConfig, opcServer)
+        {
+            scan = new ManualScanScale(systemConfig);
+        }
+
+        public List<string> Barcodes { get { return scan.Barcodes; } }
+
+        public void ShowManualInputBarcode()
+        {
+            scan.ShowManualInputBarcode();
+        }
+    }
+}

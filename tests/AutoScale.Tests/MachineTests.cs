@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using ControllerLib.Business.Component;
+using ControllerLib.Business.Scales;
+using Opc.Ua.Reference.Client;
+using Opc.Ua.Reference.Client.Device;
+using Xunit;
+
+namespace AutoScale.Tests
+{
+    /// <summary>The machines the production screen builds, against the simulated PLCs.</summary>
+    public class MachineTests
+    {
+        private static readonly List<Server> Servers = global::AutoScale.SystemConfig.OPCServers.opcServices;
+
+        private static Dictionary<string, string> Config(string scaleType = "PPL", string samePipeline = "YNN")
+        {
+            return new Dictionary<string, string>
+            {
+                { "CommType", "1" }, { "ScaleType", scaleType }, { "SamePipeline", samePipeline }, { "MiddleBucket", "NNN" },
+                { "BlankingWay", "NNN" }, { "DecimalDigit", "2-2-3-2" }, { "ManualScaleConfig", "Y-2" }
+            };
+        }
+
+        private static CustomMachine Build(Func<Dictionary<string, string>, List<Server>, RedisService.RedisServices, Dictionary<int, Dictionary<string, string>>, Dictionary<string, Hashtable>, CustomMachine> kind, Dictionary<string, string> config = null)
+        {
+            var machine = kind(config ?? Config(), Servers, global::AutoScale.SystemConfig.OPCServers.RedisServices, new Dictionary<int, Dictionary<string, string>>(), new Dictionary<string, Hashtable>());
+            Thread.Sleep(300);
+            return machine;
+        }
+
+        private static string Tag(int server, string group, string name)
+        {
+            return Servers.Single(s => s.Num == server && s.CommType == 1).Groups.Single(g => g.Name == group).Items.Single(i => i.Name == name).NodeId;
+        }
+
+        private static void Until(Func<bool> condition, string what)
+        {
+            var end = DateTime.Now.AddSeconds(5);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void EachKindHasTheScalesAndMixersItShould()
+        {
+            using (var pc = Build((c, s, r, a, l) => new PCMachine(c, s, r, a, l)))
+            {
+                Assert.Equal(3, pc.HostScales.Count);
+                Assert.IsType<ScaleSamePipeline>(pc.HostScales[0]);
+                Assert.IsType<ScaleEx>(pc.HostScales[1]);
+                Assert.Equal(3, pc.HostScales[2].ScaleProperty.DecimalDigit);
+                Assert.True(pc.HostScales[0].ScaleProperty.SharedPipeline);
+                Assert.Null(pc.MixerMachine);
+                Assert.Null(pc.RubberScale);
+            }
+            using (var rubber = Build((c, s, r, a, l) => new RubberMachine(c, s, r, a, l), Config("P", "N")))
+            {
+                Assert.Single(rubber.HostScales);
+                Assert.NotNull(rubber.RubberScale);
+                Assert.NotNull(rubber.RubberScaleScan);
+                Assert.True(rubber.ManualScale.ManualScaleUse);
+                Assert.Equal(2, rubber.ManualScale.ManualScaleCommType);
+            }
+            MachineAttribute.UseAutomaticControl = true;
+            using (var process = Build((c, s, r, a, l) => new ProcessMachine(c, s, r, a, l)))
+                Assert.Equal(10, process.MixerMachine.Num);
+            MachineAttribute.UseAutomaticControl = false;
+            using (var twoMixers = Build((c, s, r, a, l) => new TwoHMixerMachine(c, s, r, a, l)))
+            {
+                Assert.Null(twoMixers.MixerMachine);
+                Assert.Equal(new[] { 21, 22 }, new[] { twoMixers.MixerMachine1.Num, twoMixers.MixerMachine2.Num });
+            }
+        }
+
+        [Fact]
+        public void CommandsAreWrittenToThePlcUntilTheMachineIsDisposed()
+        {
+            foreach (string name in new[] { "Pause", "Restart", "AM" }) SimulatedPlc.Write(Tag(100, "SystemCommand", name), false);
+            foreach (int mixer in new[] { 21, 22 })
+                foreach (string name in new[] { "Start", "Reset" }) SimulatedPlc.Write(Tag(mixer, "MixerCommand", name), false);
+            SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), true);
+            var machine = Build((c, s, r, a, l) => new TwoHMixerMachine(c, s, r, a, l));
+            Until(() => machine.SystemState.Auto, "the PLC's state");
+
+            machine.Pause(true);
+            machine.Restart(false);
+            machine.AM();
+            machine.MixerStart(1);
+            machine.MixerReset(2);
+            Until(() => Equals(SimulatedPlc.Read(Tag(100, "SystemCommand", "Pause")), true) && Equals(SimulatedPlc.Read(Tag(100, "SystemCommand", "Restart")), true)
+                && Equals(SimulatedPlc.Read(Tag(21, "MixerCommand", "Start")), true) && Equals(SimulatedPlc.Read(Tag(22, "MixerCommand", "Reset")), true), "the commands");
+            Assert.Equal(false, SimulatedPlc.Read(Tag(100, "SystemCommand", "AM")));
+            Assert.Equal(false, SimulatedPlc.Read(Tag(21, "MixerCommand", "Reset")));
+
+            IOpcuaConfig shownConfig = null;
+            ScaleChannel shownChannel = null;
+            machine.ManualWinShow += (config, channel) => { shownConfig = config; shownChannel = channel; };
+            machine.OnManualShow();
+            Assert.Same(machine.OpcuaConfig, shownConfig);
+            Assert.NotNull(shownChannel);
+
+            machine.Dispose();
+            machine.Pause(false);
+            SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), false);
+            Thread.Sleep(300);
+            Assert.Equal(true, SimulatedPlc.Read(Tag(100, "SystemCommand", "Pause")));
+            Assert.True(machine.SystemState.Auto);
+        }
+    }
+}
