@@ -340,6 +340,18 @@ CREATE TABLE dbo.t_MFG_WeighingRecord (
     IsError int NOT NULL DEFAULT (0)
 );
 CREATE INDEX IX_t_MFG_WeighingRecord_WorkOrderNo ON dbo.t_MFG_WeighingRecord (WorkOrderNo, Batch);
+CREATE TABLE dbo.t_MFG_AutoCalibrateRecord (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    MachineID int NOT NULL,
+    ScaleNo int NOT NULL,
+    CalibrateType smallint NOT NULL,
+    SetCheckValue decimal(18,3) NOT NULL,
+    ActualValue decimal(18,3) NOT NULL,
+    Tolerance decimal(18,3) NOT NULL,
+    IsPass bit NOT NULL,
+    CalibrateStartTime datetime NOT NULL,
+    CheckTime datetime NOT NULL DEFAULT (getdate())
+);
 CREATE TABLE dbo.t_MFG_WeighingRecordBarcode (
     id int IDENTITY(1,1) PRIMARY KEY,
     WorkOrderNo nvarchar(50) NOT NULL,

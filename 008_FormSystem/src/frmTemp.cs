@@ -67,6 +67,17 @@ namespace FormSystem
             lblTitle.Text = Text;
         }
 
+        /// <summary>
+        /// Sizes the texts of <paramref name="control"/> and everything on it for the screen: the
+        /// designed 9-point font grows with screens taller than 768 pixels.
+        /// </summary>
+        protected void FontSizeChange(Control control)
+        {
+            float size = 9F * System.Math.Max(1F, Screen.FromControl(control).Bounds.Height / 768F);
+            control.Font = new Font(control.Font.FontFamily, size, control.Font.Style);
+            foreach (Control child in control.Controls) FontSizeChange(child);
+        }
+
         /// <summary>The text of a word code in the current language, or the default text.</summary>
         protected string LanguageTips(string languageCode, string defaultText)
         {

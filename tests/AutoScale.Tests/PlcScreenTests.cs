@@ -110,22 +110,11 @@ namespace AutoScale.Tests
                     var grid = Screens.Find<DataGridView>(panel, "dgv");
                     Screens.Until(() => grid.Rows.Count > 0 && Convert.ToDouble(GridValue(grid, 3)) == 3d, "the stability time read from the PLC");
 
-                    var shown = new List<string>();
-                    var closer = new Timer { Interval = 50 };
-                    closer.Tick += (s, e) =>
+                    var shown = Screens.MessageBoxes(() =>
                     {
-                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
-                        {
-                            var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                            shown.Add(text == null ? box.Text : (string)text.GetValue(box));
-                            box.Close();
-                        }
-                    };
-                    closer.Start();
-                    grid.Rows[Row(grid, 3)].Cells["IOValue"].Value = 1.5;
-                    Screens.Menu(grid, "tsmiSave");
-                    Screens.Settle();
-                    closer.Stop();
+                        grid.Rows[Row(grid, 3)].Cells["IOValue"].Value = 1.5;
+                        Screens.Menu(grid, "tsmiSave");
+                    });
 
                     Assert.Contains("计量稳定时间不能小于2秒", shown);
                     Assert.Equal((short)3, SimulatedPlc.Read(stability.NodeId));

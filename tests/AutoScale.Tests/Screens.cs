@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Linq;
@@ -74,6 +75,28 @@ namespace AutoScale.Tests
         public static void Menu(DataGridView grid, string item)
         {
             grid.ContextMenuStrip.Items[item].PerformClick();
+        }
+
+        /// <summary>Runs <paramref name="action"/>, closing every message box it shows; returns their texts.</summary>
+        public static List<string> MessageBoxes(Action action)
+        {
+            var shown = new List<string>();
+            var closer = new System.Windows.Forms.Timer { Interval = 50 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
+                {
+                    var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    shown.Add(text == null ? box.Text : (string)text.GetValue(box));
+                    box.Close();
+                }
+            };
+            closer.Start();
+            action();
+            Settle();
+            closer.Stop();
+            closer.Dispose();
+            return shown;
         }
 
         /// <summary>Sets a cell as a user would: edit, type, leave.</summary>

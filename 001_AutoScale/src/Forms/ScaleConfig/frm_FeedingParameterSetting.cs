@@ -1,5 +1,6 @@
 using AutoScale.SystemConfig;
 using Common;
+using FormSystem;
 using ComponentParts;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
