@@ -136,7 +136,29 @@ CREATE TABLE dbo.t_BAS_ShiftsEntryHistory (
 CREATE TABLE dbo.t_SYS_User (
     id int IDENTITY(1,1) PRIMARY KEY,
     UserName nvarchar(50) NOT NULL UNIQUE,
-    IsValid char(1) NOT NULL DEFAULT ('1')
+    -- SHA-256 of the password, as hex
+    Password varchar(64) NOT NULL DEFAULT (''),
+    IsValid char(1) NOT NULL DEFAULT ('1'),
+    FingerTemplate varbinary(max) NULL,
+    CreateTime datetime NOT NULL DEFAULT (getdate())
+);
+-- User groups, who is in them, and which menu entries (and role numbers) a group may use.
+CREATE TABLE dbo.t_SYS_UserGroup (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    GroupNo nvarchar(50) NOT NULL UNIQUE,
+    GroupName nvarchar(100) NULL
+);
+CREATE TABLE dbo.t_SYS_UserGroupMapping (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    UserName nvarchar(50) NOT NULL,
+    GroupNo nvarchar(50) NOT NULL,
+    CONSTRAINT UQ_t_SYS_UserGroupMapping UNIQUE (UserName, GroupNo)
+);
+CREATE TABLE dbo.t_SYS_GroupAuth (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    GroupNo nvarchar(50) NOT NULL,
+    MenuNo nvarchar(50) NOT NULL,
+    RoleNo nvarchar(50) NOT NULL DEFAULT ('')
 );
 CREATE TABLE dbo.t_SYS_AlarmLog (
     id int IDENTITY(1,1) PRIMARY KEY,

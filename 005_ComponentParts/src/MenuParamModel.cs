@@ -7,6 +7,9 @@ namespace ComponentParts
     {
         public string MenuNo { get; set; }
 
+        /// <summary>The entry's text.</summary>
+        public string MenuName { get; set; }
+
         /// <summary>The part's assembly or folder path; may be empty.</summary>
         public string MenuPath { get; set; }
 
