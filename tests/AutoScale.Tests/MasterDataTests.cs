@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using FormSystem.Forms;
 using Xunit;
 
 namespace AutoScale.Tests
 {
-    /// <summary>The master-data screens refuse a required field left empty before anything is written.</summary>
+    /// <summary>The master-data and formula screens refuse a required field left empty before anything is written.</summary>
     public class MasterDataTests
     {
         public static IEnumerable<object[]> Screens()
@@ -21,6 +22,9 @@ namespace AutoScale.Tests
             yield return new object[] { new Func<Form>(() => new frm_Groups(c, l, l, u)), "btnAdd", "班组不能为空" };
             yield return new object[] { new Func<Form>(() => new frm_Shifts(c, l, l, u)), "btnAdd", "班次不能为空" };
             yield return new object[] { new Func<Form>(() => new frm_Shifts(c, l, l, u)), "btnAddEntry", "请选择班次" };
+            yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAdd", "配方编号不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAddEntry", "请选择配方" };
+            yield return new object[] { new Func<Form>(() => new frm_FormulaGroup(c, l, l, u)), "btnAdd", "配方组不能为空" };
         }
 
         [Theory]
@@ -36,6 +40,23 @@ namespace AutoScale.Tests
                     Assert.Equal(new[] { message }, shown);
                 }
             });
+        }
+    
+        [Fact]
+        public void FormulaFileGivesEachFormulaItsLinesAndRefusesABadLine()
+        {
+            var formulas = FormulaImport.Read(new[]
+            {
+                "FormulaCode,FormulaName,FormulaVersion,MaterialNo,ScaleNo,StepNo,MaterialWeight",
+                "F1,Tread,1,M1,1,1,12.5", "F2,Side,2,M3,2,1,4", "", "F1,Tread,1,M2,0,2,0.75"
+            });
+            Assert.Equal(new[] { "F1", "F2" }, formulas.Select(f => f.FormulaCode));
+            Assert.Equal(new[] { "M1", "M2" }, formulas[0].FormulaEntryList.Select(e => e.MaterialNo));
+            Assert.Equal(new decimal?[] { 12.5m, 0.75m }, formulas[0].FormulaEntryList.Select(e => e.MaterialWeight));
+            Assert.Equal(new int?[] { 1, 2 }, formulas[0].FormulaEntryList.Select(e => e.StepNo));
+            var bad = Assert.Throws<FormatException>(() => FormulaImport.Read(new[] { "F1,Tread,1,M1,1,1,12.5", "F1,Tread,1,M2,x,2,1" }));
+            Assert.StartsWith("line 2", bad.Message);
+            Assert.Throws<FormatException>(() => FormulaImport.Read(new[] { "F1,Tread,1,M1,1,1,-3" }));
         }
     }
 }
