@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AutoScale.Tests
 {
-    /// <summary>The master-data and formula screens refuse a required field left empty before anything is written.</summary>
+    /// <summary>The master-data, formula, stock and production screens refuse a required field left empty before anything is written.</summary>
     public class MasterDataTests
     {
         public static IEnumerable<object[]> Screens()
@@ -25,6 +25,13 @@ namespace AutoScale.Tests
             yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAdd", "配方编号不能为空" };
             yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAddEntry", "请选择配方" };
             yield return new object[] { new Func<Form>(() => new frm_FormulaGroup(c, l, l, u)), "btnAdd", "配方组不能为空" };
+            var events = new ComponentParts.DictionaryEx<string, Hashtable>();
+            yield return new object[] { new Func<Form>(() => new frm_MaterialBarcode(c, l, l)), "btnCheck", "条码不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_TankStorageAdd(c, l, l, u, events)), "btnAdd", "条码不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_BucketStockAdjust(c, l, l, u, events)), "btnSave", "请选择料仓" };
+            yield return new object[] { new Func<Form>(() => new frm_WorkOrder(c, l, l, null, events, u)), "btnAdd", "工单号不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_MultiTankChoice(c, l, l, events)), "btnChoose", "请选择料仓" };
+            yield return new object[] { new Func<Form>(() => new frm_WorkingParameterModify(c, l, l, u, events)), "btnLoad", "工单号不能为空" };
         }
 
         [Theory]
