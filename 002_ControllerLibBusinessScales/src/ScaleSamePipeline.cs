@@ -1368,12 +1368,14 @@ namespace ControllerLib.Business.Scales
 
         /// <summary>
         /// This hides the base Dispose rather than overriding it. It runs only when called through
-        /// a ScaleSamePipeline reference. It resets the busy flags so a later write or read is not
-        /// refused.
+        /// a ScaleSamePipeline reference. It also closes the area session and stops the next ask,
+        /// and resets the busy flags so a later write or read is not refused.
         /// </summary>
         public new void Dispose()
         {
             base.Dispose();
+            OpcuaAreaSession?.Dispose();
+            DountdownNextAsk?.Stop();
 
             isBucketNoFlag = true;
             isHoldFlagRead = true;

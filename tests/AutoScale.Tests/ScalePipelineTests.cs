@@ -48,13 +48,13 @@ namespace AutoScale.Tests
                 {
                     while (!stop.IsCancellationRequested)
                     {
-                        object sequence = SimulatedPlc.Read(Sequence);
                         bool start = Equals(SimulatedPlc.Read(AskStart), true), complete = Equals(SimulatedPlc.Read(AskComplete), true);
                         if (start && !complete) { Interlocked.Increment(ref Asks); SimulatedPlc.Write(AskComplete, true); }
                         if (!start && complete) SimulatedPlc.Write(AskComplete, false);
                         if (Equals(SimulatedPlc.Read(RunStart), true))
                         {
-                            short seq = (short)sequence;
+                            // The channel runs the sequence written last.
+                            short seq = (short)SimulatedPlc.Read(Sequence);
                             SimulatedPlc.Write(RunStart, false);
                             SimulatedPlc.Write(Tag(ScalePlc, "ConduitWeighing", seq, name: "Weight"), 1000 + seq);
                             SimulatedPlc.Write(Tag(ScalePlc, "ConduitWeighing", seq, name: "HighSpeed"), (short)(10 + seq));

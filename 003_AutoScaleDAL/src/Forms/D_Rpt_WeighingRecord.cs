@@ -63,9 +63,9 @@ namespace AutoScale.DAL.Forms
                 // grouped under a null formula.
                 sb.AppendLine("left join  t_MFG_WorkOrder t2 on t2.WorkOrderNo = t1.WorkOrderNo ");
                 sb.AppendLine("left join t_MFG_Formula t3 on t3.GUID = t2.FormulaGUID ");
-                // The inner grouping includes NGBatch, so the outer query sums its rows back to
-                // one row per formula.
-                sb.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t6.NGBatch ");
+                // The inner grouping is one row per work order (with its NG count), so the outer
+                // query sums every order's batches and NG batches into one row per formula.
+                sb.AppendLine("group by t1.WorkOrderNo,t3.FormulaCode,t3.FormulaName ,t6.NGBatch ");
                 sb.AppendLine(") tt group by  FormulaCode,FormulaName)tn ");
 
                 return db.ExecuteDataTable(sb.ToString());
