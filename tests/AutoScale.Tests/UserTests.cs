@@ -80,7 +80,7 @@ namespace AutoScale.Tests
             Assert.Equal("A0042", UserRights.LoginRefusal("op1", "", stored));
 
             Assert.Equal("A0044", UserRights.ChangeRefusal("wrong", stored, "new1", "new1"));
-            Assert.Equal("A0045", UserRights.ChangeRefusal("secret", stored, "", ""));
+            Assert.Equal("A0073", UserRights.ChangeRefusal("secret", stored, "", ""));
             Assert.Equal("A0046", UserRights.ChangeRefusal("secret", stored, "new1", "new2"));
             Assert.Null(UserRights.ChangeRefusal("secret", stored, "new1", "new1"));
         }

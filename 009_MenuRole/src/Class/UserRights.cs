@@ -32,7 +32,7 @@ namespace MenuRole.Class
         public static string ChangeRefusal(string oldPassword, string storedHash, string newPassword, string repeat)
         {
             if (string.IsNullOrEmpty(oldPassword) || !string.Equals(Hash(oldPassword), storedHash, StringComparison.OrdinalIgnoreCase)) return "A0044";
-            if (string.IsNullOrEmpty(newPassword)) return "A0045";
+            if (string.IsNullOrEmpty(newPassword)) return "A0073";
             if (newPassword != repeat) return "A0046";
             return null;
         }

@@ -87,7 +87,7 @@ namespace MenuRole.Forms
             string refusal = UserRights.ChangeRefusal(txtOld.Text, hash, txtNew.Text, txtRepeat.Text);
             if (refusal != null)
             {
-                Message(refusal, refusal == "A0044" ? "原密码错误" : refusal == "A0045" ? "新密码不能为空" : "两次输入的新密码不一致");
+                Message(refusal, refusal == "A0044" ? "原密码错误" : refusal == "A0073" ? "新密码不能为空" : "两次输入的新密码不一致");
                 return;
             }
             if (Try(() => Data.SetPassword(user, txtNew.Text)))

@@ -133,7 +133,7 @@ namespace AutoScale.Forms.Manual
                     }
                     else
                     {
-                        ChannelValve(ValveFlag, true, AreaNo, (int)BucketNo);
+                        ChannelValve(ValveFlag, true, AreaNo, (short)BucketNo);
                     }
                     #endregion
                 }
