@@ -40,6 +40,7 @@ namespace AutoScale.Tests
             Assert.Equal(2, byNo["MI0107"]);
             Assert.Equal(2, byNo["MI050203"]);
             Assert.Equal(3, byNo["MI0521"]);
+            Assert.All(byNo.Keys, no => Assert.True(words["zh-CN"][no] != null && words["en-US"][no] != null, no));
             Assert.Equal(new[] { "AM", "Finish", "Reset", "Switch" }, all(menus).Where(m => m.MenuNo == "MI1001" && m.RoleNo != null).Select(m => m.RoleNo).OrderBy(r => r));
         }
 
