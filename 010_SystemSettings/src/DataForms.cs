@@ -98,10 +98,8 @@ namespace SystemSettings
     public class DBDataClear : FrmTemp
     {
         public DBDataClear(Dictionary<string, string> dicConfig, Dictionary<string, string> dicLoginUser, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, dicLoginUser, dicLanguages)
         {
-            _systemConfig = dicConfig ?? _systemConfig;
-            _loginUser = dicLoginUser ?? _loginUser;
-            _languageDic = dicLanguages ?? _languageDic;
             Name = "DBDataClear";
             Text = "数据清理";
             ClientSize = new System.Drawing.Size(420, 160);
@@ -137,10 +135,8 @@ namespace SystemSettings
     public class PCDataBackRestore : FrmTemp
     {
         public PCDataBackRestore(Dictionary<string, string> dicConfig, Dictionary<string, string> dicLoginUser, Dictionary<string, Hashtable> dicLanguages)
+            : base(dicConfig, dicLoginUser, dicLanguages)
         {
-            _systemConfig = dicConfig ?? _systemConfig;
-            _loginUser = dicLoginUser ?? _loginUser;
-            _languageDic = dicLanguages ?? _languageDic;
             Name = "PCDataBackRestore";
             Text = "数据备份与还原";
             ClientSize = new System.Drawing.Size(320, 110);

@@ -24,6 +24,15 @@ namespace SystemSettings
             Controls.Add(lblTitle);
         }
 
+        /// <summary>A screen handed the program's settings, user and language tables (a null keeps the empty one).</summary>
+        protected FrmTemp(Dictionary<string, string> dicConfig, Dictionary<string, string> dicLoginUser, Dictionary<string, Hashtable> dicLanguages)
+            : this()
+        {
+            _systemConfig = dicConfig ?? _systemConfig;
+            _loginUser = dicLoginUser ?? _loginUser;
+            _languageDic = dicLanguages ?? _languageDic;
+        }
+
         /// <summary>Centres the screen and keeps it inside the working area.</summary>
         protected void SetFormSize()
         {
