@@ -51,7 +51,7 @@ namespace CommonControl
         }
     }
 
-    /// <summary>A scale's display: its weight (the DataContext's ScaleValue) and the middle bucket's; a click names the scale.</summary>
+    /// <summary>A scale's display: its weight (the DataContext's ScaleProperty.ScaleValue) and the middle bucket's; a click names the scale.</summary>
     public class ccPLScale : Border
     {
         public static readonly DependencyProperty LineLightProperty = Dp.Of<ccPLScale, Visibility>("LineLight", Visibility.Collapsed);
@@ -67,12 +67,12 @@ namespace CommonControl
             BorderThickness = new Thickness(1);
             StackPanel panel = new StackPanel();
             TextBlock weight = new TextBlock { FontSize = 28, HorizontalAlignment = HorizontalAlignment.Center };
-            weight.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("ScaleValue") { StringFormat = "0.00" });
+            weight.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("ScaleProperty.ScaleValue") { StringFormat = "0.00" });
             TextBlock middle = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center };
-            middle.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("MiddleScaleValue") { StringFormat = "0.00" });
+            middle.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("ScaleProperty.MiddleScaleValue") { StringFormat = "0.00" });
             middle.SetBinding(VisibilityProperty, new System.Windows.Data.Binding("MiddleScale") { Source = this });
             TextBlock material = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center };
-            material.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("MaterialName"));
+            material.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("ScaleProperty.MaterialName"));
             panel.Children.Add(weight);
             panel.Children.Add(middle);
             panel.Children.Add(material);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using ControllerLib.Business.Component;
+using ControllerLib.Business.Model;
 using ControllerLib.Business.Scales;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
@@ -76,6 +77,75 @@ namespace AutoScale.Tests
             {
                 Assert.Null(twoMixers.MixerMachine);
                 Assert.Equal(new[] { 21, 22 }, new[] { twoMixers.MixerMachine1.Num, twoMixers.MixerMachine2.Num });
+            }
+        }
+
+        /// <summary>A machine whose schedule is handed in by the test instead of read from the database.</summary>
+        private sealed class ScheduledMachine : PCMachine
+        {
+            public readonly Queue<WorkOrderModel> Schedule = new Queue<WorkOrderModel>();
+
+            public ScheduledMachine(Dictionary<string, string> config) : base(config, Servers, null, null, null)
+            {
+            }
+
+            protected override WorkOrderModel LoadNextWorkOrder()
+            {
+                return Schedule.Count > 0 ? Schedule.Dequeue() : null;
+            }
+        }
+
+        private static WorkOrderModel Order(string workOrderNo, int targetBatchNum, params FormulaDetailModel[] lines)
+        {
+            var order = new WorkOrderModel { WorkOrderNo = workOrderNo, CurrentBatch = 1, TargetBatchNum = targetBatchNum };
+            order.FormulaDetailModels.Fill(lines);
+            return order;
+        }
+
+        [Fact]
+        public void EveryKindHoldsWhatTheProductionScreenBindsAndFillsTheOrderItHandedOut()
+        {
+            MachineAttribute.ExistRubberScale = true;
+            var kinds = new Func<Dictionary<string, string>, List<Server>, RedisService.RedisServices, Dictionary<int, Dictionary<string, string>>, Dictionary<string, Hashtable>, CustomMachine>[]
+            {
+                (c, s, r, a, l) => new PCMachine(c, s, r, a, l), (c, s, r, a, l) => new RubberMachine(c, s, r, a, l),
+                (c, s, r, a, l) => new ProcessMachine(c, s, r, a, l), (c, s, r, a, l) => new TwoHMixerMachine(c, s, r, a, l)
+            };
+            foreach (var kind in kinds)
+                using (var machine = Build(kind))
+                {
+                    Assert.NotNull(machine.SystemState);
+                    Assert.NotNull(machine.AlarmMsg.AlarmLists);
+                    Assert.NotNull(machine.ScheduleModels);
+                    Assert.NotNull(machine.BucketStockModels);
+                    Assert.NotNull(machine.CurrentWorkOrder.FormulaDetailModels);
+                    Assert.NotNull(machine.CurrentWorkOrder.ShowProcessModels);
+                    Assert.NotNull(machine.BeltingRealTimeValue);
+                    Assert.NotEmpty(machine.HostScales);
+                    foreach (var mixer in new[] { machine.MixerMachine, machine.MixerMachine1, machine.MixerMachine2 }.Where(m => m != null))
+                        Assert.True(mixer.MixerProperty != null && mixer.CurrentWorkOrder.ShowProcessModels != null && mixer.MixerRealTimeProcess != null && mixer.MixerValveState != null);
+                    if (machine is PCMachine) continue;
+                    Assert.NotNull(machine.RubberScaleScan.MeasuringSection.FormulaDetailModels);
+                    Assert.NotNull(machine.ManualScale.MeasuringSection.FormulaDetailModels);
+                    Assert.NotNull(machine.RubberScale.MeasuringSection.FormulaDetailModels);
+                }
+            MachineAttribute.ExistRubberScale = false;
+
+            using (var machine = new ScheduledMachine(Config()))
+            {
+                machine.Schedule.Enqueue(Order("WO-17", 1, new FormulaDetailModel { ScaleNo = 2, Section = 1, Sequence = 1, MaterialNo = "M1", SetValue = 5m }));
+                var order = machine.CurrentWorkOrder;
+                var lines = order.FormulaDetailModels;
+                var changed = new List<string>();
+                order.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                lines.CollectionChanged += (s, e) => changed.Add("lines");
+
+                machine.SystemStart();
+                Assert.Same(order, machine.CurrentWorkOrder);
+                Assert.Equal("WO-17", order.WorkOrderNo);
+                Assert.Equal("M1", Assert.Single(lines).MaterialNo);
+                Assert.Contains("WorkOrderNo", changed);
+                Assert.Contains("lines", changed);
             }
         }
 

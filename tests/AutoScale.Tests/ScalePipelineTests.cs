@@ -93,13 +93,14 @@ namespace AutoScale.Tests
             return new MeasuringSectionModel
             {
                 WorkOrderNo = "WO-1", CurrentBatch = 1, Section = 1,
-                FormulaDetailModels = new List<FormulaDetailModel> { line(1, 5, "M1", 10.5m), line(2, 7, "M2", 3.25m) }
+                FormulaDetailModels = { line(1, 5, "M1", 10.5m), line(2, 7, "M2", 3.25m) }
             };
         }
 
         private static ScaleSamePipeline Scale(MeasuringSectionModel section)
         {
-            var order = new WorkOrderModel { WorkOrderNo = "WO-1", CurrentBatch = 1, FormulaDetailModels = section.FormulaDetailModels.ToList() };
+            var order = new WorkOrderModel { WorkOrderNo = "WO-1", CurrentBatch = 1 };
+            order.FormulaDetailModels.Fill(section.FormulaDetailModels);
             var scale = new ScaleSamePipeline(order, new Dictionary<string, string>(), new ScaleAttribute { ScaleType = ScaleTypeEnum.BigPackScale }, null, ScalePlc, null, AreaPlc);
             // Both sessions connect on their own; production starts once they are up.
             Thread.Sleep(500);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using ControllerLib.Business.Enum;
 using ControllerLib.Business.Model;
@@ -34,6 +35,8 @@ namespace ControllerLib.Business.Component
         protected readonly ScaleChannel ScaleChannel = new ScaleChannel();
         private readonly List<IOpcuaSession> sessions = new List<IOpcuaSession>();
         private IOpcuaGroup systemCommand;
+        /// <summary>The screen's thread the machine was built on; what the screens bind to changes there.</summary>
+        private readonly SynchronizationContext screen = SynchronizationContext.Current;
 
         protected CustomMachine(Dictionary<string, string> dicConfig, List<Server> opcServices, RedisServices redisServices,
             Dictionary<int, Dictionary<string, string>> alarmLanguage, Dictionary<string, Hashtable> dicLanguages)
@@ -58,18 +61,20 @@ namespace ControllerLib.Business.Component
             CreateScales();
             foreach (Server server in this.opcServices.Where(s => s.CommType == CommType || s.Num == 1000))
                 WatchAlarms(server);
+            UpdateWorkOrderSchedule();
+            UpdateBucketStockList();
         }
 
         public IOpcuaConfig OpcuaConfig { get; private set; }
         public RedisServices RedisServices { get; private set; }
         public SystemStateModel SystemState { get; } = new SystemStateModel();
         public AlarmMsgModel AlarmMsg { get; } = new AlarmMsgModel();
-        /// <summary>The work orders of the day's schedule.</summary>
-        public DataTable ScheduleModels { get; protected set; }
-        /// <summary>The bins that hold material, with their stock.</summary>
-        public DataTable BucketStockModels { get; protected set; }
-        /// <summary>The order being produced; the schedule gives it, or a caller hands it in.</summary>
-        public WorkOrderModel CurrentWorkOrder { get; set; }
+        /// <summary>The work orders of the day's schedule, refilled in place.</summary>
+        public DataTable ScheduleModels { get; } = new DataTable();
+        /// <summary>The bins that hold material, with their stock, refilled in place.</summary>
+        public DataTable BucketStockModels { get; } = new DataTable();
+        /// <summary>The order being produced (no WorkOrderNo while there is none); each order is filled into it.</summary>
+        public WorkOrderModel CurrentWorkOrder { get; } = new WorkOrderModel();
         public List<ScaleEx> HostScales { get; } = new List<ScaleEx>();
         public ManualScanScale RubberScaleScan { get; protected set; }
         public ManualScanScale ManualScale { get; protected set; }
@@ -165,9 +170,36 @@ namespace ControllerLib.Business.Component
                 ScaleEx scale = attribute.SharedPipeline && area != null
                     ? new ScaleSamePipeline(CurrentWorkOrder, dicConfig, attribute, OpcuaConfig, server, OpcuaConfig, area)
                     : new ScaleEx(CurrentWorkOrder, dicConfig, attribute, OpcuaConfig, server);
-                scale.SectionComplete += ScaleSectionComplete;
+                scale.SectionComplete += (sender, e) => OnScreen(() => ScaleSectionComplete(sender, e));
                 HostScales.Add(scale);
             }
+        }
+
+        /// <summary>Runs a change of what the screens bind to on the screen's thread, where the machine has one.</summary>
+        private void OnScreen(Action change)
+        {
+            if (screen == null || screen == SynchronizationContext.Current) change();
+            else screen.Post(o => change(), null);
+        }
+
+        private bool HasOrder
+        {
+            get { return !string.IsNullOrEmpty(CurrentWorkOrder.WorkOrderNo); }
+        }
+
+        /// <summary>Section <paramref name="section"/> of the current batch with the given lines.</summary>
+        private MeasuringSectionModel Section(int section, IEnumerable<FormulaDetailModel> lines)
+        {
+            MeasuringSectionModel model = new MeasuringSectionModel { WorkOrderNo = CurrentWorkOrder.WorkOrderNo, CurrentBatch = CurrentWorkOrder.CurrentBatch, Section = section };
+            model.FormulaDetailModels.Fill(lines.Where(l => l.Section == section));
+            return model;
+        }
+
+        /// <summary>Puts the rows of <paramref name="fresh"/> in place of those the screen shows.</summary>
+        private static void Refill(DataTable shown, DataTable fresh)
+        {
+            shown.Clear();
+            shown.Merge(fresh, false, MissingSchemaAction.Add);
         }
 
         protected string Setting(string key)
@@ -211,8 +243,8 @@ namespace ControllerLib.Business.Component
 
         public void GetCurrentWorkOrder(out string workOrderNo, out int currentBatch)
         {
-            workOrderNo = CurrentWorkOrder == null ? string.Empty : CurrentWorkOrder.WorkOrderNo;
-            currentBatch = CurrentWorkOrder == null ? 0 : CurrentWorkOrder.CurrentBatch;
+            workOrderNo = CurrentWorkOrder.WorkOrderNo ?? string.Empty;
+            currentBatch = CurrentWorkOrder.CurrentBatch;
         }
 
         /// <summary>Logs the operator's changes (t_SYS_OperationLog) in the background.</summary>
@@ -241,8 +273,12 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                if (CurrentWorkOrder == null) CurrentWorkOrder = LoadNextWorkOrder();
-                if (CurrentWorkOrder == null) return;
+                if (!HasOrder)
+                {
+                    WorkOrderModel next = LoadNextWorkOrder();
+                    if (next == null) return;
+                    CurrentWorkOrder.Fill(next);
+                }
                 if (CurrentWorkOrder.CurrentBatch < 1) CurrentWorkOrder.CurrentBatch = 1;
                 Command(1, true);
                 SystemState.Running = true;
@@ -255,13 +291,7 @@ namespace ControllerLib.Business.Component
                     metering.Add(new KeyValuePair<int, bool>(scaleNo, lines.Count > 0));
                     if (lines.Count == 0) continue;
                     int section = lines.Min(l => l.Section);
-                    scale.WriteFormula(new MeasuringSectionModel
-                    {
-                        WorkOrderNo = CurrentWorkOrder.WorkOrderNo,
-                        CurrentBatch = CurrentWorkOrder.CurrentBatch,
-                        Section = section,
-                        FormulaDetailModels = lines.Where(l => l.Section == section).ToList()
-                    });
+                    scale.WriteFormula(Section(section, lines));
                 }
                 RefreshWorkOrder?.Invoke(CurrentWorkOrder);
                 RefreshScaleMetering?.Invoke(metering);
@@ -272,19 +302,21 @@ namespace ControllerLib.Business.Component
             }
         }
 
-        private WorkOrderModel LoadNextWorkOrder()
+        /// <summary>The next order of the schedule with its lines, or null when none waits.</summary>
+        protected virtual WorkOrderModel LoadNextWorkOrder()
         {
             DataTable next = Data(d => d.GetNextWorkOrder(), null);
             if (next == null || next.Rows.Count == 0) return null;
             WorkOrderModel order = new WorkOrderModel { WorkOrderNo = next.Rows[0]["WorkOrderNo"].ToString(), CurrentBatch = 1 };
-            order.FormulaDetailModels = FormulaDetails(order.WorkOrderNo);
+            order.FormulaDetailModels.Fill(FormulaDetails(order.WorkOrderNo) ?? new List<FormulaDetailModel>());
             return order;
         }
 
+        /// <summary>The order's lines as the database holds them now; null when they can't be read.</summary>
         private List<FormulaDetailModel> FormulaDetails(string workOrderNo)
         {
             DataTable rows = Data(d => d.GetWorkingParameter(workOrderNo), null);
-            if (rows == null) return new List<FormulaDetailModel>();
+            if (rows == null) return null;
             int sequence = 0;
             return rows.AsEnumerable().Select(r => new FormulaDetailModel
             {
@@ -301,13 +333,13 @@ namespace ControllerLib.Business.Component
         private void ScaleSectionComplete(object sender, EventArgs e)
         {
             ScaleEx scale = (ScaleEx)sender;
-            if (CurrentWorkOrder == null || scale.MeasuringSection == null) return;
+            if (!HasOrder) return;
             int scaleNo = (int)scale.ScaleProperty.ScaleType;
             List<FormulaDetailModel> next = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo && l.Section > scale.MeasuringSection.Section).ToList();
             if (next.Count > 0)
             {
                 int section = next.Min(l => l.Section);
-                scale.WriteFormula(new MeasuringSectionModel { WorkOrderNo = CurrentWorkOrder.WorkOrderNo, CurrentBatch = CurrentWorkOrder.CurrentBatch, Section = section, FormulaDetailModels = next.Where(l => l.Section == section).ToList() });
+                scale.WriteFormula(Section(section, next));
             }
             else
             {
@@ -327,7 +359,7 @@ namespace ControllerLib.Business.Component
             Command(3, true);
             SystemState.Running = false;
             SystemState.Loading = false;
-            if (clearWorkOrder) CurrentWorkOrder = null;
+            if (clearWorkOrder) CurrentWorkOrder.Fill(new WorkOrderModel());
         }
 
         /// <summary>Switches the machine between automatic and manual: asks the PLC for the other mode.</summary>
@@ -358,7 +390,7 @@ namespace ControllerLib.Business.Component
         public int UpdateWorkOrderBatch(bool continuous, int targetBatchNum)
         {
             MachineAttribute.IsContinuousBatch = continuous;
-            if (CurrentWorkOrder == null) return targetBatchNum;
+            if (!HasOrder) return targetBatchNum;
             CurrentWorkOrder.TargetBatchNum = targetBatchNum > 0 ? targetBatchNum : CurrentWorkOrder.CurrentBatch;
             WorkOrderBatchChange?.Invoke(CurrentWorkOrder.WorkOrderNo, CurrentWorkOrder.TargetBatchNum);
             return CurrentWorkOrder.TargetBatchNum;
@@ -374,13 +406,13 @@ namespace ControllerLib.Business.Component
         {
             DataTable schedule = Data(d => d.GetWorkOrderList(), null);
             if (schedule == null) return;
-            ScheduleModels = schedule;
+            Refill(ScheduleModels, schedule);
             lock (listWorkOrders)
             {
                 listWorkOrders.Clear();
                 listWorkOrders.AddRange(schedule.AsEnumerable().Select(r => new WorkOrderModel { WorkOrderNo = Convert.ToString(r["WorkOrderNo"]) }));
             }
-            RefreshWorkOrder?.Invoke(CurrentWorkOrder);
+            RefreshWorkOrder?.Invoke(HasOrder ? CurrentWorkOrder : null);
         }
 
         /// <summary>An order can be put forward while another waits in the schedule.</summary>
@@ -408,15 +440,16 @@ namespace ControllerLib.Business.Component
         /// <summary>Reads the order's formula lines again (after their parameters changed).</summary>
         public void UpdateFormulaDetail(string workOrderNo)
         {
-            if (CurrentWorkOrder != null && CurrentWorkOrder.WorkOrderNo == workOrderNo)
-                CurrentWorkOrder.FormulaDetailModels = FormulaDetails(workOrderNo);
+            if (!HasOrder || CurrentWorkOrder.WorkOrderNo != workOrderNo) return;
+            List<FormulaDetailModel> lines = FormulaDetails(workOrderNo);
+            if (lines != null) CurrentWorkOrder.FormulaDetailModels.Fill(lines);
         }
 
         public void UpdateBucketStockList()
         {
             try
             {
-                BucketStockModels = new AutoScale.DAL.AWS.D_BucketStockAdjust(Setting("connstring"), Setting("DBIP")).GetBucketStock();
+                Refill(BucketStockModels, new AutoScale.DAL.AWS.D_BucketStockAdjust(Setting("connstring"), Setting("DBIP")).GetBucketStock());
             }
             catch (Exception ex)
             {

@@ -22,7 +22,8 @@ namespace ControllerLib.Business.Scales
     {
         public ScaleAttribute ScaleProperty { get; protected set; }
         public WorkOrderModel CurrentWorkOrder { get; set; }
-        public MeasuringSectionModel MeasuringSection { get; protected set; }
+        /// <summary>The section being weighed; each new section is filled into it.</summary>
+        public MeasuringSectionModel MeasuringSection { get; } = new MeasuringSectionModel();
 
         /// <summary>The values weighed so far, newest last.</summary>
         public List<WeighingRecordModel> WeighingRealTimeValues { get; } = new List<WeighingRecordModel>();
@@ -125,7 +126,7 @@ namespace ControllerLib.Business.Scales
         /// </summary>
         public void WriteFormula(MeasuringSectionModel section)
         {
-            MeasuringSection = section;
+            MeasuringSection.Fill(section);
             lock (this)
             {
                 if (!connected)
