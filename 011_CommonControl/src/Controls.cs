@@ -24,13 +24,22 @@ namespace CommonControl
         }
     }
 
-    /// <summary>The run/stop button: shows its state and reports clicks and state changes.</summary>
+    /// <summary>
+    /// The run/stop button: shows its state (bound to the machine's run state in the template) and
+    /// reports clicks and state changes; a new state-change handler is told the state at once.
+    /// </summary>
     public class ccSRun : Button
     {
         public static readonly DependencyProperty RunStateProperty = Dp.Of<ccSRun, SRunEnum>("RunState", SRunEnum.自动启动, (d, e) => ((ccSRun)d).StateChanged());
 
         public event Action<SRunEnum> ccClick;
-        public event Action<SRunEnum> ccRunStateChange;
+        private Action<SRunEnum> runStateChange;
+
+        public event Action<SRunEnum> ccRunStateChange
+        {
+            add { runStateChange += value; value(RunState); }
+            remove { runStateChange -= value; }
+        }
 
         public ccSRun()
         {
@@ -47,7 +56,7 @@ namespace CommonControl
         private void StateChanged()
         {
             Content = RunState.ToString();
-            ccRunStateChange?.Invoke(RunState);
+            runStateChange?.Invoke(RunState);
         }
     }
 

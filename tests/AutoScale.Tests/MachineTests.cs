@@ -150,6 +150,38 @@ namespace AutoScale.Tests
         }
 
         [Fact]
+        public void TheRunStateFollowsStartPauseResumeTheAutoFlagAndRestartAndExitIsRefusedWhileRunning()
+        {
+            // MainWindow's exit rule (ClassPartsComplete "Exit", Window_Closing) on the state the run button hands on.
+            Func<SRunEnum, bool> exitRefused = state => state == SRunEnum.Start || state == SRunEnum.Handle || state == SRunEnum.Bucket;
+            SimulatedPlc.Write(Tag(100, "SystemState", "Running"), false);
+            SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), true);
+            using (var machine = new ScheduledMachine(Config()))
+            {
+                Until(() => machine.SystemState.RunState == SRunEnum.自动启动, "idle in automatic mode");
+                Assert.False(exitRefused(machine.SystemState.RunState));
+                machine.SystemStart();
+                Assert.Equal(SRunEnum.自动启动, machine.SystemState.RunState);
+
+                machine.Schedule.Enqueue(Order("WO-18", 1, new FormulaDetailModel { ScaleNo = 2, Section = 1, Sequence = 1, MaterialNo = "M1", SetValue = 5m }));
+                machine.SystemStart();
+                Assert.Equal(SRunEnum.清料, machine.SystemState.RunState);
+                Assert.True(exitRefused(machine.SystemState.RunState));
+                machine.Pause(true);
+                Assert.Equal(SRunEnum.清料停止, machine.SystemState.RunState);
+                Assert.True(exitRefused(machine.SystemState.RunState));
+                machine.Pause(false);
+                Assert.Equal(SRunEnum.清料, machine.SystemState.RunState);
+                machine.Restart(false);
+                Assert.Equal(SRunEnum.自动启动, machine.SystemState.RunState);
+
+                SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), false);
+                Until(() => machine.SystemState.RunState == SRunEnum.剂量启动, "manual dosing after the PLC's A/M flip");
+                Assert.False(exitRefused(machine.SystemState.RunState));
+            }
+        }
+
+        [Fact]
         public void CommandsAreWrittenToThePlcUntilTheMachineIsDisposed()
         {
             foreach (string name in new[] { "Pause", "Restart", "AM" }) SimulatedPlc.Write(Tag(100, "SystemCommand", name), false);

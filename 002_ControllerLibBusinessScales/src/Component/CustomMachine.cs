@@ -351,6 +351,7 @@ namespace ControllerLib.Business.Component
         public void Pause(bool pause)
         {
             Command(2, pause);
+            SystemState.Paused = pause;
         }
 
         /// <summary>Resets the batching in the PLC; with <paramref name="clearWorkOrder"/> the order is dropped too.</summary>
@@ -358,6 +359,7 @@ namespace ControllerLib.Business.Component
         {
             Command(3, true);
             SystemState.Running = false;
+            SystemState.Paused = false;
             SystemState.Loading = false;
             if (clearWorkOrder) CurrentWorkOrder.Fill(new WorkOrderModel());
         }

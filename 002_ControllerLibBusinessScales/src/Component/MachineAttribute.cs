@@ -9,7 +9,7 @@ namespace ControllerLib.Business.Component
         public static string UserName { get; set; }
 
         /// <summary>The state the run button stands in.</summary>
-        public static SRunEnum SystemButtonRun { get; set; } = SRunEnum.完成;
+        public static SRunEnum SystemButtonRun { get; set; } = SRunEnum.自动启动;
 
         public static int MachineID { get; set; } = 1;
         public static int CommType { get; set; }

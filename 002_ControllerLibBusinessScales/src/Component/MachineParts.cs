@@ -27,15 +27,32 @@ namespace ControllerLib.Business.Component
         }
     }
 
-    /// <summary>The machine's state: starting, running, automatic, remote, factory-trial mark.</summary>
-    public class SystemStateModel : NotifyState
+    /// <summary>
+    /// A machine's or a mixer's mode as its PLC reports it, and the state its run button stands in:
+    /// idle 自动启动 in automatic mode or 剂量启动 in manual dosing, running 清料, paused 清料停止.
+    /// </summary>
+    public class RunStateModel : NotifyState
     {
-        private bool loading, running, auto, remote;
+        private bool auto, remote, running, paused;
+        private SRunEnum runState = SRunEnum.剂量启动;
+        public bool Auto { get { return auto; } set { Set(ref auto, value); Follow(); } }
+        public bool Remote { get { return remote; } set { Set(ref remote, value); } }
+        public bool Running { get { return running; } set { Set(ref running, value); Follow(); } }
+        public bool Paused { get { return paused; } set { Set(ref paused, value); Follow(); } }
+        public SRunEnum RunState { get { return runState; } private set { Set(ref runState, value); } }
+
+        private void Follow()
+        {
+            RunState = !Running ? (Auto ? SRunEnum.自动启动 : SRunEnum.剂量启动) : Paused ? SRunEnum.清料停止 : SRunEnum.清料;
+        }
+    }
+
+    /// <summary>The machine's state: starting, running, automatic, remote, factory-trial mark.</summary>
+    public class SystemStateModel : RunStateModel
+    {
+        private bool loading;
         private object factoryDog;
         public bool Loading { get { return loading; } set { Set(ref loading, value); } }
-        public bool Running { get { return running; } set { Set(ref running, value); } }
-        public bool Auto { get { return auto; } set { Set(ref auto, value); } }
-        public bool Remote { get { return remote; } set { Set(ref remote, value); } }
         /// <summary>Whether the factory-trial mark shows (a WPF Visibility).</summary>
         public object FactoryDog { get { return factoryDog; } set { Set(ref factoryDog, value); } }
     }
@@ -58,13 +75,9 @@ namespace ControllerLib.Business.Component
         public bool IsShow { get { return isShow; } set { Set(ref isShow, value); } }
     }
 
-    /// <summary>A mixer's mode as its PLC reports it.</summary>
-    public class MixerPropertyModel : NotifyState
+    /// <summary>A mixer's mode as its PLC reports it, and its run button's state.</summary>
+    public class MixerPropertyModel : RunStateModel
     {
-        private bool auto, remote, running;
-        public bool Auto { get { return auto; } set { Set(ref auto, value); } }
-        public bool Remote { get { return remote; } set { Set(ref remote, value); } }
-        public bool Running { get { return running; } set { Set(ref running, value); } }
     }
 
     /// <summary>A mixer's live process values.</summary>
