@@ -30,21 +30,20 @@ namespace Opc.Ua.Reference.Client.Handshake
     }
 
     /// <summary>
-    /// DeviceAction sets Start; when the PLC sets Complete, Start is cleared again and
-    /// DeviceActionComplete reports the action's argument.
+    /// DeviceAction sets Start once the PLC has dropped Complete from the last action; when the
+    /// PLC sets Complete, Start is cleared again and DeviceActionComplete reports the action's
+    /// argument. handshakeValue follows the four flags as the PLC reports them.
     /// </summary>
     public class PCRequestHandshake : IPCRequestHandshake
     {
         private readonly IOpcuaGroup group;
-        private readonly Group flags;
         private object pending;
-        private bool running;
+        private bool waiting, started;
         private readonly object locker = new object();
 
         public PCRequestHandshake(IOpcuaSession session, Group group)
         {
-            flags = group ?? new Group();
-            this.group = session.CreateGroup(flags);
+            this.group = session.CreateGroup(group ?? new Group());
             handshakeValue = new HandshakeValue();
             new OpcuaSubscription(session, this.group.Items, "PCRequestHandshake", OnChange);
         }
@@ -58,24 +57,35 @@ namespace Opc.Ua.Reference.Client.Handshake
             lock (locker)
             {
                 pending = arg;
-                running = true;
+                started = !handshakeValue.Complete;
+                waiting = !started;
             }
-            Write(1, true);
+            if (started) Write(1, true);
         }
 
         private void OnChange(Item[] values, object requestHandle)
         {
             foreach (Item item in values.Where(v => v.ResultID && v.Value is bool))
             {
-                if (item.ClientHandle == 4 && (bool)item.Value)
+                bool on = (bool)item.Value;
+                if (item.ClientHandle == 1) handshakeValue.Start = on;
+                else if (item.ClientHandle == 2) handshakeValue.Request = on;
+                else if (item.ClientHandle == 3) handshakeValue.Receive = on;
+                else if (item.ClientHandle == 4)
                 {
                     object arg;
+                    bool complete, start;
                     lock (locker)
                     {
-                        if (!running) continue;
-                        running = false;
+                        handshakeValue.Complete = on;
+                        complete = on && started;
+                        start = !on && waiting;
+                        if (complete) started = false;
+                        if (start) { waiting = false; started = true; }
                         arg = pending;
                     }
+                    if (start) Write(1, true);
+                    if (!complete) continue;
                     Write(1, false);
                     DeviceActionComplete?.Invoke(arg, arg);
                 }

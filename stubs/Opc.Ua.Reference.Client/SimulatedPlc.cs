@@ -1,7 +1,7 @@
 // STAND-IN: the simulated PLC behind the client library stand-in. One tag store for the whole
 // process, keyed by NodeId: a write keeps the value (in the tag's own type: bool, Int16 or Int32),
 // a read answers with it, and every subscription that holds a changed tag is called. A test plays
-// the PLC by writing a tag with Write.
+// the PLC by writing a tag with Write, and starts from a PLC of its own with Reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,17 +17,33 @@ namespace Opc.Ua.Reference.Client
         private static readonly Dictionary<string, object> tags = new Dictionary<string, object>();
         private static readonly List<Subscription> subscriptions = new List<Subscription>();
 
-        /// <summary>Makes a configured tag known, with its configured value, unless it already is.</summary>
+        /// <summary>
+        /// Makes a configured tag known, with the item's value in the tag's own type (a word of
+        /// Byte 1 an Int16, of Byte 2 an Int32), unless it already is.
+        /// </summary>
         internal static void Register(Item item)
         {
             if (item == null || string.IsNullOrEmpty(item.NodeId)) return;
+            object value = item.Value;
+            if ((item.Byte == 1 || item.Byte == 2) && value is IConvertible && !(value is bool))
+                value = item.Byte == 2 ? (object)Convert.ToInt32(value) : Convert.ToInt16(value);
             lock (locker)
             {
-                if (!tags.ContainsKey(item.NodeId)) tags[item.NodeId] = item.Value;
+                if (!tags.ContainsKey(item.NodeId)) tags[item.NodeId] = value;
             }
         }
 
-        /// <summary>The tag's value, or null when nothing was ever written to it.</summary>
+        /// <summary>Forgets every tag and subscription, so that a test's PLC starts from the configured values.</summary>
+        public static void Reset()
+        {
+            lock (locker)
+            {
+                tags.Clear();
+                subscriptions.Clear();
+            }
+        }
+
+        /// <summary>The tag's value, or null while no group, subscription or write has made it known.</summary>
         public static object Read(string nodeId)
         {
             lock (locker)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading;
 using ControllerLib.Business.Component;
@@ -92,6 +93,55 @@ namespace AutoScale.Tests
             protected override WorkOrderModel LoadNextWorkOrder()
             {
                 return Schedule.Count > 0 ? Schedule.Dequeue() : null;
+            }
+
+            public static List<FormulaDetailModel> Map(string workOrderNo, DataTable rows, DataTable channels)
+            {
+                return Lines(workOrderNo, rows, channels);
+            }
+        }
+
+        private static DataTable Table(string columns, params object[][] rows)
+        {
+            var table = new DataTable();
+            foreach (string column in columns.Split(',')) table.Columns.Add(column);
+            foreach (object[] row in rows) table.Rows.Add(row);
+            return table;
+        }
+
+        [Fact]
+        public void AnOrdersRowsBecomeLinesWithSequenceBinChannelAndWorkingParametersAndAFailedReadKeepsThem()
+        {
+            // The columns of AWS.D_MainForm.GetWorkingParameter and of D_TanksConfig.GetMachineChannels.
+            DataTable rows = Table("id,FormulaGUID,WorkOrderNo,ScaleNo,StepNo,MaterialNo,PartName,MaterialWeight,Speed1,DropDiff,Tolerance,Inch",
+                new object[] { 1, "G", "WO-19", 1, 1, "M1", "Carbon", 10.5m, 40m, 0.2m, 0.5m, 1m },
+                new object[] { 2, "G", "WO-19", 1, 1, "M2", DBNull.Value, 3m, 30m, 0.1m, 0.2m, 0m },
+                new object[] { 3, "G", "WO-19", 1, 2, "M3", "Oil", 1m, 20m, 0m, 0.1m, 0m },
+                new object[] { 4, "G", "WO-19", 2, 1, "M1", "Carbon", 2m, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value });
+            DataTable channels = Table("MachineID,ChannelType,ChannelNo,IsEnabled,AreaNo,PlcBucketNo,BucketNo,MaterialNo",
+                new object[] { 1, 1, 1, true, 0, 11, "A01", "M1" },
+                new object[] { 1, 1, 3, false, 1, 13, "B03", "M2" },
+                new object[] { 1, 1, 4, true, 1, 14, "B04", "M2" },
+                new object[] { 1, 2, 2, true, 2, 22, "C02", "M1" });
+            List<FormulaDetailModel> lines = ScheduledMachine.Map("WO-19", rows, channels);
+
+            Assert.Equal(new[] { 1, 2, 1, 1 }, lines.Select(l => l.Sequence));
+            Assert.Equal(new[] { 1, 1, 2, 1 }, lines.Select(l => l.Section));
+            Assert.Equal(new[] { "Carbon", "M2", "Oil", "Carbon" }, lines.Select(l => l.MaterialName));
+            Assert.Equal(new[] { 1, 4, 0, 2 }, lines.Select(l => l.ChannelNo));
+            Assert.Equal(new[] { 11, 14, 0, 22 }, lines.Select(l => l.BarrelNo));
+            Assert.Equal(new[] { "A01", "B04", null, "C02" }, lines.Select(l => l.BucketNo));
+            Assert.Equal(new[] { 0, 1, 0, 2 }, lines.Select(l => l.AreaNo));
+            Assert.Equal(new[] { 40m, 0.2m, 0.5m, 1m }, new[] { lines[0].Speed1, lines[0].DropDiff, lines[0].Tolerance, lines[0].Inch });
+            Assert.Equal(0m, lines[3].Tolerance);
+
+            using (var machine = new ScheduledMachine(Config()))
+            {
+                machine.Schedule.Enqueue(Order("WO-19", 1, lines.ToArray()));
+                machine.SystemStart();
+                // No database here: the read fails and the running order keeps its lines.
+                machine.UpdateFormulaDetail("WO-19");
+                Assert.Equal(4, machine.CurrentWorkOrder.FormulaDetailModels.Count);
             }
         }
 

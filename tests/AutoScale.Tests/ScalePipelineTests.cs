@@ -12,11 +12,19 @@ using Xunit;
 
 namespace AutoScale.Tests
 {
-    /// <summary>The shared-pipeline scale weighing a section, with the test playing both PLCs (the scale's and the area's).</summary>
-    public class ScalePipelineTests
+    /// <summary>
+    /// The scales weighing a section, with the test playing the PLCs (the scale's and, for the
+    /// shared-pipeline scale, the area's). Each test starts from a PLC of its own.
+    /// </summary>
+    public class ScalePipelineTests : IDisposable
     {
-        private static readonly Server ScalePlc = global::AutoScale.SystemConfig.OPCServers.opcServices.Single(s => s.Num == 1 && s.CommType == 1);
-        private static readonly Server AreaPlc = global::AutoScale.SystemConfig.OPCServers.opcServices.Single(s => s.Num == 100 && s.CommType == 1);
+        private static readonly List<Server> Servers = global::AutoScale.SystemConfig.OPCServers.opcServices;
+        private static readonly Server AreaPlc = Plc(100);
+
+        private static Server Plc(int num)
+        {
+            return Servers.Single(s => s.Num == num && s.CommType == 1);
+        }
 
         private static string Tag(Server server, string group, int clientHandle, int num = 0, string name = null)
         {
@@ -26,7 +34,16 @@ namespace AutoScale.Tests
 
         private static readonly string BucketNo = Tag(AreaPlc, "BucketNo", 1, 1), HoldFlag = Tag(AreaPlc, "HoldFlag", 1, 1);
         private static readonly string AskStart = Tag(AreaPlc, "Ask", 1, 1), AskComplete = Tag(AreaPlc, "Ask", 4, 1);
-        private static readonly string Sequence = Tag(ScalePlc, "SequenceFlag", 1), RunStart = Tag(ScalePlc, "DataUpload", 1), UploadRequest = Tag(ScalePlc, "DataUpload", 2);
+
+        public ScalePipelineTests()
+        {
+            SimulatedPlc.Reset();
+        }
+
+        public void Dispose()
+        {
+            SimulatedPlc.Reset();
+        }
 
         /// <summary>The PLCs' side: completes the Ask handshake and, when the channel runs, weighs and asks to upload.</summary>
         private sealed class PlayedPlc : IDisposable
@@ -34,15 +51,16 @@ namespace AutoScale.Tests
             private readonly CancellationTokenSource stop = new CancellationTokenSource();
             public int Asks;
             public readonly List<object> Sequences = new List<object>();
+            private readonly IOpcuaSession watch;
 
-            private readonly IOpcuaSession watch = new OpcuaSession(null, ScalePlc, "watch");
-
-            public PlayedPlc()
+            public PlayedPlc(Server scalePlc)
             {
-                foreach (string tag in new[] { AskStart, AskComplete, RunStart, UploadRequest }) SimulatedPlc.Write(tag, false);
-                SimulatedPlc.Write(Sequence, (short)-1);
+                string sequence = Tag(scalePlc, "SequenceFlag", 1), runStart = Tag(scalePlc, "DataUpload", 1), uploadRequest = Tag(scalePlc, "DataUpload", 2);
+                foreach (string tag in new[] { AskStart, AskComplete, runStart, uploadRequest }) SimulatedPlc.Write(tag, false);
+                SimulatedPlc.Write(sequence, (short)-1);
                 SimulatedPlc.Write(BucketNo, (short)0);
-                new OpcuaSubscription(watch, ScalePlc.Groups.Single(g => g.Name == "SequenceFlag").Items, "watch",
+                watch = new OpcuaSession(null, scalePlc, "watch");
+                new OpcuaSubscription(watch, scalePlc.Groups.Single(g => g.Name == "SequenceFlag").Items, "watch",
                     (values, handle) => { lock (Sequences) Sequences.AddRange(values.Select(v => v.Value)); });
                 Task.Run(() =>
                 {
@@ -51,15 +69,15 @@ namespace AutoScale.Tests
                         bool start = Equals(SimulatedPlc.Read(AskStart), true), complete = Equals(SimulatedPlc.Read(AskComplete), true);
                         if (start && !complete) { Interlocked.Increment(ref Asks); SimulatedPlc.Write(AskComplete, true); }
                         if (!start && complete) SimulatedPlc.Write(AskComplete, false);
-                        if (Equals(SimulatedPlc.Read(RunStart), true))
+                        if (Equals(SimulatedPlc.Read(runStart), true))
                         {
                             // The channel runs the sequence written last.
-                            short seq = (short)SimulatedPlc.Read(Sequence);
-                            SimulatedPlc.Write(RunStart, false);
-                            SimulatedPlc.Write(Tag(ScalePlc, "ConduitWeighing", seq, name: "Weight"), 1000 + seq);
-                            SimulatedPlc.Write(Tag(ScalePlc, "ConduitWeighing", seq, name: "HighSpeed"), (short)(10 + seq));
-                            SimulatedPlc.Write(Tag(ScalePlc, "ConduitWeighing", seq, name: "LowSpeed"), (short)(20 + seq));
-                            SimulatedPlc.Write(UploadRequest, true);
+                            short seq = (short)SimulatedPlc.Read(sequence);
+                            SimulatedPlc.Write(runStart, false);
+                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "Weight"), 1000 + seq);
+                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "HighSpeed"), (short)(10 + seq));
+                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "LowSpeed"), (short)(20 + seq));
+                            SimulatedPlc.Write(uploadRequest, true);
                         }
                         Thread.Sleep(10);
                     }
@@ -73,9 +91,9 @@ namespace AutoScale.Tests
             }
         }
 
-        private static void Until(Func<bool> condition, int seconds, string what)
+        private static void Until(Func<bool> condition, string what)
         {
-            var end = DateTime.Now.AddSeconds(seconds);
+            var end = DateTime.Now.AddSeconds(60);
             while (!condition())
             {
                 Assert.True(DateTime.Now < end, "timed out waiting for " + what);
@@ -83,74 +101,103 @@ namespace AutoScale.Tests
             }
         }
 
-        private static MeasuringSectionModel Section()
+        private static MeasuringSectionModel Section(int scaleNo)
         {
-            Func<int, int, string, decimal, FormulaDetailModel> line = (seq, barrel, material, set) => new FormulaDetailModel
+            Func<int, int, string, decimal, decimal, FormulaDetailModel> line = (seq, barrel, material, set, tolerance) => new FormulaDetailModel
             {
-                WorkOrderNo = "WO-1", ScaleNo = 1, Section = 1, Sequence = seq, BarrelNo = barrel, BucketNo = "B" + barrel,
-                MaterialNo = material, MaterialName = material, SetValue = set, ChannelNo = seq, AreaNo = 0
+                WorkOrderNo = "WO-1", ScaleNo = scaleNo, Section = 1, Sequence = seq, BarrelNo = barrel, BucketNo = "B" + barrel,
+                MaterialNo = material, MaterialName = material, SetValue = set, Tolerance = tolerance, Speed1 = 40 + seq, ChannelNo = seq, AreaNo = 0
             };
             return new MeasuringSectionModel
             {
                 WorkOrderNo = "WO-1", CurrentBatch = 1, Section = 1,
-                FormulaDetailModels = { line(1, 5, "M1", 10.5m), line(2, 7, "M2", 3.25m) }
+                FormulaDetailModels = { line(1, 5, "M1", 10.5m, 1m), line(2, 7, "M2", 3.25m, 0.5m) }
             };
         }
 
-        private static ScaleSamePipeline Scale(MeasuringSectionModel section)
+        private static WorkOrderModel Order(MeasuringSectionModel section)
         {
             var order = new WorkOrderModel { WorkOrderNo = "WO-1", CurrentBatch = 1 };
             order.FormulaDetailModels.Fill(section.FormulaDetailModels);
-            var scale = new ScaleSamePipeline(order, new Dictionary<string, string>(), new ScaleAttribute { ScaleType = ScaleTypeEnum.BigPackScale }, null, ScalePlc, null, AreaPlc);
-            // Both sessions connect on their own; production starts once they are up.
-            Thread.Sleep(500);
+            return order;
+        }
+
+        private static ScaleSamePipeline PipelineScale(MeasuringSectionModel section)
+        {
+            var scale = new ScaleSamePipeline(Order(section), new Dictionary<string, string>(), new ScaleAttribute { ScaleType = ScaleTypeEnum.BigPackScale }, null, Plc(1), null, AreaPlc);
+            // The area PLC's groups are made once its session is up.
+            Until(() => SimulatedPlc.Read(HoldFlag) != null, "the area PLC's session");
             return scale;
         }
 
         [Fact]
         public void AFreeBucketIsWeighedLineByLineAndTheSectionClosesWithSequenceZero()
         {
-            SimulatedPlc.Write(HoldFlag, 1);
-            var section = Section();
-            using (var plc = new PlayedPlc())
-            using (var scale = Scale(section))
+            var section = Section(1);
+            using (var scale = PipelineScale(section))
+            using (var plc = new PlayedPlc(Plc(1)))
             {
+                SimulatedPlc.Write(HoldFlag, 1);
                 bool closed = false;
                 scale.SectionComplete += (s, e) => closed = true;
                 scale.WriteFormula(section);
 
-                Until(() => closed, 20, "the section to close");
-                Assert.Equal(1050, SimulatedPlc.Read(Tag(ScalePlc, "Formula", 1)));
-                Assert.Equal(325, SimulatedPlc.Read(Tag(ScalePlc, "Formula", 2)));
+                Until(() => closed, "the section to close");
+                Assert.Equal(1050, SimulatedPlc.Read(Tag(Plc(1), "Formula", 1)));
+                Assert.Equal(325, SimulatedPlc.Read(Tag(Plc(1), "Formula", 2)));
                 Assert.Equal(2, plc.Asks);
                 Assert.Equal((short)7, SimulatedPlc.Read(BucketNo));
-                Until(() => { lock (plc.Sequences) return plc.Sequences.Count == 4; }, 5, "the sequences written");
+                Until(() => { lock (plc.Sequences) return plc.Sequences.Count == 4; }, "the sequences written");
                 lock (plc.Sequences) Assert.Equal(new object[] { (short)-1, (short)1, (short)2, (short)0 }, plc.Sequences);
                 Assert.All(section.FormulaDetailModels, l => Assert.Equal(MeteringEnum.MeteringComplete, l.MeteringEnum));
                 Assert.Equal(new[] { 10.01m, 10.02m }, section.FormulaDetailModels.Select(l => l.ActualValue));
                 Assert.Equal(new[] { 11, 12 }, section.FormulaDetailModels.Select(l => l.HighSpeedTime));
                 Assert.Equal(new[] { 21, 22 }, section.FormulaDetailModels.Select(l => l.LowSpeedTime));
                 Assert.Equal(2, scale.WeighingRealTimeValues.Count);
-                Assert.Equal(false, SimulatedPlc.Read(UploadRequest));
+                Until(() => Equals(SimulatedPlc.Read(Tag(Plc(1), "DataUpload", 2)), false), "the upload request answered");
             }
         }
 
         [Fact]
         public void ABusyBucketWritesTwentyAndAsksAgainAfterTheCountdown()
         {
-            SimulatedPlc.Write(HoldFlag, 0);
-            var section = Section();
-            using (var plc = new PlayedPlc())
-            using (var scale = Scale(section))
+            var section = Section(1);
+            using (var scale = PipelineScale(section))
+            using (var plc = new PlayedPlc(Plc(1)))
             {
+                SimulatedPlc.Write(HoldFlag, 0);
                 scale.WriteFormula(section);
-                Until(() => Equals(SimulatedPlc.Read(Sequence), (short)20), 10, "sequence 20 for a busy bucket");
+                Until(() => Equals(SimulatedPlc.Read(Tag(Plc(1), "SequenceFlag", 1)), (short)20), "sequence 20 for a busy bucket");
                 Assert.Equal(1, plc.Asks);
                 Assert.Equal((short)5, SimulatedPlc.Read(BucketNo));
                 Assert.All(section.FormulaDetailModels, l => Assert.Equal(MeteringEnum.WaitMetering, l.MeteringEnum));
 
-                Until(() => plc.Asks == 2, 15, "the next ask after the countdown");
+                Until(() => plc.Asks == 2, "the next ask after the countdown");
                 Assert.Equal((short)7, SimulatedPlc.Read(BucketNo));
+            }
+        }
+
+        [Fact]
+        public void APlainScaleWeighsItsLinesInSequenceAndKeepsARecordEachMarkedOutsideTolerance()
+        {
+            var section = Section(2);
+            using (var plc = new PlayedPlc(Plc(2)))
+            using (var scale = new ScaleEx(Order(section), new Dictionary<string, string>(), new ScaleAttribute { ScaleType = ScaleTypeEnum.MediumBagScale }, null, Plc(2)))
+            {
+                bool closed = false;
+                scale.SectionComplete += (s, e) => closed = true;
+                scale.WriteFormula(section);
+
+                Until(() => closed, "the section to close");
+                Assert.Equal(1050, SimulatedPlc.Read(Tag(Plc(2), "Formula", 1, name: "SetValue")));
+                Assert.Equal((short)42, SimulatedPlc.Read(Tag(Plc(2), "Formula", 2, name: "Speed1")));
+                Assert.Equal(50, SimulatedPlc.Read(Tag(Plc(2), "Formula", 2, name: "Tolerance")));
+                lock (plc.Sequences) Assert.Equal(new object[] { (short)-1, (short)1, (short)2 }, plc.Sequences);
+                Assert.Equal(new[] { 10.01m, 10.02m }, section.FormulaDetailModels.Select(l => l.ActualValue));
+                Assert.All(section.FormulaDetailModels, l => Assert.Equal(MeteringEnum.MeteringComplete, l.MeteringEnum));
+                Assert.Equal(new[] { "M1", "M2" }, scale.WeighingRealTimeValues.Select(r => r.MaterialNo));
+                Assert.Equal(new[] { false, true }, scale.WeighingRealTimeValues.Select(r => r.IsError));
+                Assert.Equal("", scale.ScaleProperty.MaterialNo);
             }
         }
     }

@@ -276,7 +276,8 @@ namespace AutoScale.CommonClass
             {
 
                 FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.D);
-                // A failure to reach the server reports success, so it never blocks the caller.
+                // Only missing settings land here (GetSQLDateTime answers false itself when the
+                // server can't be reached); they report success, so they never block the caller.
                 return true;
             }
         }

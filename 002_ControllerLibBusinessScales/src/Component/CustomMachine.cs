@@ -316,18 +316,52 @@ namespace ControllerLib.Business.Component
         private List<FormulaDetailModel> FormulaDetails(string workOrderNo)
         {
             DataTable rows = Data(d => d.GetWorkingParameter(workOrderNo), null);
-            if (rows == null) return null;
-            int sequence = 0;
-            return rows.AsEnumerable().Select(r => new FormulaDetailModel
+            DataSet channels = Data(d => new AutoScale.DAL.AWS.D_TanksConfig(Setting("connstring"), Setting("DBIP")).GetMachineChannels(MachineAttribute.MachineID), null);
+            return rows == null || channels == null ? null : Lines(workOrderNo, rows, channels.Tables[0]);
+        }
+
+        /// <summary>
+        /// The lines of an order from its rows (as GetWorkingParameter reads them, in weighing order),
+        /// numbered from 1 in their scale's section, each with the bin and channel of its scale
+        /// (ChannelType) that holds its material: the enabled one where several do.
+        /// </summary>
+        protected static List<FormulaDetailModel> Lines(string workOrderNo, DataTable rows, DataTable channels)
+        {
+            Func<object, decimal> number = v => v == DBNull.Value ? 0m : Convert.ToDecimal(v);
+            Dictionary<string, int> sequences = new Dictionary<string, int>();
+            List<FormulaDetailModel> lines = new List<FormulaDetailModel>();
+            foreach (DataRow r in rows.Rows)
             {
-                WorkOrderNo = workOrderNo,
-                ScaleNo = Convert.ToInt32(r["ScaleNo"]),
-                Section = r["StepNo"] == DBNull.Value ? 1 : Convert.ToInt32(r["StepNo"]),
-                Sequence = r["WeighingSequenceNo"] == DBNull.Value ? ++sequence : Convert.ToInt32(r["WeighingSequenceNo"]),
-                MaterialNo = Convert.ToString(r["MaterialNo"]),
-                MaterialName = rows.Columns.Contains("PartName") ? Convert.ToString(r["PartName"]) : Convert.ToString(r["MaterialNo"]),
-                SetValue = r["MaterialWeight"] == DBNull.Value ? 0m : Convert.ToDecimal(r["MaterialWeight"])
-            }).ToList();
+                FormulaDetailModel line = new FormulaDetailModel
+                {
+                    WorkOrderNo = workOrderNo,
+                    ScaleNo = Convert.ToInt32(r["ScaleNo"]),
+                    Section = r["StepNo"] == DBNull.Value ? 1 : Convert.ToInt32(r["StepNo"]),
+                    MaterialNo = Convert.ToString(r["MaterialNo"]),
+                    MaterialName = r["PartName"] == DBNull.Value ? Convert.ToString(r["MaterialNo"]) : Convert.ToString(r["PartName"]),
+                    SetValue = number(r["MaterialWeight"]),
+                    Speed1 = number(r["Speed1"]),
+                    DropDiff = number(r["DropDiff"]),
+                    Tolerance = number(r["Tolerance"]),
+                    Inch = number(r["Inch"])
+                };
+                string section = line.ScaleNo + "-" + line.Section;
+                int sequence;
+                sequences.TryGetValue(section, out sequence);
+                line.Sequence = sequences[section] = sequence + 1;
+                DataRow channel = channels.AsEnumerable()
+                    .Where(c => Convert.ToInt32(c["ChannelType"]) == line.ScaleNo && Convert.ToString(c["MaterialNo"]) == line.MaterialNo)
+                    .OrderByDescending(c => c["IsEnabled"] != DBNull.Value && Convert.ToBoolean(c["IsEnabled"])).FirstOrDefault();
+                if (channel != null)
+                {
+                    line.ChannelNo = Convert.ToInt32(channel["ChannelNo"]);
+                    line.AreaNo = Convert.ToInt32(channel["AreaNo"]);
+                    line.BarrelNo = Convert.ToInt32(channel["PlcBucketNo"]);
+                    line.BucketNo = Convert.ToString(channel["BucketNo"]);
+                }
+                lines.Add(line);
+            }
+            return lines;
         }
 
         private void ScaleSectionComplete(object sender, EventArgs e)

@@ -18,8 +18,8 @@ namespace ControllerDAL
         /// <summary>Inserts the records in one transaction.</summary>
         public void AddWeighingRecords(List<WeighingRecordModel> records)
         {
-            const string sql = "INSERT INTO t_MFG_WeighingRecord (WorkOrderNo, Batch, ScaleNo, StepNo, ChannelNo, AreaNo, BucketNo, BucketGroupNo, MaterialNo, WeighingValue, StartTime, HighSpeedTime, LowSpeedTime, OperatorID, WeighTime) "
-                + "VALUES (@WorkOrderNo, @Batch, @ScaleNo, @StepNo, @ChannelNo, @AreaNo, @BucketNo, @BucketGroupNo, @MaterialNo, @WeighingValue, @StartTime, @HighSpeedTime, @LowSpeedTime, @OperatorID, getdate())";
+            const string sql = "INSERT INTO t_MFG_WeighingRecord (WorkOrderNo, Batch, ScaleNo, StepNo, ChannelNo, AreaNo, BucketNo, BucketGroupNo, MaterialNo, WeighingValue, StartTime, HighSpeedTime, LowSpeedTime, OperatorID, IsError, WeighTime) "
+                + "VALUES (@WorkOrderNo, @Batch, @ScaleNo, @StepNo, @ChannelNo, @AreaNo, @BucketNo, @BucketGroupNo, @MaterialNo, @WeighingValue, @StartTime, @HighSpeedTime, @LowSpeedTime, @OperatorID, @IsError, getdate())";
             using (SqlConnection conn = new SqlConnection(connStr))
             {
                 conn.Open();
@@ -43,6 +43,7 @@ namespace ControllerDAL
                             cmd.Parameters.Add("@HighSpeedTime", SqlDbType.Int).Value = r.HighSpeedTime;
                             cmd.Parameters.Add("@LowSpeedTime", SqlDbType.Int).Value = r.LowSpeedTime;
                             cmd.Parameters.Add("@OperatorID", SqlDbType.NVarChar, 50).Value = (object)r.OperatorID ?? System.DBNull.Value;
+                            cmd.Parameters.Add("@IsError", SqlDbType.Int).Value = r.IsError ? 1 : 0;
                             cmd.ExecuteNonQuery();
                         }
                     }

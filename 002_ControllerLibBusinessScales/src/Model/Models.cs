@@ -82,6 +82,11 @@ namespace ControllerLib.Business.Model
         public string MaterialName { get; set; }
         public decimal SetValue { get; set; }
         public decimal ActualValue { get { return actualValue; } set { Set(ref actualValue, value); } }
+        /// <summary>The working parameters (MI0303) the scale is given with the set value.</summary>
+        public decimal Speed1 { get; set; }
+        public decimal DropDiff { get; set; }
+        public decimal Tolerance { get; set; }
+        public decimal Inch { get; set; }
         public int AreaNo { get; set; }
         public string BucketNo { get; set; }
         /// <summary>The bin's number in the PLC.</summary>
@@ -113,6 +118,8 @@ namespace ControllerLib.Business.Model
         public int HighSpeedTime { get; set; }
         public int LowSpeedTime { get; set; }
         public string OperatorID { get; set; }
+        /// <summary>The weight is outside the line's tolerance (an NG batch in the production statistics).</summary>
+        public bool IsError { get; set; }
     }
 }
 

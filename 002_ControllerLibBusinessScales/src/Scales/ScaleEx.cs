@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ControllerDAL;
+using ControllerLib.Business.Enum;
 using ControllerLib.Business.Model;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
@@ -13,10 +14,12 @@ using Opc.Ua.Reference.Client.Handshake;
 namespace ControllerLib.Business.Scales
 {
     /// <summary>
-    /// A scale driven through its PLC: it downloads a formula section (group "Formula"), runs the
-    /// channel and waits for the PLC's upload request (group "DataUpload": 1 Start, 2 Request),
-    /// reads the weighed values (group "ConduitWeighing") and keeps the records. The kinds of
-    /// scale override the steps.
+    /// A scale driven through its PLC: it downloads a formula section (group "Formula": set value
+    /// and working parameters per sequence), then weighs the lines one by one in sequence: it
+    /// writes the line's sequence (group "SequenceFlag"), runs the channel and waits for the PLC's
+    /// upload request (group "DataUpload": 1 Start, 2 Request), reads the weighed values (group
+    /// "ConduitWeighing"), and with every line weighed keeps the records and closes the section.
+    /// The kinds of scale override the steps.
     /// </summary>
     public class ScaleEx : IDisposable
     {
@@ -44,6 +47,7 @@ namespace ControllerLib.Business.Scales
         protected bool isWeighingRead = true;
         protected ArrayList arrLog = new ArrayList();
 
+        private IOpcuaGroup sequenceGroup;
         private bool connected;
         private bool formulaPending;
         private readonly HashSet<WeighingRecordModel> savedRecords = new HashSet<WeighingRecordModel>();
@@ -126,6 +130,12 @@ namespace ControllerLib.Business.Scales
         /// </summary>
         public void WriteFormula(MeasuringSectionModel section)
         {
+            foreach (FormulaDetailModel line in section.FormulaDetailModels)
+            {
+                line.MeteringEnum = MeteringEnum.WaitMetering;
+                line.ActualValue = 0;
+                line.AskTime = 0;
+            }
             MeasuringSection.Fill(section);
             lock (this)
             {
@@ -143,9 +153,9 @@ namespace ControllerLib.Business.Scales
             List<Item> items = new List<Item>();
             foreach (FormulaDetailModel line in MeasuringSection.FormulaDetailModels)
             {
-                foreach (Item item in OpcuaGroupFormula.Items.Where(i => i.ServerHandle == line.Sequence && i.Name == "SetValue"))
+                foreach (Item item in OpcuaGroupFormula.Items.Where(i => i.ServerHandle == line.Sequence && Parameter(line, i.Name) != null))
                 {
-                    int raw = (int)Math.Round(line.SetValue * (decimal)Math.Pow(10, item.DecimalDigit));
+                    int raw = (int)Math.Round(Parameter(line, item.Name).Value * (decimal)Math.Pow(10, item.DecimalDigit));
                     item.Value = item.Byte == 2 ? (object)raw : (short)raw;
                     items.Add(item);
                 }
@@ -154,6 +164,20 @@ namespace ControllerLib.Business.Scales
                 OpcuaGroupFormula.AsyncWrite(items.ToArray(), MeasuringSection.Section);
             else
                 ONFormulaWriteComplete();
+        }
+
+        /// <summary>The line's value that the Formula item <paramref name="name"/> carries, or null.</summary>
+        private static decimal? Parameter(FormulaDetailModel line, string name)
+        {
+            switch (name)
+            {
+                case "SetValue": return line.SetValue;
+                case "Speed1": return line.Speed1;
+                case "DropDiff": return line.DropDiff;
+                case "Tolerance": return line.Tolerance;
+                case "Inch": return line.Inch;
+                default: return null;
+            }
         }
 
         /// <summary>Runs the channel: the PLC starts weighing the sequence written last (DataUpload Start).</summary>
@@ -171,14 +195,20 @@ namespace ControllerLib.Business.Scales
         }
 
         /// <summary>
-        /// Saves the records not saved yet to t_MFG_WeighingRecord, in the background; without the
-        /// connstring and DBIP settings they are only logged.
+        /// Saves the records not saved yet to t_MFG_WeighingRecord, in the background, each marked
+        /// IsError when its weight is outside its line's tolerance; without the connstring and
+        /// DBIP settings they are only logged.
         /// </summary>
         protected void AddWeighingRecord(List<WeighingRecordModel> records)
         {
             List<WeighingRecordModel> fresh;
             lock (savedRecords) fresh = records.Where(r => savedRecords.Add(r)).ToList();
             if (fresh.Count == 0) return;
+            foreach (WeighingRecordModel record in fresh)
+            {
+                FormulaDetailModel line = MeasuringSection.FormulaDetailModels.FirstOrDefault(l => l.MaterialNo == record.MaterialNo);
+                record.IsError = line != null && Math.Abs((decimal)record.WeighingValue - line.SetValue) > line.Tolerance;
+            }
             if (!SystemConfig.ContainsKey("connstring") || !SystemConfig.ContainsKey("DBIP"))
             {
                 Common.Log.GetIns().WriteReadmeLog(new ArrayList(fresh.Select(r => string.Format("{0} {1} {2} {3}", r.WorkOrderNo, r.Batch, r.MaterialNo, r.WeighingValue)).ToList()),
@@ -199,32 +229,114 @@ namespace ControllerLib.Business.Scales
             });
         }
 
-        /// <summary>Prepares the scale's own groups once the PLC is connected.</summary>
+        /// <summary>Prepares the scale's own groups once the PLC is connected: the sequence it weighs.</summary>
         protected virtual void InitLoadSequence()
         {
+            sequenceGroup = OpcuaSession.CreateGroup(ServerGroup("SequenceFlag"));
+            sequenceGroup.AsyncWriteComplete += (items, handle) =>
+            {
+                if (items.All(i => i.ResultID)) ChanneRun();
+                else WriteSequence(Convert.ToInt32(handle));
+            };
         }
 
         /// <summary>The section is in the PLC; the scale starts weighing it.</summary>
         protected virtual void ONFormulaWriteComplete()
         {
+            WeighNextLine();
         }
 
-        /// <summary>The PLC has weighed: read what it weighed.</summary>
+        /// <summary>
+        /// Starts the waiting line of the lowest sequence; with none left, keeps the records of the
+        /// section's weighed values and closes the section.
+        /// </summary>
+        private void WeighNextLine()
+        {
+            FormulaDetailModel line = MeasuringSection.FormulaDetailModels.Where(l => l.MeteringEnum == MeteringEnum.WaitMetering).OrderBy(l => l.Sequence).FirstOrDefault();
+            if (line == null)
+            {
+                List<WeighingRecordModel> records;
+                lock (WeighingRealTimeValues)
+                    records = WeighingRealTimeValues.Where(r => r.WorkOrderNo == MeasuringSection.WorkOrderNo && r.Batch == MeasuringSection.CurrentBatch && r.StepNo == MeasuringSection.Section && r.WeighingValue > 0).ToList();
+                AddWeighingRecord(records);
+                OnReceiveUpLoadData();
+                return;
+            }
+            line.MeteringEnum = MeteringEnum.Metering;
+            line.StartTime = DateTime.Now;
+            ScaleProperty.TankNo = line.BucketNo;
+            ScaleProperty.MaterialNo = line.MaterialNo;
+            ScaleProperty.MaterialName = line.MaterialName;
+            ScaleProperty.SetValue = (double)line.SetValue;
+            WriteSequence(line.Sequence);
+        }
+
+        private void WriteSequence(int sequence)
+        {
+            foreach (Item item in sequenceGroup.Items) item.Value = item.Byte == 1 ? (object)(short)sequence : sequence;
+            sequenceGroup.AsyncWrite(sequenceGroup.Items.ToArray(), sequence);
+        }
+
+        /// <summary>The record of a weighed line (its area counted from 1).</summary>
+        private WeighingRecordModel Record(FormulaDetailModel line)
+        {
+            return new WeighingRecordModel
+            {
+                WorkOrderNo = MeasuringSection.WorkOrderNo, Batch = MeasuringSection.CurrentBatch, StepNo = MeasuringSection.Section,
+                ScaleNo = ((int)ScaleProperty.ScaleType).ToString(), ChannelNo = line.ChannelNo, AreaNo = line.AreaNo + 1, BucketNo = line.BarrelNo,
+                BucketGroupNo = line.BucketGroupNo, MaterialNo = line.MaterialNo, WeighingValue = (double)line.ActualValue,
+                StartTime = line.StartTime.ToString("yyyy-MM-dd HH:mm:ss.fff"), HighSpeedTime = line.HighSpeedTime, LowSpeedTime = line.LowSpeedTime,
+                OperatorID = Component.MachineAttribute.UserName ?? ""
+            };
+        }
+
+        /// <summary>The PLC has weighed: read what it weighed for the line being weighed.</summary>
         protected virtual void GetDataUpload()
         {
+            FormulaDetailModel line = MeasuringSection.FormulaDetailModels.FirstOrDefault(l => l.MeteringEnum == MeteringEnum.Metering);
+            if (line != null) GetConduitWeighing(line.Sequence);
         }
 
         /// <summary>Reads the weighed values of pipeline sequence <paramref name="ConduitNo"/>.</summary>
         protected virtual void GetConduitWeighing(long ConduitNo)
         {
+            if (!isWeighingRead) return;
+            isWeighingRead = false;
+            DountdownWeighing.Start();
+            OpcuaGroupConduitWeighing.AsyncRead(OpcuaGroupConduitWeighing.Items.Where(i => i.ServerHandle == ConduitNo).ToArray(), ConduitNo);
         }
 
+        /// <summary>Takes the weighed values into the line, answers the PLC and goes on with the next line.</summary>
         protected virtual void OpcuaGroupConduitWeighing_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
+            isWeighingRead = true;
+            DountdownWeighing.Stop();
+            if (ItemValues == null || ItemValues.Any(i => !i.ResultID))
+            {
+                GetDataUpload();
+                return;
+            }
+            int sequence = Convert.ToInt32(requestHandle);
+            FormulaDetailModel line = MeasuringSection.FormulaDetailModels.FirstOrDefault(l => l.Sequence == sequence && l.MeteringEnum == MeteringEnum.Metering);
+            if (line == null) return;
+            foreach (Item item in ItemValues)
+            {
+                decimal value = Convert.ToDecimal(item.Value) / (decimal)Math.Pow(10, item.DecimalDigit);
+                if (item.Name == "Weight") line.ActualValue = value;
+                else if (item.Name == "HighSpeed") line.HighSpeedTime = (int)value;
+                else if (item.Name == "LowSpeed") line.LowSpeedTime = (int)value;
+            }
+            line.MeteringEnum = MeteringEnum.MeteringComplete;
+            AddWeighingRealTimeValue(Record(line));
+            PLCRequestHandshakeDataUpload.GetRequestOFF();
+            WeighNextLine();
         }
 
+        /// <summary>The weighed values did not come in time: read them again.</summary>
         protected virtual void DountdownWeighing_TimeElapsedComplete(object[] ActionEventArgs)
         {
+            isWeighingRead = true;
+            GetDataUpload();
         }
 
         /// <summary>The section is weighed: the scale shows no material any more and the machine is told.</summary>
