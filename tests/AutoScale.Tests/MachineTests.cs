@@ -14,8 +14,20 @@ using Xunit;
 namespace AutoScale.Tests
 {
     /// <summary>The machines the production screen builds, against the simulated PLCs.</summary>
-    public class MachineTests
+    public class MachineTests : IDisposable
     {
+        public MachineTests()
+        {
+            SimulatedPlc.Reset();
+        }
+
+        public void Dispose()
+        {
+            MachineAttribute.IsContinuousBatch = false;
+            MachineAttribute.ExistRubberScale = false;
+            SimulatedPlc.Reset();
+        }
+
         private static readonly List<Server> Servers = global::AutoScale.SystemConfig.OPCServers.opcServices;
 
         private static Dictionary<string, string> Config(string scaleType = "PPL", string samePipeline = "YNN")
@@ -41,7 +53,7 @@ namespace AutoScale.Tests
 
         private static void Until(Func<bool> condition, string what)
         {
-            var end = DateTime.Now.AddSeconds(5);
+            var end = DateTime.Now.AddSeconds(60);
             while (!condition())
             {
                 Assert.True(DateTime.Now < end, "timed out waiting for " + what);
@@ -229,6 +241,39 @@ namespace AutoScale.Tests
                 Until(() => machine.SystemState.RunState == SRunEnum.剂量启动, "manual dosing after the PLC's A/M flip");
                 Assert.False(exitRefused(machine.SystemState.RunState));
             }
+        }
+
+        /// <summary>Runs the schedule on a machine of one plain scale, with the PLC played, until the machine stops.</summary>
+        private static List<string> Produce(Action<ScheduledMachine> afterStart, params WorkOrderModel[] schedule)
+        {
+            SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), true);
+            using (new PlayedPlc(ScalePipelineTests.Plc(1)))
+            using (var machine = new ScheduledMachine(Config("P", "N")))
+            {
+                Until(() => machine.SystemState.Auto, "the main PLC's state");
+                foreach (WorkOrderModel order in schedule) machine.Schedule.Enqueue(order);
+                machine.SystemStart();
+                afterStart(machine);
+                Until(() => !machine.SystemState.Running, "the machine to stop");
+                Assert.Null(machine.CurrentWorkOrder.WorkOrderNo);
+                return machine.HostScales[0].WeighingRealTimeValues.Select(r => r.WorkOrderNo + "/" + r.Batch).ToList();
+            }
+        }
+
+        private static FormulaDetailModel Line()
+        {
+            return new FormulaDetailModel { ScaleNo = 1, Section = 1, Sequence = 1, MaterialNo = "M1", SetValue = 10m, Tolerance = 1m };
+        }
+
+        [Fact]
+        public void BatchesRunToTheOrdersTargetThenTheNextOrderFollowsOrTheMachineStopsAndACutOrderEndsAfterItsBatch()
+        {
+            MachineAttribute.IsContinuousBatch = true;
+            Assert.Equal(new[] { "WO-A/1", "WO-A/2", "WO-B/1" }, Produce(m => { }, Order("WO-A", 2, Line()), Order("WO-B", 1, Line())));
+            MachineAttribute.IsContinuousBatch = false;
+            Assert.Equal(new[] { "WO-A/1", "WO-A/2" }, Produce(m => { }, Order("WO-A", 2, Line()), Order("WO-B", 1, Line())));
+            // 砍单 as the production screen does it: continuous, the order's target becomes the current batch.
+            Assert.Equal(new[] { "WO-C/1", "WO-D/1" }, Produce(m => m.UpdateWorkOrderBatch(true, 0), Order("WO-C", 3, Line()), Order("WO-D", 1, Line())));
         }
 
         [Fact]

@@ -21,19 +21,19 @@ namespace AutoScale.Tests
         private static readonly List<Server> Servers = global::AutoScale.SystemConfig.OPCServers.opcServices;
         private static readonly Server AreaPlc = Plc(100);
 
-        private static Server Plc(int num)
+        internal static Server Plc(int num)
         {
             return Servers.Single(s => s.Num == num && s.CommType == 1);
         }
 
-        private static string Tag(Server server, string group, int clientHandle, int num = 0, string name = null)
+        internal static string Tag(Server server, string group, int clientHandle, int num = 0, string name = null)
         {
             return server.Groups.Single(g => g.Name == group && g.Num == num).Items
                 .Single(i => name == null ? i.ClientHandle == clientHandle : i.Name == name && i.ServerHandle == clientHandle).NodeId;
         }
 
-        private static readonly string BucketNo = Tag(AreaPlc, "BucketNo", 1, 1), HoldFlag = Tag(AreaPlc, "HoldFlag", 1, 1);
-        private static readonly string AskStart = Tag(AreaPlc, "Ask", 1, 1), AskComplete = Tag(AreaPlc, "Ask", 4, 1);
+        internal static readonly string BucketNo = Tag(AreaPlc, "BucketNo", 1, 1), HoldFlag = Tag(AreaPlc, "HoldFlag", 1, 1);
+        internal static readonly string AskStart = Tag(AreaPlc, "Ask", 1, 1), AskComplete = Tag(AreaPlc, "Ask", 4, 1);
 
         public ScalePipelineTests()
         {
@@ -45,53 +45,7 @@ namespace AutoScale.Tests
             SimulatedPlc.Reset();
         }
 
-        /// <summary>The PLCs' side: completes the Ask handshake and, when the channel runs, weighs and asks to upload.</summary>
-        private sealed class PlayedPlc : IDisposable
-        {
-            private readonly CancellationTokenSource stop = new CancellationTokenSource();
-            public int Asks;
-            public readonly List<object> Sequences = new List<object>();
-            private readonly IOpcuaSession watch;
-
-            public PlayedPlc(Server scalePlc)
-            {
-                string sequence = Tag(scalePlc, "SequenceFlag", 1), runStart = Tag(scalePlc, "DataUpload", 1), uploadRequest = Tag(scalePlc, "DataUpload", 2);
-                foreach (string tag in new[] { AskStart, AskComplete, runStart, uploadRequest }) SimulatedPlc.Write(tag, false);
-                SimulatedPlc.Write(sequence, (short)-1);
-                SimulatedPlc.Write(BucketNo, (short)0);
-                watch = new OpcuaSession(null, scalePlc, "watch");
-                new OpcuaSubscription(watch, scalePlc.Groups.Single(g => g.Name == "SequenceFlag").Items, "watch",
-                    (values, handle) => { lock (Sequences) Sequences.AddRange(values.Select(v => v.Value)); });
-                Task.Run(() =>
-                {
-                    while (!stop.IsCancellationRequested)
-                    {
-                        bool start = Equals(SimulatedPlc.Read(AskStart), true), complete = Equals(SimulatedPlc.Read(AskComplete), true);
-                        if (start && !complete) { Interlocked.Increment(ref Asks); SimulatedPlc.Write(AskComplete, true); }
-                        if (!start && complete) SimulatedPlc.Write(AskComplete, false);
-                        if (Equals(SimulatedPlc.Read(runStart), true))
-                        {
-                            // The channel runs the sequence written last.
-                            short seq = (short)SimulatedPlc.Read(sequence);
-                            SimulatedPlc.Write(runStart, false);
-                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "Weight"), 1000 + seq);
-                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "HighSpeed"), (short)(10 + seq));
-                            SimulatedPlc.Write(Tag(scalePlc, "ConduitWeighing", seq, name: "LowSpeed"), (short)(20 + seq));
-                            SimulatedPlc.Write(uploadRequest, true);
-                        }
-                        Thread.Sleep(10);
-                    }
-                });
-            }
-
-            public void Dispose()
-            {
-                stop.Cancel();
-                watch.Dispose();
-            }
-        }
-
-        private static void Until(Func<bool> condition, string what)
+        internal static void Until(Func<bool> condition, string what)
         {
             var end = DateTime.Now.AddSeconds(60);
             while (!condition())
@@ -199,6 +153,55 @@ namespace AutoScale.Tests
                 Assert.Equal(new[] { false, true }, scale.WeighingRealTimeValues.Select(r => r.IsError));
                 Assert.Equal("", scale.ScaleProperty.MaterialNo);
             }
+        }
+    }
+
+    /// <summary>
+    /// The PLCs' side: completes the area's Ask handshake of scale 1 and, when the scale's channel
+    /// runs, weighs the sequence written last (1000 + sequence) and asks to upload.
+    /// </summary>
+    internal sealed class PlayedPlc : IDisposable
+    {
+        private readonly CancellationTokenSource stop = new CancellationTokenSource();
+        public int Asks;
+        public readonly List<object> Sequences = new List<object>();
+        private readonly IOpcuaSession watch;
+
+        public PlayedPlc(Server scalePlc)
+        {
+            string sequence = ScalePipelineTests.Tag(scalePlc, "SequenceFlag", 1), runStart = ScalePipelineTests.Tag(scalePlc, "DataUpload", 1), uploadRequest = ScalePipelineTests.Tag(scalePlc, "DataUpload", 2);
+            foreach (string tag in new[] { ScalePipelineTests.AskStart, ScalePipelineTests.AskComplete, runStart, uploadRequest }) SimulatedPlc.Write(tag, false);
+            SimulatedPlc.Write(sequence, (short)-1);
+            SimulatedPlc.Write(ScalePipelineTests.BucketNo, (short)0);
+            watch = new OpcuaSession(null, scalePlc, "watch");
+            new OpcuaSubscription(watch, scalePlc.Groups.Single(g => g.Name == "SequenceFlag").Items, "watch",
+                (values, handle) => { lock (Sequences) Sequences.AddRange(values.Select(v => v.Value)); });
+            Task.Run(() =>
+            {
+                while (!stop.IsCancellationRequested)
+                {
+                    bool start = Equals(SimulatedPlc.Read(ScalePipelineTests.AskStart), true), complete = Equals(SimulatedPlc.Read(ScalePipelineTests.AskComplete), true);
+                    if (start && !complete) { Interlocked.Increment(ref Asks); SimulatedPlc.Write(ScalePipelineTests.AskComplete, true); }
+                    if (!start && complete) SimulatedPlc.Write(ScalePipelineTests.AskComplete, false);
+                    if (Equals(SimulatedPlc.Read(runStart), true))
+                    {
+                        // The channel runs the sequence written last.
+                        short seq = (short)SimulatedPlc.Read(sequence);
+                        SimulatedPlc.Write(runStart, false);
+                        SimulatedPlc.Write(ScalePipelineTests.Tag(scalePlc, "ConduitWeighing", seq, name: "Weight"), 1000 + seq);
+                        SimulatedPlc.Write(ScalePipelineTests.Tag(scalePlc, "ConduitWeighing", seq, name: "HighSpeed"), (short)(10 + seq));
+                        SimulatedPlc.Write(ScalePipelineTests.Tag(scalePlc, "ConduitWeighing", seq, name: "LowSpeed"), (short)(20 + seq));
+                        SimulatedPlc.Write(uploadRequest, true);
+                    }
+                    Thread.Sleep(10);
+                }
+            });
+        }
+
+        public void Dispose()
+        {
+            stop.Cancel();
+            watch.Dispose();
         }
     }
 }

@@ -11,7 +11,7 @@ namespace AutoScale.Tests
     public class WorkOrderTests
     {
         [Fact]
-        public void TheRunningOrdersBatchesAndTheRefreshReachTheRelay()
+        public void TheRunningOrdersBatchesAreWrittenBeforeTheRelayIsToldAndTheRefreshReachesIt()
         {
             var events = new DictionaryEx<string, Hashtable>();
             events.Add("RealTimeWorkOrder", new Hashtable { { "WorkOrderNo", "WO-7" }, { "CurrentBatch", "3" }, { "WorkOrderNos", "WO-7,WO-8" } });
@@ -30,14 +30,13 @@ namespace AutoScale.Tests
 
                     Screens.Find<TextBox>(form, "txtWorkOrderNo").Text = "WO-7";
                     Screens.Find<NumericUpDown>(form, "nudBatch").Value = 12;
-                    Screens.Find<Button>(form, "btnBatch").PerformClick();
+                    // The running order's new target is written first: with no database the
+                    // write fails, is said, and the production screen is told nothing.
+                    Assert.NotEmpty(Screens.MessageBoxes(() => Screens.Find<Button>(form, "btnBatch").PerformClick()));
                     Screens.MessageBoxes(() => Screens.Find<Button>(form, "btnRefresh").PerformClick());
                 }
             });
-            Assert.Equal(new[] { "UpdateWorkOrderBatch", "RefreshWorkOrderList" }, relayed);
-            Assert.Equal("WO-7", events["UpdateWorkOrderBatch"]["WorkOrderNo"]);
-            Assert.IsType<int>(events["UpdateWorkOrderBatch"]["TargetBatchNum"]);
-            Assert.Equal(12, (int)events["UpdateWorkOrderBatch"]["TargetBatchNum"]);
+            Assert.Equal(new[] { "RefreshWorkOrderList" }, relayed);
         }
     }
 }

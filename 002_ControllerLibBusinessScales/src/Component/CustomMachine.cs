@@ -34,6 +34,8 @@ namespace ControllerLib.Business.Component
         protected readonly int CommType;
         protected readonly ScaleChannel ScaleChannel = new ScaleChannel();
         private readonly List<IOpcuaSession> sessions = new List<IOpcuaSession>();
+        /// <summary>The scales still weighing the current batch.</summary>
+        private readonly HashSet<ScaleEx> weighing = new HashSet<ScaleEx>();
         private IOpcuaGroup systemCommand;
         /// <summary>The screen's thread the machine was built on; what the screens bind to changes there.</summary>
         private readonly SynchronizationContext screen = SynchronizationContext.Current;
@@ -133,13 +135,28 @@ namespace ControllerLib.Business.Component
                     {
                         AlarmItem standing = AlarmMsg.AlarmLists.FirstOrDefault(a => a.ServerNum == server.Num && a.AlarmCode == item.LanguageCode);
                         if ((bool)item.Value && standing == null)
-                            AlarmMsg.AlarmLists.Add(new AlarmItem { ServerNum = server.Num, AlarmCode = item.LanguageCode, AlarmMsg = AlarmText(server.Num, item), AlarmTime = DateTime.Now });
+                        {
+                            AlarmItem alarm = new AlarmItem { ServerNum = server.Num, AlarmCode = item.LanguageCode, AlarmMsg = AlarmText(server.Num, item), AlarmTime = DateTime.Now };
+                            AlarmMsg.AlarmLists.Add(alarm);
+                            LogAlarm(alarm);
+                        }
                         else if (!(bool)item.Value && standing != null)
                             AlarmMsg.AlarmLists.Remove(standing);
                     }
                 }
             });
             session.Create();
+        }
+
+        /// <summary>Logs a risen alarm with the order and batch in production (t_SYS_AlarmLog), in the background.</summary>
+        private void LogAlarm(AlarmItem alarm)
+        {
+            AutoScale.Model.AlarmModel log = new AutoScale.Model.AlarmModel
+            {
+                AlarmGroup = alarm.ServerNum.ToString(), AlarmCode = alarm.AlarmCode, AlarmMsg = alarm.AlarmMsg, AlarmNote = alarm.AlarmMsg,
+                WorkOrderNo = CurrentWorkOrder.WorkOrderNo ?? string.Empty, Batch = CurrentWorkOrder.CurrentBatch
+            };
+            Task.Run(() => Data(() => { MainForm().AddAlarmMsg(log); return true; }, false));
         }
 
         private string AlarmText(int serverNum, Item item)
@@ -221,12 +238,22 @@ namespace ControllerLib.Business.Component
             return string.Format(Setting("connstring"), Setting("DBIP"), 15);
         }
 
+        private AutoScale.DAL.AWS.D_MainForm MainForm()
+        {
+            return new AutoScale.DAL.AWS.D_MainForm(Setting("connstring"), Setting("DBIP"));
+        }
+
+        private ControllerDAL.D_WorkOrder WorkOrders()
+        {
+            return new ControllerDAL.D_WorkOrder(Setting("connstring"), Setting("DBIP"));
+        }
+
         /// <summary>Runs a data-access job; without a database it is only logged.</summary>
-        private T Data<T>(Func<AutoScale.DAL.AWS.D_MainForm, T> job, T fallback)
+        private static T Data<T>(Func<T> job, T fallback)
         {
             try
             {
-                return job(new AutoScale.DAL.AWS.D_MainForm(Setting("connstring"), Setting("DBIP")));
+                return job();
             }
             catch (Exception ex)
             {
@@ -282,19 +309,7 @@ namespace ControllerLib.Business.Component
                 if (CurrentWorkOrder.CurrentBatch < 1) CurrentWorkOrder.CurrentBatch = 1;
                 Command(1, true);
                 SystemState.Running = true;
-                List<KeyValuePair<int, bool>> metering = new List<KeyValuePair<int, bool>>();
-                foreach (ScaleEx scale in HostScales)
-                {
-                    scale.CurrentWorkOrder = CurrentWorkOrder;
-                    int scaleNo = (int)scale.ScaleProperty.ScaleType;
-                    List<FormulaDetailModel> lines = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo).ToList();
-                    metering.Add(new KeyValuePair<int, bool>(scaleNo, lines.Count > 0));
-                    if (lines.Count == 0) continue;
-                    int section = lines.Min(l => l.Section);
-                    scale.WriteFormula(Section(section, lines));
-                }
-                RefreshWorkOrder?.Invoke(CurrentWorkOrder);
-                RefreshScaleMetering?.Invoke(metering);
+                BeginOrder();
             }
             finally
             {
@@ -302,21 +317,88 @@ namespace ControllerLib.Business.Component
             }
         }
 
+        /// <summary>The current order goes into production (state and start time) and its batch starts.</summary>
+        private void BeginOrder()
+        {
+            string workOrderNo = CurrentWorkOrder.WorkOrderNo;
+            Data(() => { WorkOrders().StartWorkOrder(workOrderNo); return true; }, false);
+            UpdateWorkOrderSchedule();
+            StartBatch();
+        }
+
+        /// <summary>Gives every scale the first section of its lines of the current batch.</summary>
+        private void StartBatch()
+        {
+            List<KeyValuePair<int, bool>> metering = new List<KeyValuePair<int, bool>>();
+            foreach (ScaleEx scale in HostScales)
+            {
+                scale.CurrentWorkOrder = CurrentWorkOrder;
+                int scaleNo = (int)scale.ScaleProperty.ScaleType;
+                List<FormulaDetailModel> lines = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo).ToList();
+                metering.Add(new KeyValuePair<int, bool>(scaleNo, lines.Count > 0));
+                if (lines.Count == 0) continue;
+                lock (weighing) weighing.Add(scale);
+                scale.WriteFormula(Section(lines.Min(l => l.Section), lines));
+            }
+            RefreshWorkOrder?.Invoke(CurrentWorkOrder);
+            RefreshScaleMetering?.Invoke(metering);
+            bool nothingToWeigh;
+            lock (weighing) nothingToWeigh = weighing.Count == 0;
+            if (nothingToWeigh) BatchComplete();
+        }
+
+        /// <summary>
+        /// Every scale has weighed the batch: it is recorded on the order; the next batch follows
+        /// up to the order's target, then the next order where batching is continuous, or the
+        /// machine stops.
+        /// </summary>
+        private void BatchComplete()
+        {
+            string workOrderNo = CurrentWorkOrder.WorkOrderNo;
+            int finished = CurrentWorkOrder.CurrentBatch;
+            bool ended = finished >= CurrentWorkOrder.TargetBatchNum;
+            Data(() => { WorkOrders().FinishBatch(workOrderNo, finished, ended); return true; }, false);
+            if (!ended)
+            {
+                CurrentWorkOrder.CurrentBatch = finished + 1;
+                StartBatch();
+                return;
+            }
+            WorkOrderModel next = MachineAttribute.IsContinuousBatch ? LoadNextWorkOrder() : null;
+            CurrentWorkOrder.Fill(next ?? new WorkOrderModel());
+            if (next != null)
+            {
+                BeginOrder();
+                return;
+            }
+            SystemState.Running = false;
+            SystemState.Paused = false;
+            UpdateWorkOrderSchedule();
+        }
+
         /// <summary>The next order of the schedule with its lines, or null when none waits.</summary>
         protected virtual WorkOrderModel LoadNextWorkOrder()
         {
-            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            DataTable next = Data(() => MainForm().GetNextWorkOrder(), null);
             if (next == null || next.Rows.Count == 0) return null;
-            WorkOrderModel order = new WorkOrderModel { WorkOrderNo = next.Rows[0]["WorkOrderNo"].ToString(), CurrentBatch = 1 };
-            order.FormulaDetailModels.Fill(FormulaDetails(order.WorkOrderNo) ?? new List<FormulaDetailModel>());
+            string workOrderNo = next.Rows[0]["WorkOrderNo"].ToString();
+            DataTable progress = Data(() => WorkOrders().GetWorkOrder(workOrderNo), null);
+            WorkOrderModel order = new WorkOrderModel { WorkOrderNo = workOrderNo, CurrentBatch = 1 };
+            if (progress != null && progress.Rows.Count > 0)
+            {
+                order.TargetBatchNum = Convert.ToInt32(progress.Rows[0]["TargetBatchNum"]);
+                order.CurrentBatch = Convert.ToInt32(progress.Rows[0]["FinishBatchNum"]) + 1;
+                order.FormulaGUID = Convert.ToString(progress.Rows[0]["FormulaGUID"]);
+            }
+            order.FormulaDetailModels.Fill(FormulaDetails(workOrderNo) ?? new List<FormulaDetailModel>());
             return order;
         }
 
         /// <summary>The order's lines as the database holds them now; null when they can't be read.</summary>
         private List<FormulaDetailModel> FormulaDetails(string workOrderNo)
         {
-            DataTable rows = Data(d => d.GetWorkingParameter(workOrderNo), null);
-            DataSet channels = Data(d => new AutoScale.DAL.AWS.D_TanksConfig(Setting("connstring"), Setting("DBIP")).GetMachineChannels(MachineAttribute.MachineID), null);
+            DataTable rows = Data(() => MainForm().GetWorkingParameter(workOrderNo), null);
+            DataSet channels = Data(() => new AutoScale.DAL.AWS.D_TanksConfig(Setting("connstring"), Setting("DBIP")).GetMachineChannels(MachineAttribute.MachineID), null);
             return rows == null || channels == null ? null : Lines(workOrderNo, rows, channels.Tables[0]);
         }
 
@@ -364,21 +446,23 @@ namespace ControllerLib.Business.Component
             return lines;
         }
 
+        /// <summary>A scale has weighed a section: its next section of the batch follows, or it is done with the batch.</summary>
         private void ScaleSectionComplete(object sender, EventArgs e)
         {
             ScaleEx scale = (ScaleEx)sender;
-            if (!HasOrder) return;
+            lock (weighing)
+                if (!HasOrder || !weighing.Contains(scale)) return;
             int scaleNo = (int)scale.ScaleProperty.ScaleType;
             List<FormulaDetailModel> next = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo && l.Section > scale.MeasuringSection.Section).ToList();
             if (next.Count > 0)
             {
-                int section = next.Min(l => l.Section);
-                scale.WriteFormula(Section(section, next));
+                scale.WriteFormula(Section(next.Min(l => l.Section), next));
+                return;
             }
-            else
-            {
-                RefreshScaleMetering?.Invoke(new List<KeyValuePair<int, bool>> { new KeyValuePair<int, bool>(scaleNo, false) });
-            }
+            RefreshScaleMetering?.Invoke(new List<KeyValuePair<int, bool>> { new KeyValuePair<int, bool>(scaleNo, false) });
+            bool batchDone;
+            lock (weighing) batchDone = weighing.Remove(scale) && weighing.Count == 0;
+            if (batchDone) BatchComplete();
         }
 
         /// <summary>Pauses (true) or resumes (false) batching in the PLC.</summary>
@@ -395,6 +479,7 @@ namespace ControllerLib.Business.Component
             SystemState.Running = false;
             SystemState.Paused = false;
             SystemState.Loading = false;
+            lock (weighing) weighing.Clear();
             if (clearWorkOrder) CurrentWorkOrder.Fill(new WorkOrderModel());
         }
 
@@ -434,13 +519,13 @@ namespace ControllerLib.Business.Component
 
         public void UpdateWorkOrder(string workOrderNo, int targetBatchNum)
         {
-            Data(d => { d.UpdateTargetBatchNum(workOrderNo, targetBatchNum.ToString()); return true; }, false);
+            Data(() => { MainForm().UpdateTargetBatchNum(workOrderNo, targetBatchNum.ToString()); return true; }, false);
         }
 
         /// <summary>Reads the schedule again.</summary>
         public void UpdateWorkOrderSchedule()
         {
-            DataTable schedule = Data(d => d.GetWorkOrderList(), null);
+            DataTable schedule = Data(() => MainForm().GetWorkOrderList(), null);
             if (schedule == null) return;
             Refill(ScheduleModels, schedule);
             lock (listWorkOrders)
@@ -454,23 +539,23 @@ namespace ControllerLib.Business.Component
         /// <summary>An order can be put forward while another waits in the schedule.</summary>
         public bool CanJumpOrderQueue()
         {
-            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            DataTable next = Data(() => MainForm().GetNextWorkOrder(), null);
             return next != null && next.Rows.Count > 0;
         }
 
         /// <summary>The waiting order a jumping order goes ahead of.</summary>
         public string GetJumpWorkOrderNo()
         {
-            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            DataTable next = Data(() => MainForm().GetNextWorkOrder(), null);
             return next != null && next.Rows.Count > 0 ? Convert.ToString(next.Rows[0]["WorkOrderNo"]) : string.Empty;
         }
 
         public void UpdateJumpState(string workOrderNo, string referenceOrder)
         {
-            DataTable next = Data(d => d.GetNextWorkOrder(), null);
+            DataTable next = Data(() => MainForm().GetNextWorkOrder(), null);
             if (next == null || next.Rows.Count == 0) return;
             int sortId = Convert.ToInt32(next.Rows[0]["SortID"]);
-            Data(d => { d.UpdateSortIDForChaDan(workOrderNo, referenceOrder, sortId); return true; }, false);
+            Data(() => { MainForm().UpdateSortIDForChaDan(workOrderNo, referenceOrder, sortId); return true; }, false);
         }
 
         /// <summary>Reads the order's formula lines again (after their parameters changed).</summary>

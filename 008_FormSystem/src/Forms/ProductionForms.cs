@@ -87,14 +87,27 @@ namespace FormSystem.Forms
             this.dicLoginUser = dicLoginUser ?? this.dicLoginUser;
             this.dicGlobalEvent = dicGlobalEvent ?? this.dicGlobalEvent;
             TextBox txtBarcode = Field("条码", new TextBox { Name = "txtBarcode" }, 260);
-            TextBox txtBucketNo = Field("料仓号", new TextBox { Name = "txtBucketNo" });
+            ComboBox cbBucketNo = Field("料仓号", new ComboBox { Name = "cbBucketNo", DropDownStyle = ComboBoxStyle.DropDownList });
+            // The bins offered are those of the barcode's material that its check answers (by PLC bin number).
+            Button("btnCheck", "检查", () =>
+            {
+                cbBucketNo.DataSource = null;
+                if (!Required(txtBarcode, "条码")) return;
+                int error = 0;
+                List<BarcodeScanningModel> bins = null;
+                string barcode = txtBarcode.Text.Trim();
+                if (!Try(() => bins = new MainForm(ConnStr, DBIP).IsValidBarcode(barcode, ref error))) return;
+                if (error != 0) { BarcodeRefused(error); return; }
+                Try(() => cbBucketNo.DataSource = new dbHelper.DB(ConnStr, DBIP).ExecuteDataTable(
+                    "select b.BucketNo, b.PlcBucketNo from t_BAS_Buckets b join Tanks.LineInventory.dbo.t_BAS_MaterialBarcode m on m.MaterialNo=b.MaterialNo where m.Barcode=@Barcode",
+                    new SqlParameter("@Barcode", barcode)).AsEnumerable().Where(r => bins.Any(b => b.BucketNo == Convert.ToInt32(r["PlcBucketNo"])))
+                    .Select(r => Convert.ToString(r["BucketNo"])).Distinct().ToList());
+            });
+            txtBarcode.TextChanged += (s, e) => cbBucketNo.DataSource = null;
             Button("btnAdd", "入库", () =>
             {
-                if (!Required(txtBarcode, "条码") || !Required(txtBucketNo, "料仓号")) return;
-                int error = 0;
-                if (!Try(() => new MainForm(ConnStr, DBIP).IsValidBarcode(txtBarcode.Text.Trim(), ref error))) return;
-                if (error != 0) { BarcodeRefused(error); return; }
-                var stock = new MaterialBarcodeModel { Barcode = txtBarcode.Text.Trim(), BucketNo = txtBucketNo.Text.Trim(), op1 = User };
+                if (!Required(txtBarcode, "条码") || !Required(cbBucketNo, "料仓号")) return;
+                var stock = new MaterialBarcodeModel { Barcode = txtBarcode.Text.Trim(), BucketNo = Convert.ToString(cbBucketNo.SelectedItem), op1 = User };
                 if (Try(() => new MainForm(ConnStr, DBIP).AddBarcodeToBucket(stock)))
                 {
                     Raise("BucketStock");
@@ -199,25 +212,32 @@ namespace FormSystem.Forms
             dgv.DataSource = new AwsMainForm(ConnStr, DBIP).GetWorkOrderList(10, 50);
         }
 
-        /// <summary>A new order for the formula, with its lines copied from the formula and put last in the queue.</summary>
+        /// <summary>
+        /// A new order for the formula, put last in the queue, with the formula's lines, mixing
+        /// process and blow-down routing copied to it; an order number in use is refused.
+        /// </summary>
         private void Add()
         {
-            if (!Required(txtWorkOrderNo, "工单号") || cbFormula.SelectedValue == null) return;
+            if (!Required(txtWorkOrderNo, "工单号")) return;
+            if (cbFormula.SelectedValue == null) { Message("A0059", "请选择配方"); return; }
             string no = txtWorkOrderNo.Text.Trim(), guid = Convert.ToString(cbFormula.SelectedValue);
-            if (Try(() => Db.ExecuteScalar(
+            object added = null;
+            if (!Try(() => added = Db.ExecuteScalar(
                 "if exists(select 1 from t_MFG_WorkOrder where WorkOrderNo=@No) begin select 0 return end; "
                 + "set xact_abort on; begin tran; "
                 + "insert into t_MFG_WorkOrder (WorkOrderNo, FormulaGUID, OrderState, SortID, TargetBatchNum, ProductNo, BU_Code, MachineID, UpdateTime) "
                 + "select @No, @Guid, 1, ISNULL((select MAX(SortID) from t_MFG_WorkOrder where MachineID=@MachineID),0)+1, @Batch, ProductNo, @BU, @MachineID, getdate() from t_MFG_Formula where GUID=@Guid; "
                 + "insert into t_MFG_WorkOrderFormula (WorkOrderNo, ScaleNo, StepNo, MaterialNo, MaterialWeight, Speed1, DropDiff, Tolerance, Inch, WeighingSequenceNo, UpdateTime) "
                 + "select @No, ScaleNo, StepNo, MaterialNo, MaterialWeight, Speed1, DropDiff, Tolerance, Inch, WeighingSequenceNo, getdate() from t_MFG_FormulaEntry where MFormulaGUID=@Guid and ValidFlag=1; "
+                + "insert into t_MFG_WorkOrderProcess (WorkOrderNo, SN, StepNo, ConfigCode, ActionID, MixingTime, MixingTemp, RotateSpeed, Pressure, ClosingConditionID, TurningTimes, FallingTime, RisingTime, PlatformID, HighLowSpeedID, IsLowMixer) "
+                + "select @No, SN, StepNo, ConfigCode, ActionID, MixingTime, MixingTemp, RotateSpeed, Pressure, ClosingConditionID, TurningTimes, FallingTime, RisingTime, PlatformID, HighLowSpeedID, IsLowMixer from t_MFG_FormulaProcess where MFormulaGUID=@Guid; "
+                + "insert into t_MFG_WorkOrderBlowdownRouting (WorkOrderNo, StepNo, ScaleNo, Interval) select @No, StepNo, ScaleNo, Interval from t_MFG_FormulaBlowdownRouting where MFormulaGUID=@Guid; "
                 + "commit; select 1",
                 new SqlParameter("@No", no), new SqlParameter("@Guid", guid), new SqlParameter("@Batch", (int)nudBatch.Value),
-                new SqlParameter("@BU", Common.Mtd.BU_Code), new SqlParameter("@MachineID", int.Parse(Common.Mtd.MachineID)))))
-            {
-                Raise("RefreshWorkOrderList");
-                Try(Reload);
-            }
+                new SqlParameter("@BU", Common.Mtd.BU_Code), new SqlParameter("@MachineID", int.Parse(Common.Mtd.MachineID))))) return;
+            if (Convert.ToInt32(added) == 0) { Message("A0051", "编号已存在"); return; }
+            Raise("RefreshWorkOrderList");
+            Try(Reload);
         }
 
         private void ChangeBatch()
@@ -227,8 +247,9 @@ namespace FormSystem.Forms
             int batch = (int)nudBatch.Value;
             if (no == RunningOrder)
             {
-                // The running order's batches are the production screen's to change.
-                Raise("UpdateWorkOrderBatch", new Hashtable { { "WorkOrderNo", no }, { "TargetBatchNum", batch } });
+                // The running order's batches are written, then the production screen takes them over.
+                if (Try(() => new AwsMainForm(ConnStr, DBIP).UpdateTargetBatchNum(no, batch.ToString())))
+                    Raise("UpdateWorkOrderBatch", new Hashtable { { "WorkOrderNo", no }, { "TargetBatchNum", batch } });
                 return;
             }
             if (Try(() => new AwsMainForm(ConnStr, DBIP).UpdateTargetBatchNum(no, batch.ToString())))
