@@ -207,7 +207,8 @@ namespace AutoScale
         {
             try
             {
-
+                // The production screen is up: the rubber scale's monitor opens on the second screen.
+                AutoScaleCompose.Action("RubberMonitor");
             }
             catch (Exception ex)
             {

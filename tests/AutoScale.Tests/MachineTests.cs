@@ -93,12 +93,12 @@ namespace AutoScale.Tests
             }
         }
 
-        /// <summary>A machine whose schedule is handed in by the test instead of read from the database.</summary>
-        private sealed class ScheduledMachine : PCMachine
+        /// <summary>A machine (with the rubber parts) whose schedule is handed in by the test instead of read from the database.</summary>
+        private sealed class ScheduledMachine : RubberMachine
         {
             public readonly Queue<WorkOrderModel> Schedule = new Queue<WorkOrderModel>();
 
-            public ScheduledMachine(Dictionary<string, string> config) : base(config, Servers, null, null, null)
+            public ScheduledMachine(Dictionary<string, string> config, Dictionary<int, Dictionary<string, string>> alarmTexts = null) : base(config, Servers, null, alarmTexts, null)
             {
             }
 
@@ -274,6 +274,64 @@ namespace AutoScale.Tests
             Assert.Equal(new[] { "WO-A/1", "WO-A/2" }, Produce(m => { }, Order("WO-A", 2, Line()), Order("WO-B", 1, Line())));
             // 砍单 as the production screen does it: continuous, the order's target becomes the current batch.
             Assert.Equal(new[] { "WO-C/1", "WO-D/1" }, Produce(m => m.UpdateWorkOrderBatch(true, 0), Order("WO-C", 3, Line()), Order("WO-D", 1, Line())));
+        }
+
+        [Fact]
+        public void ABarcodeOfALineWeighedByHandMarksItsLineAndOneOfAnotherMaterialOrUsedIsRefused()
+        {
+            MachineAttribute.RubberOnlyScan = true;
+            try
+            {
+                using (var machine = new ScheduledMachine(Config()))
+                {
+                    var checks = new Dictionary<string, BarcodeCheck>
+                    {
+                        { "BC-1", new BarcodeCheck { MaterialNo = "R1", Weight = 25m } },
+                        { "BC-2", new BarcodeCheck { MaterialNo = "R9", Weight = 20m } },
+                        { "BC-3", new BarcodeCheck { ErrorNo = 93, MaterialNo = "R1", Weight = 25m } },
+                        { "BC-4", new BarcodeCheck { ErrorNo = 92, MaterialNo = "R1", Weight = 5m } }
+                    };
+                    machine.RubberScaleScan.CheckBarcode = barcode => checks.ContainsKey(barcode) ? checks[barcode] : null;
+                    machine.Schedule.Enqueue(Order("WO-21", 1, new FormulaDetailModel { ScaleNo = 0, Section = 2, MaterialNo = "R1", SetValue = 30m }, Line()));
+                    machine.SystemStart();
+
+                    var section = machine.RubberScaleScan.MeasuringSection;
+                    FormulaDetailModel rubber = Assert.Single(section.FormulaDetailModels);
+                    Assert.Equal("WO-21", section.WorkOrderNo);
+                    Assert.Null(machine.RubberScaleScan.TakeBarcode("BC-1"));
+                    Assert.Null(machine.RubberScaleScan.TakeBarcode("BC-4"));
+                    Assert.Equal("A0095", machine.RubberScaleScan.TakeBarcode("BC-2"));
+                    Assert.Equal("A0093", machine.RubberScaleScan.TakeBarcode("BC-3"));
+                    Assert.Equal("A0091", machine.RubberScaleScan.TakeBarcode("BC-X"));
+                    Assert.Equal(30m, rubber.BarcodeWeight);
+                    Assert.Equal(new[] { "BC-1", "BC-4" }, machine.RubberScaleScan.Barcodes);
+                }
+            }
+            finally
+            {
+                MachineAttribute.RubberOnlyScan = false;
+            }
+        }
+
+        [Fact]
+        public void AStandingAlarmTakesTheTextOfTheLanguageChosenAndSaysSo()
+        {
+            var alarmTexts = new Dictionary<int, Dictionary<string, string>> { { 100, new Dictionary<string, string> { { "ALM001", "报警一" } } } };
+            using (var machine = new ScheduledMachine(Config(), alarmTexts))
+            {
+                SimulatedPlc.Write(Tag(100, "Alarm", "A001"), true);
+                Until(() => machine.AlarmMsg.AlarmLists.Count == 1, "the alarm to stand");
+                AlarmItem alarm = machine.AlarmMsg.AlarmLists[0];
+                Assert.Equal("报警一", alarm.AlarmMsg);
+                var changed = new List<string>();
+                alarm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+                // ControllerDisplay.IChangeLanguage puts the new texts into the same dictionary.
+                alarmTexts[100]["ALM001"] = "Alarm one";
+                machine.ChangeLanguage();
+                Assert.Equal("Alarm one", alarm.AlarmMsg);
+                Assert.Equal(new[] { "AlarmMsg" }, changed);
+            }
         }
 
         [Fact]

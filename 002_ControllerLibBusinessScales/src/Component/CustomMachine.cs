@@ -110,6 +110,15 @@ namespace ControllerLib.Business.Component
         private void MainConnected(IOpcuaSession session, Server main)
         {
             systemCommand = session.CreateGroup(main.Groups.FirstOrDefault(g => g.Name == "SystemCommand"));
+            Subscribe(session, main, main.Groups.FirstOrDefault(g => g.Name == "BeltConveyor"), (values, handle) =>
+            {
+                foreach (Item item in values.Where(v => v.ResultID && v.Value is IConvertible && !(v.Value is bool)))
+                {
+                    double value = Convert.ToDouble(item.Value) / Math.Pow(10, item.DecimalDigit);
+                    if (item.Name == "BeltSpeed") BeltingRealTimeValue.BeltSpeed = value;
+                    else if (item.Name == "BeltRunTime") BeltingRealTimeValue.BeltRunTime = value;
+                }
+            });
             Subscribe(session, main, main.Groups.FirstOrDefault(g => g.Name == "SystemState"), (values, handle) =>
             {
                 foreach (Item item in values.Where(v => v.ResultID && v.Value is bool))
@@ -204,11 +213,12 @@ namespace ControllerLib.Business.Component
             get { return !string.IsNullOrEmpty(CurrentWorkOrder.WorkOrderNo); }
         }
 
-        /// <summary>Section <paramref name="section"/> of the current batch with the given lines.</summary>
-        private MeasuringSectionModel Section(int section, IEnumerable<FormulaDetailModel> lines)
+        /// <summary>The first section of the current batch among <paramref name="lines"/>, with its lines (all of them where <paramref name="whole"/>).</summary>
+        private MeasuringSectionModel Section(List<FormulaDetailModel> lines, bool whole = false)
         {
+            int section = lines.Count == 0 ? 0 : lines.Min(l => l.Section);
             MeasuringSectionModel model = new MeasuringSectionModel { WorkOrderNo = CurrentWorkOrder.WorkOrderNo, CurrentBatch = CurrentWorkOrder.CurrentBatch, Section = section };
-            model.FormulaDetailModels.Fill(lines.Where(l => l.Section == section));
+            model.FormulaDetailModels.Fill(lines.Where(l => whole || l.Section == section));
             return model;
         }
 
@@ -225,12 +235,43 @@ namespace ControllerLib.Business.Component
             return dicConfig.TryGetValue(key, out value) && value != null ? value : string.Empty;
         }
 
-        /// <summary>The rubber scale with its scan, and the manual scale where ManualScaleConfig uses one.</summary>
+        /// <summary>
+        /// The rubber scale on its PLC (30) with its scan, the rubber scan and the manual scale; the
+        /// one the settings use (RubberOnlyScan, ManualScaleConfig) gets the lines weighed by hand
+        /// (scale 0) of each batch and checks their barcodes against the database.
+        /// </summary>
         protected void CreateRubberParts()
         {
-            RubberScale = new RubberScale(CurrentWorkOrder, dicConfig, new ScaleAttribute { ScaleType = ScaleTypeEnum.LiquidScale }, OpcuaConfig, null);
+            RubberScale = new RubberScale(CurrentWorkOrder, dicConfig, new ScaleAttribute { ScaleType = ScaleTypeEnum.LiquidScale }, OpcuaConfig, Server(30));
             RubberScaleScan = new ManualScanScale(dicConfig);
             ManualScale = new ManualScanScale(dicConfig);
+            foreach (ManualScanScale part in new[] { RubberScaleScan, ManualScale, RubberScale.Scan })
+            {
+                part.CheckBarcode = CheckBarcode;
+                part.Text = Text;
+            }
+        }
+
+        /// <summary>The text of a word code in the language now chosen, else the fallback.</summary>
+        private string Text(string code, string fallback)
+        {
+            Hashtable texts;
+            return dicLanguages.TryGetValue(Setting("Language"), out texts) && texts != null && texts[code] != null ? texts[code].ToString() : fallback;
+        }
+
+        /// <summary>
+        /// A barcode's material and weight (t_BAS_MaterialBarcode), with what IsValidBarcode answers
+        /// where FoolProofing is on (it honours BarcodeCheckingType); null for an unknown barcode.
+        /// </summary>
+        private BarcodeCheck CheckBarcode(string barcode)
+        {
+            int error = 0;
+            if (MachineAttribute.FoolProofing) Data(() => new AutoScale.DAL.D_MainForm(Setting("connstring"), Setting("DBIP")).IsValidBarcode(barcode, ref error), null);
+            DataTable found = Data(() => new dbHelper.DB(Setting("connstring"), Setting("DBIP")).ExecuteDataTable(
+                "select MaterialNo, UnitBarcodeWeight from Tanks.LineInventory.dbo.t_BAS_MaterialBarcode where Barcode=@Barcode", new System.Data.SqlClient.SqlParameter("@Barcode", barcode)), null);
+            if (found == null || found.Rows.Count == 0) return null;
+            DataRow row = found.Rows[0];
+            return new BarcodeCheck { ErrorNo = error, MaterialNo = Convert.ToString(row["MaterialNo"]), Weight = row["UnitBarcodeWeight"] == DBNull.Value ? 0m : Convert.ToDecimal(row["UnitBarcodeWeight"]) };
         }
 
         private string ConnStr()
@@ -338,8 +379,10 @@ namespace ControllerLib.Business.Component
                 metering.Add(new KeyValuePair<int, bool>(scaleNo, lines.Count > 0));
                 if (lines.Count == 0) continue;
                 lock (weighing) weighing.Add(scale);
-                scale.WriteFormula(Section(lines.Min(l => l.Section), lines));
+                scale.WriteFormula(Section(lines));
             }
+            ManualScanScale byHand = MachineAttribute.RubberOnlyScan ? RubberScaleScan : MachineAttribute.ManualScaleUse ? ManualScale : RubberScale?.Scan;
+            byHand?.Fill(Section(CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == 0).ToList(), true));
             RefreshWorkOrder?.Invoke(CurrentWorkOrder);
             RefreshScaleMetering?.Invoke(metering);
             bool nothingToWeigh;
@@ -456,7 +499,7 @@ namespace ControllerLib.Business.Component
             List<FormulaDetailModel> next = CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == scaleNo && l.Section > scale.MeasuringSection.Section).ToList();
             if (next.Count > 0)
             {
-                scale.WriteFormula(Section(next.Min(l => l.Section), next));
+                scale.WriteFormula(Section(next));
                 return;
             }
             RefreshScaleMetering?.Invoke(new List<KeyValuePair<int, bool>> { new KeyValuePair<int, bool>(scaleNo, false) });

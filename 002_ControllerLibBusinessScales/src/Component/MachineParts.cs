@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -57,12 +58,13 @@ namespace ControllerLib.Business.Component
         public object FactoryDog { get { return factoryDog; } set { Set(ref factoryDog, value); } }
     }
 
-    /// <summary>An alarm the PLC raises.</summary>
-    public class AlarmItem
+    /// <summary>An alarm the PLC raises; its text follows the language.</summary>
+    public class AlarmItem : NotifyState
     {
+        private string alarmMsg;
         public int ServerNum { get; set; }
         public string AlarmCode { get; set; }
-        public string AlarmMsg { get; set; }
+        public string AlarmMsg { get { return alarmMsg; } set { Set(ref alarmMsg, value); } }
         public DateTime AlarmTime { get; set; }
     }
 
@@ -100,13 +102,20 @@ namespace ControllerLib.Business.Component
         public bool Ram { get { return ram; } set { Set(ref ram, value); } }
     }
 
-    /// <summary>The belt conveyor's live values.</summary>
+    /// <summary>The belt conveyor's values as the main PLC reports them (group BeltConveyor).</summary>
     public class BeltingModel : NotifyState
     {
-        private double weight;
-        private bool running;
-        public double Weight { get { return weight; } set { Set(ref weight, value); } }
-        public bool Running { get { return running; } set { Set(ref running, value); } }
+        private double beltSpeed, beltRunTime;
+        public double BeltSpeed { get { return beltSpeed; } set { Set(ref beltSpeed, value); } }
+        public double BeltRunTime { get { return beltRunTime; } set { Set(ref beltRunTime, value); } }
+    }
+
+    /// <summary>What the check of a material barcode answers: its error number (0, or 91–94 as IsValidBarcode gives them), its material and its weight.</summary>
+    public class BarcodeCheck
+    {
+        public int ErrorNo { get; set; }
+        public string MaterialNo { get; set; }
+        public decimal Weight { get; set; }
     }
 
     /// <summary>A scale weighed by hand or by scanning the material's barcode (rubber scan, manual scale).</summary>
@@ -124,6 +133,44 @@ namespace ControllerLib.Business.Component
 
         /// <summary>The barcodes taken for the current section.</summary>
         public List<string> Barcodes { get; } = new List<string>();
+
+        /// <summary>Checks a barcode (null when it is unknown); the machine gives the database's check.</summary>
+        public Func<string, BarcodeCheck> CheckBarcode { get; set; }
+
+        /// <summary>The text of a word code in the program's language, else the fallback.</summary>
+        public Func<string, string, string> Text { get; set; } = (code, fallback) => fallback;
+
+        private static readonly Dictionary<string, string> Refusals = new Dictionary<string, string>
+        {
+            { "A0091", "条码不存在" }, { "A0093", "条码已使用" }, { "A0094", "原料已过期" }, { "A0095", "原料不在当前配方中" }
+        };
+
+        /// <summary>Takes the lines weighed by hand of the batch: none has a barcode's weight yet, no barcode is taken.</summary>
+        public void Fill(MeasuringSectionModel section)
+        {
+            foreach (FormulaDetailModel line in section.FormulaDetailModels) line.BarcodeWeight = 0;
+            MeasuringSection.Fill(section);
+            lock (Barcodes) Barcodes.Clear();
+        }
+
+        /// <summary>
+        /// Takes a scanned or typed barcode: the line of its material gets the barcode's weight and
+        /// null is answered. Refused, with the word code answered: a barcode the check does not
+        /// know (A0091), finds used (A0093) or expired (A0094), and one whose material is no line
+        /// of the section (A0095). A material weighed by hand is in no bin, so the check's "no bin
+        /// or channel" (92) does not refuse it.
+        /// </summary>
+        public string TakeBarcode(string barcode)
+        {
+            BarcodeCheck check = CheckBarcode == null ? null : CheckBarcode(barcode);
+            if (check == null || check.MaterialNo == null) return "A0091";
+            if (check.ErrorNo != 0 && check.ErrorNo != 92) return "A00" + check.ErrorNo;
+            FormulaDetailModel line = MeasuringSection.FormulaDetailModels.FirstOrDefault(l => l.MaterialNo == check.MaterialNo);
+            if (line == null) return "A0095";
+            line.BarcodeWeight += check.Weight;
+            lock (Barcodes) Barcodes.Add(barcode);
+            return null;
+        }
 
         /// <summary>Whether the manual scale is used and how it is reached (ManualScaleConfig, "Y-2").</summary>
         public bool ManualScaleUse { get; private set; }
@@ -150,28 +197,42 @@ namespace ControllerLib.Business.Component
                 form.Controls.Add(box);
                 form.Controls.Add(ok);
                 form.AcceptButton = ok;
-                if (form.ShowDialog() == DialogResult.OK && !string.IsNullOrWhiteSpace(box.Text))
-                    lock (Barcodes) Barcodes.Add(box.Text.Trim());
+                if (form.ShowDialog() != DialogResult.OK || string.IsNullOrWhiteSpace(box.Text)) return;
+                string refusal = TakeBarcode(box.Text.Trim());
+                if (refusal != null) MessageBox.Show(Text(refusal, Refusals.ContainsKey(refusal) ? Refusals[refusal] : refusal));
             }
         }
     }
 
-    /// <summary>The rubber scale: a scale of the line whose materials are also scanned.</summary>
+    /// <summary>
+    /// The rubber scale: its weight from its PLC (group RubberScale, item Weight), and the scan of
+    /// the materials of its section.
+    /// </summary>
     public class RubberScale : ScaleEx
     {
-        private readonly ManualScanScale scan;
-
         public RubberScale(WorkOrderModel currentWorkOrder, Dictionary<string, string> systemConfig, ScaleAttribute scaleProperty, IOpcuaConfig opcConfig, Opc.Ua.Reference.Client.Device.Server opcServer)
             : base(currentWorkOrder, systemConfig, scaleProperty, opcConfig, opcServer)
         {
-            scan = new ManualScanScale(systemConfig);
+            Scan = new ManualScanScale(systemConfig) { MeasuringSection = MeasuringSection };
         }
 
-        public List<string> Barcodes { get { return scan.Barcodes; } }
+        /// <summary>The barcodes of the scale's section (its MeasuringSection).</summary>
+        public ManualScanScale Scan { get; private set; }
 
         public void ShowManualInputBarcode()
         {
-            scan.ShowManualInputBarcode();
+            Scan.ShowManualInputBarcode();
+        }
+
+        protected override void InitLoadSequence()
+        {
+            Opc.Ua.Reference.Client.Device.Group weight = OpcServer.Groups.FirstOrDefault(g => g.Name == "RubberScale");
+            if (weight == null || weight.Items == null) return;
+            Subscribe(weight.Items, "RubberScale", (values, handle) =>
+            {
+                foreach (Opc.Ua.Reference.Client.Device.Item item in values.Where(v => v.ResultID && v.Name == "Weight" && v.Value != null))
+                    ScaleProperty.ScaleValue = Convert.ToDouble(item.Value) / Math.Pow(10, item.DecimalDigit);
+            });
         }
     }
 }

@@ -71,7 +71,7 @@ namespace ControllerLib.Business.Model
     /// <summary>One material line of a formula as a scale weighs it; the weighing's progress is notified.</summary>
     public class FormulaDetailModel : NotifyState
     {
-        private decimal actualValue;
+        private decimal actualValue, barcodeWeight;
         private MeteringEnum meteringEnum;
         public string WorkOrderNo { get; set; }
         public int ScaleNo { get; set; }
@@ -82,6 +82,8 @@ namespace ControllerLib.Business.Model
         public string MaterialName { get; set; }
         public decimal SetValue { get; set; }
         public decimal ActualValue { get { return actualValue; } set { Set(ref actualValue, value); } }
+        /// <summary>The weight of the barcodes scanned for a line weighed by hand.</summary>
+        public decimal BarcodeWeight { get { return barcodeWeight; } set { Set(ref barcodeWeight, value); } }
         /// <summary>The working parameters (MI0303) the scale is given with the set value.</summary>
         public decimal Speed1 { get; set; }
         public decimal DropDiff { get; set; }

@@ -92,11 +92,7 @@ namespace ControllerLib.Business.Scales
                 OpcuaGroupDataUpload = OpcuaSession.CreateGroup(upload);
                 PLCRequestHandshakeDataUpload = new PLCRequestHandshake(OpcuaSession, upload);
                 if (upload != null && upload.Items != null)
-                {
-                    OpcuaDataUploadSubscription = OpcServer.CommType == 0 || OpcServer.CommType >= 10
-                        ? (IOpcuaSubscription)new ZJSubscription(OpcuaSession, upload.Items, ScaleProperty.ScaleType + "DataUpload", DataUploadChange)
-                        : new OpcuaSubscription(OpcuaSession, upload.Items, ScaleProperty.ScaleType + "DataUpload", DataUploadChange);
-                }
+                    OpcuaDataUploadSubscription = Subscribe(upload.Items, ScaleProperty.ScaleType + "DataUpload", DataUploadChange);
 
                 OpcuaGroupConduitWeighing = OpcuaSession.CreateGroup(ServerGroup("ConduitWeighing"));
                 OpcuaGroupConduitWeighing.AsyncReadComplete += (items, handle) => OpcuaGroupConduitWeighing_AsyncReadComplete(items, handle);
@@ -114,6 +110,14 @@ namespace ControllerLib.Business.Scales
             {
                 Common.Log.GetIns().WriteErrorLog(ex, Common.Log.LogType.Terminal);
             }
+        }
+
+        /// <summary>Subscribes to the items over the scale's session (its transport's kind of subscription).</summary>
+        protected IOpcuaSubscription Subscribe(List<Item> items, string name, ReceiveEvent.DataChangeEventHandler handler)
+        {
+            return OpcServer.CommType == 0 || OpcServer.CommType >= 10
+                ? (IOpcuaSubscription)new ZJSubscription(OpcuaSession, items, name, handler)
+                : new OpcuaSubscription(OpcuaSession, items, name, handler);
         }
 
         /// <summary>The PLC raised its upload request (Request, client handle 2): the weighed data is ready.</summary>
