@@ -52,18 +52,7 @@ namespace FormSystem
         /// </summary>
         protected void setForm()
         {
-            Hashtable texts;
-            if (dicFormLanguages != null && dicFormLanguages.TryGetValue(Name, out texts) && texts != null)
-            {
-                if (texts[Name] != null) Text = texts[Name].ToString();
-                foreach (DictionaryEntry entry in texts)
-                {
-                    foreach (Control control in Controls.Find(entry.Key.ToString(), true))
-                    {
-                        if (entry.Value != null) control.Text = entry.Value.ToString();
-                    }
-                }
-            }
+            ApplyTexts(dicFormLanguages);
             lblTitle.Text = Text;
         }
 

@@ -48,6 +48,46 @@ namespace AutoScale.Tests
         }
 
         [Fact]
+        public void EveryOfferedLanguageHasEveryWordAndASwitchGivesTheMenuAndTheScreensOpenedNextItsTexts()
+        {
+            string[] languages = { "zh-CN", "zh-TW", "en-US", "id-ID", "vi-VN" };
+            var words = ((IActionCompose)new MenuRole.MultiLanguage.MultilingualSetting()).GetMultilingual();
+            foreach (string language in languages)
+                Assert.All(words["zh-CN"].Keys.Cast<string>(), code => Assert.False(string.IsNullOrEmpty(words[language][code] as string), language + " lacks " + code));
+
+            var config = new Dictionary<string, string> { { "Language", "zh-CN" } };
+            var menuTexts = new List<string>();
+            var screenTexts = new List<string>();
+            var formTexts = new List<string>();
+            try
+            {
+                for (int i = 1; i <= languages.Length; i++)
+                {
+                    new MultilingualSettingsParts(config, args => { }).Action("MI05020" + i);
+                    Assert.Equal(languages[i - 1], config["Language"]);
+                    menuTexts.Add(words[config["Language"]]["MI0101"].ToString());
+                    // What MainWindow hands the screens it opens next.
+                    formTexts.Add((string)global::AutoScale.CommonClass.GlobalParams.dicFormLanguages["frm_LoginComboBox"]["btnLogin"]);
+                    Screens.OnUiThread(() =>
+                    {
+                        using (var form = new frm_LoginComboBox(config, words, new Dictionary<string, string>(), args => { }))
+                        {
+                            Screens.MessageBoxes(form.Show);
+                            screenTexts.Add(form.Text + "/" + Screens.Find<Button>(form, "btnLogin").Text);
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                Common.Mtd.Language = "zh-CN";
+            }
+            Assert.Equal(languages.Length, menuTexts.Distinct().Count());
+            Assert.Equal(new[] { "登录", "登入", "Log in", "Masuk", "Đăng nhập" }, formTexts);
+            Assert.Equal(new[] { "登录/登录", "登入/登入", "Login/Log in", "Masuk/Masuk", "Đăng nhập/Đăng nhập" }, screenTexts);
+        }
+
+        [Fact]
         public void LoginRefusesAnEmptyPasswordWithAMessageAndNoCallback()
         {
             System.Action<object[]> callback;

@@ -57,7 +57,7 @@ namespace AutoScale.ComposeParts
         }
     }
 
-    /// <summary>Choosing the language (MI050201–MI050205: zh-CN, zh-TW, en-US, id-ID, vi-VN) for the whole program.</summary>
+    /// <summary>Choosing the language (MI050201–MI050205: zh-CN, zh-TW, en-US, id-ID, vi-VN) for the whole program and the screens opened next.</summary>
     public class MultilingualSettingsParts : IActionCompose
     {
         private static readonly string[] Languages = { "zh-CN", "zh-TW", "en-US", "id-ID", "vi-VN" };
@@ -81,6 +81,8 @@ namespace AutoScale.ComposeParts
             string language = Languages[index - 1];
             if (dicConfig != null) dicConfig["Language"] = language;
             Common.Mtd.Language = language;
+            // The screens opened next take their control texts in the new language.
+            CommonClass.GlobalParams.dicFormLanguages = MenuRole.MultiLanguage.MultilingualSetting.FormTexts(language);
             callback?.Invoke(new object[] { "MultilingualSettings" });
             return language;
         }

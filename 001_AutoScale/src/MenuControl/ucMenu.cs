@@ -42,9 +42,17 @@ namespace AutoScale.MenuControl
             return new MenuParamModel { MenuNo = m.MenuNo, MenuName = m.MenuName, Type = m.Type, MenuPath = m.MenuPath, RoleNo = m.RoleNo, menuParamModels = m.menuParamModels == null ? null : m.menuParamModels.Select(Copy).ToList() };
         }
 
-        /// <summary>Shows the entries of the rights (role leaves are not menu entries; MI10 holds only rights).</summary>
+        /// <summary>
+        /// Shows the entries of the rights (role leaves are not menu entries; MI10 holds only
+        /// rights), on the menu's own thread whatever thread asks (the automatic logout's is a worker).
+        /// </summary>
         public void UpdateMenu(List<MenuParamModel> auth)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => UpdateMenu(auth)));
+                return;
+            }
             menu.Items.Clear();
             foreach (MenuParamModel m in auth ?? new List<MenuParamModel>())
                 if (m.MenuNo != "MI10") menu.Items.Add(Item(m));

@@ -79,7 +79,7 @@ namespace MenuRole.Forms
             string user = LoginUser;
             if (string.IsNullOrEmpty(user))
             {
-                Message("A0041", "请先登录");
+                Message("A0074", "请先登录");
                 return;
             }
             string hash = null;

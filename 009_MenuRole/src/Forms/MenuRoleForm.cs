@@ -7,7 +7,7 @@ using MenuRole.Class;
 
 namespace MenuRole.Forms
 {
-    /// <summary>Base of the user and rights screens: their settings, texts, and a simple stacked layout.</summary>
+    /// <summary>Base of the user and rights screens: their settings, texts (their controls' in the Language setting's language), and a simple stacked layout.</summary>
     public class MenuRoleForm : ComponentParts.IFormManageCompose
     {
         protected Dictionary<string, string> dicConfig;
@@ -30,6 +30,11 @@ namespace MenuRole.Forms
             MaximizeBox = false;
             ShowIcon = false;
             ClientSize = new Size(420, 260);
+            Load += (s, e) =>
+            {
+                string language;
+                if (this.dicConfig.TryGetValue("Language", out language) && language != null) ApplyTexts(MultiLanguage.MultilingualSetting.FormTexts(language));
+            };
         }
 
         protected D_UserRole Data

@@ -28,7 +28,7 @@ namespace MenuRole.Forms
             Button btnSave = new Button { Name = "btnSave", Text = "保存" }, btnDelete = new Button { Name = "btnDelete", Text = "删除" };
             btnSave.Click += (s, e) =>
             {
-                if (string.IsNullOrWhiteSpace(txtUser.Text)) { Message("A0041", "请输入用户"); return; }
+                if (string.IsNullOrWhiteSpace(txtUser.Text)) { Message("A0075", "请输入用户"); return; }
                 if (Try(() => Data.SaveUser(txtUser.Text.Trim(), chkValid.Checked, txtPassword.Text))
                     && (txtPassword.Text.Length == 0 || Try(() => Data.SetPassword(txtUser.Text.Trim(), txtPassword.Text))))
                     Reload();

@@ -18,7 +18,7 @@ namespace MenuRole.MultiLanguage
     /// <summary>
     /// The program's texts, from Languages.xml beside the program: GetMultilingual gives every
     /// language's word texts (language → word code → text); Action gives the screens' control texts
-    /// in the language of the Language setting (form → control → text).
+    /// in the language chosen now (form → control → text).
     /// </summary>
     public class MultilingualSetting : IActionCompose
     {
@@ -48,10 +48,15 @@ namespace MenuRole.MultiLanguage
             return words;
         }
 
-        /// <summary>The control texts of every screen in the current language.</summary>
+        /// <summary>The control texts of every screen in the language chosen now (at start the Language setting's).</summary>
         public object Action(params object[] args)
         {
-            string language = ConfigurationManager.AppSettings["Language"] ?? "zh-CN";
+            return FormTexts(Common.Mtd.Language ?? ConfigurationManager.AppSettings["Language"] ?? "zh-CN");
+        }
+
+        /// <summary>The control texts of every screen in <paramref name="language"/>.</summary>
+        public static Dictionary<string, Hashtable> FormTexts(string language)
+        {
             Dictionary<string, Hashtable> forms = new Dictionary<string, Hashtable>();
             foreach (XElement form in Root().Elements("Form"))
             {
