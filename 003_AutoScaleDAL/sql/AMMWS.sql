@@ -532,8 +532,8 @@ BEGIN
     WHERE e.MFormulaGUID = @guid AND e.ValidFlag = 1 AND e.ScaleNo > 0 AND ISNULL(p.IsLowMixer, 0) = 0;
 END
 GO
--- The formula upload run after formulas change. This database keeps its formulas itself, so
--- there is nothing to send; a site with a central server puts its transfer here.
+-- STAND-IN for the site's upload to its ERP/MES, which the formula screen runs after each change:
+-- that upload goes over the linked servers this script does not create, so here it only answers 0.
 CREATE PROCEDURE dbo.p_ExecuteUploadTasks
 AS
 BEGIN

@@ -28,6 +28,12 @@ namespace Opc.Ua.Reference.Client.Device
         /// <summary>True when the last read or write of this item succeeded.</summary>
         public bool ResultID { get; set; }
         public object StatusCode { get; set; }
+
+        /// <summary>The item as it stands now, for a notification that keeps its values.</summary>
+        internal Item Copy()
+        {
+            return (Item)MemberwiseClone();
+        }
     }
 
     /// <summary>A named set of tags read and written together.</summary>

@@ -141,7 +141,7 @@ namespace Opc.Ua.Reference.Client
         }
     }
 
-    /// <summary>Calls back with every item at first, then with the items whose values changed in the PLC.</summary>
+    /// <summary>Calls back with every item at first, then with the items whose values changed in the PLC (each time with copies that keep the values of that moment).</summary>
     public abstract class Subscription : IOpcuaSubscription
     {
         private readonly List<Item> items;
@@ -159,7 +159,7 @@ namespace Opc.Ua.Reference.Client
             owner?.Subscriptions.Add(this);
             SimulatedPlc.Add(this);
             // As an OPC UA subscription does, the first notification carries every item's value.
-            Item[] first = SimulatedPlc.Fill(this.items.ToArray());
+            Item[] first = SimulatedPlc.Fill(this.items.Select(i => i.Copy()).ToArray());
             SimulatedPlc.Raise(context, () => onDataChange?.Invoke(first, Name));
         }
 
@@ -172,7 +172,7 @@ namespace Opc.Ua.Reference.Client
 
         internal void Changed(string nodeId)
         {
-            Item[] changed = SimulatedPlc.Fill(items.Where(i => i.NodeId == nodeId).ToArray());
+            Item[] changed = SimulatedPlc.Fill(items.Where(i => i.NodeId == nodeId).Select(i => i.Copy()).ToArray());
             SimulatedPlc.Raise(context, () => onDataChange?.Invoke(changed, Name));
         }
     }

@@ -49,6 +49,71 @@ namespace AutoScale.Tests
             });
         }
     
+        /// <summary>Runs a click with the statements it sends to the database recorded; the first stops it (there is no server here).</summary>
+        private static List<string> Sent(Action click, DialogResult answer = DialogResult.None)
+        {
+            var sent = new List<string>();
+            Action<string> record = sql => { sent.Add(sql); throw new InvalidOperationException("no database here"); };
+            dbHelper.DB.Sending += record;
+            try { AutoScale.Tests.Screens.MessageBoxes(click, answer); }
+            finally { dbHelper.DB.Sending -= record; }
+            return sent;
+        }
+
+        private static System.Data.DataTable Table(string columns, params object[] row)
+        {
+            var table = new System.Data.DataTable();
+            foreach (string column in columns.Split(',')) table.Columns.Add(column);
+            table.Rows.Add(row);
+            return table;
+        }
+
+        [Fact]
+        public void ShiftButtonsANewStepAndADeletionWithItsOrdersSendWhatTheirRulesSay()
+        {
+            var c = new Dictionary<string, string> { { "connstring", "Data Source=nowhere" }, { "DBIP", "nowhere" } };
+            var l = new Dictionary<string, Hashtable>();
+            var u = new Dictionary<string, string>();
+            Func<Form, string, List<string>> click = (form, button) => Sent(() => AutoScale.Tests.Screens.Find<Button>(form, button).PerformClick(), DialogResult.Yes);
+            AutoScale.Tests.Screens.OnUiThread(() =>
+            {
+                using (var form = new frm_Shifts(c, l, l, u))
+                {
+                    Sent(form.Show);
+                    Sent(() => AutoScale.Tests.Screens.Find<DataGridView>(form, "dgvShifts").DataSource = Table("Guid,ShiftNo", "G1", "S1"));
+                    // The data access acts from the shift's state: set as default from not default, and so on.
+                    Assert.Contains("set IsDefault=1", click(form, "btnDefault").Single());
+                    Assert.Contains("IsEffect=1", click(form, "btnEffect").Single());
+                    Assert.Contains("set IsEffect=0", click(form, "btnNoEffect").Single());
+                    // Closing empties the grid, and the screen reads the slots of the row it then stands on.
+                    Sent(form.Dispose);
+                }
+                try
+                {
+                    using (var form = new frm_Formula(c, l, l, u))
+                    {
+                        Sent(form.Show);
+                        Sent(() => AutoScale.Tests.Screens.Find<DataGridView>(form, "dgvFormula").DataSource = Table("GUID,FormulaCode,FormulaName", "FG", "F1", "Tread"));
+                        var actions = AutoScale.Tests.Screens.Find<ComboBox>(form, "cbAction");
+                        actions.ValueMember = "id";
+                        actions.DataSource = Table("id,ConfigName", "7", "Feed");
+                        // A formula with no steps gets step 1 (the data access numbers the step after the one given).
+                        Assert.Contains("set @sn=1;", click(form, "btnAddProcess").Single());
+
+                        Common.Mtd.AllowDeleteFormula = "1";
+                        Assert.Contains("from t_MFG_WorkOrder", click(form, "btnDelete").Single());
+                        Common.Mtd.AllowDeleteFormula = "2";
+                        Assert.StartsWith("DELETE FROM t_MFG_FormulaBlowdownRouting", click(form, "btnDelete").Single());
+                        Sent(form.Dispose);
+                    }
+                }
+                finally
+                {
+                    Common.Mtd.AllowDeleteFormula = "0";
+                }
+            });
+        }
+
         [Fact]
         public void FormulaFileGivesEachFormulaItsLinesAndRefusesABadLine()
         {

@@ -77,8 +77,8 @@ namespace AutoScale.Tests
             grid.ContextMenuStrip.Items[item].PerformClick();
         }
 
-        /// <summary>Runs <paramref name="action"/>, closing every message box it shows; returns their texts.</summary>
-        public static List<string> MessageBoxes(Action action)
+        /// <summary>Runs <paramref name="action"/>, closing every message box it shows (with <paramref name="answer"/> where given); returns their texts.</summary>
+        public static List<string> MessageBoxes(Action action, DialogResult answer = DialogResult.None)
         {
             var shown = new List<string>();
             var closer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -88,7 +88,8 @@ namespace AutoScale.Tests
                 {
                     var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                     shown.Add(text == null ? box.Text : (string)text.GetValue(box));
-                    box.Close();
+                    if (answer == DialogResult.None) box.Close();
+                    else box.DialogResult = answer;
                 }
             };
             closer.Start();

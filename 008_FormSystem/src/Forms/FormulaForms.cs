@@ -61,6 +61,7 @@ namespace FormSystem.Forms
         private readonly TextBox txtCode, txtName, txtVersion, txtMaterial;
         private readonly NumericUpDown nudScale, nudStep, nudWeight, nudP, nudI, nudD, nudMin, nudMax;
         private readonly CheckBox chkLowMixer;
+        private readonly bool highLowMixer, constantTemp;
         private DataTable entries, process, routing;
 
         public frm_Formula(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages, Dictionary<string, string> dicLoginUser)
@@ -91,7 +92,8 @@ namespace FormSystem.Forms
             dgvProcess = Grid("dgvProcess", 25F);
             dgvProcess.ReadOnly = false;
             cbAction = Field("动作", new ComboBox { Name = "cbAction", DropDownStyle = ComboBoxStyle.DropDownList }, 140);
-            chkLowMixer = Field(null, new CheckBox { Name = "chkLowMixer", Text = "低速机", Visible = Setting("HighLowMixerConfig") != null && Common.Mtd.UseHighMixerControl }, 70);
+            highLowMixer = Setting("HighLowMixerConfig") != null && Common.Mtd.UseHighMixerControl;
+            chkLowMixer = Field(null, new CheckBox { Name = "chkLowMixer", Text = "低速机", Visible = highLowMixer }, 70);
             chkLowMixer.CheckedChanged += (s, e) => Try(LoadDetails);
             Button("btnAddProcess", "新增步骤", AddProcess);
             Button("btnDelProcess", "删除步骤", DelProcess);
@@ -101,7 +103,7 @@ namespace FormSystem.Forms
             dgvRouting = Grid("dgvRouting", 25F);
             dgvRouting.ReadOnly = false;
             Button("btnSaveRouting", "保存排料", () => FormulaJob(guid => Formula.SaveBlowdownRouting(routing, dgvRouting)));
-            bool constantTemp = Setting("UseConstantTempMixing") == "Y";
+            constantTemp = Setting("UseConstantTempMixing") == "Y";
             nudP = Field("P", new NumericUpDown { Name = "nudP", DecimalPlaces = 2, Maximum = 10000, Visible = constantTemp }, 60);
             nudI = Field("I", new NumericUpDown { Name = "nudI", DecimalPlaces = 2, Maximum = 10000, Visible = constantTemp }, 60);
             nudD = Field("D", new NumericUpDown { Name = "nudD", DecimalPlaces = 2, Maximum = 10000, Visible = constantTemp }, 60);
@@ -146,10 +148,19 @@ namespace FormSystem.Forms
             string guid = FormulaGuid;
             entries = Formula.GetFormulaEntryParam(Selected(dgvFormula, "FormulaCode"));
             dgvEntry.DataSource = entries;
-            process = Formula.GetProcessEntry(guid, chkLowMixer.Checked ? "1" : "");
+            // With the high/low-speed mixer the tab shows the steps of one of them: HM or LM.
+            process = Formula.GetProcessEntry(guid, !highLowMixer ? "" : chkLowMixer.Checked ? "LM" : "HM");
             dgvProcess.DataSource = process;
             routing = Formula.GetBlowdownRouting(guid);
             dgvRouting.DataSource = routing;
+            if (!constantTemp) return;
+            DataRow temp = Formula.GetFormulaConstantTemperatureParam(guid).AsEnumerable().FirstOrDefault();
+            if (temp == null) return;
+            nudP.Value = Convert.ToDecimal(temp["P"]);
+            nudI.Value = Convert.ToDecimal(temp["I"]);
+            nudD.Value = Convert.ToDecimal(temp["D"]);
+            nudMin.Value = Convert.ToDecimal(temp["MinRotatingSpeed"]);
+            nudMax.Value = Convert.ToDecimal(temp["MaxRotatingSpeed"]);
         }
 
         /// <summary>Runs a change of the chosen formula; the upload tasks follow every change.</summary>
@@ -193,8 +204,9 @@ namespace FormSystem.Forms
             if (FormulaGuid == null) { Message("A0059", "请选择配方"); return; }
             if (Common.Mtd.AllowDeleteFormula == "0") { Message("A0060", "不允许删除配方"); return; }
             FormulaModel fm = Current;
-            bool free = false;
-            if (!Try(() => free = Formula.CanBeDeleteFormula(fm))) return;
+            // With AllowDeleteFormula 2 a formula goes with its work orders and their records.
+            bool free = Common.Mtd.AllowDeleteFormula == "2";
+            if (!free && !Try(() => free = Formula.CanBeDeleteFormula(fm))) return;
             if (!free) { Message("A0053", "使用中，不能删除"); return; }
             if (Confirm("A0054", "确认删除?") && Try(() => Formula.DeleteFormula(fm))) Try(LoadFormulas);
         }
@@ -237,11 +249,24 @@ namespace FormSystem.Forms
             if (Confirm("A0054", "确认删除?")) FormulaJob(guid => Formula.DelFormulaEntry(fem));
         }
 
+        /// <summary>
+        /// A new step after the last (the data access numbers it sn + 1); with the high/low-speed
+        /// mixer a high-mixer step gets its speed, and the low mixer gets its standard feed steps.
+        /// </summary>
         private void AddProcess()
         {
+            if (highLowMixer && chkLowMixer.Checked)
+            {
+                FormulaJob(guid => Formula.AddLowMixerProcess(new FormulaEntryModel { MFormulaGUID = guid }));
+                return;
+            }
             if (cbAction.SelectedValue == null) return;
-            string action = Convert.ToString(cbAction.SelectedValue), sn = ((process == null ? 0 : process.Rows.Count) + 1).ToString();
-            FormulaJob(guid => Formula.AddFormulaProcess(guid, action, sn));
+            string action = Convert.ToString(cbAction.SelectedValue), sn = (process == null ? 0 : process.Rows.Count).ToString();
+            FormulaJob(guid =>
+            {
+                Formula.AddFormulaProcess(guid, action, sn);
+                if (highLowMixer) Formula.UpdateHighLowMixerProcess(new FormulaEntryModel { MFormulaGUID = guid });
+            });
         }
 
         private void DelProcess()
@@ -270,7 +295,16 @@ namespace FormSystem.Forms
             int check = 0;
             if (!Try(() => check = Formula.CheckFormulaProcess(fm))) return;
             if (check != 0) { ProcessRefused(check); return; }
-            FormulaJob(guid => Formula.SaveFormulaProcess(process, dgvProcess));
+            dgvProcess.EndEdit();
+            // With the high/low-speed mixer a step whose feed type (ConfigCode) changed takes that type's action.
+            List<DataRow> switched = !highLowMixer || process == null ? new List<DataRow>() : process.AsEnumerable()
+                .Where(r => r.RowState == DataRowState.Modified && !Equals(r["ConfigCode", DataRowVersion.Original], r["ConfigCode"])).ToList();
+            List<KeyValuePair<string, string>> feeds = switched.Select(r => new KeyValuePair<string, string>(Convert.ToString(r["id"]), Convert.ToString(r["ConfigCode"]))).ToList();
+            FormulaJob(guid =>
+            {
+                Formula.SaveFormulaProcess(process, dgvProcess);
+                foreach (KeyValuePair<string, string> feed in feeds) Formula.SwitchFeedType(feed.Key, feed.Value);
+            });
         }
 
         private void SaveConstantTemp()
@@ -288,18 +322,29 @@ namespace FormSystem.Forms
                 if (dialog.ShowDialog(this) != DialogResult.OK) return;
                 List<FormulaModel> formulas = null;
                 if (!Try(() => formulas = FormulaImport.Read(File.ReadAllLines(dialog.FileName, Encoding.UTF8)))) return;
+                List<string> failed = new List<string>();
                 if (Try(() =>
                 {
                     foreach (FormulaModel fm in formulas)
                     {
                         fm.MachineCode = Common.Mtd.MachineID;
-                        if (Formula.isFormulaExisting(fm)) Formula.UpdateFormulaByImport(fm);
-                        else Formula.AddFormulaByImport(fm);
+                        bool saved;
+                        if (Formula.isFormulaExisting(fm))
+                        {
+                            fm.GUID = Convert.ToString(new dbHelper.DB(ConnStr, DBIP).ExecuteScalar(
+                                "select top 1 [GUID] from t_MFG_Formula where FormulaCode=@Code and (@Integrated=0 or (Corp=@Corp and MachineCode=@MachineCode))",
+                                new System.Data.SqlClient.SqlParameter("@Code", fm.FormulaCode), new System.Data.SqlClient.SqlParameter("@Integrated", Common.Mtd.IntegratedDbMode),
+                                new System.Data.SqlClient.SqlParameter("@Corp", (object)Common.Mtd.BU_Code ?? DBNull.Value), new System.Data.SqlClient.SqlParameter("@MachineCode", (object)Common.Mtd.MachineID ?? DBNull.Value)));
+                            saved = Formula.UpdateFormulaByImport(fm);
+                        }
+                        else saved = Formula.AddFormulaByImport(fm);
+                        if (!saved) failed.Add(fm.FormulaCode);
                     }
                     new D_Mtd(ConnStr, DBIP);
                     D_Mtd.ExecuteUploadTasks();
                 }))
                     Try(LoadFormulas);
+                if (failed.Count > 0) MessageBox.Show(this, LanguageTips("W0172", "执行失败") + ": " + string.Join(", ", failed), Text);
             }
         }
     }

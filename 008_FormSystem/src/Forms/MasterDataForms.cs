@@ -39,6 +39,9 @@ namespace FormSystem.Forms
                 txtPartNo.Text = Selected(dgv, "PartNo");
                 txtPartName.Text = Selected(dgv, "PartName");
                 txtUnits.Text = Selected(dgv, "Units");
+                decimal number;
+                nudBagWeight.Value = decimal.TryParse(Selected(dgv, "UnitBagWeight"), out number) ? number : 0;
+                nudUsefulLife.Value = decimal.TryParse(Selected(dgv, "UsefulLife"), out number) ? number : 0;
                 txtNotes.Text = Selected(dgv, "Notes");
             };
             Load += (s, e) => Reload();
@@ -98,7 +101,8 @@ namespace FormSystem.Forms
             Load += (s, e) => Try(() =>
             {
                 dgv.DataSource = Data.GetBucketMaterials();
-                cbMaterial.Items.AddRange(Data.GetParts().AsEnumerable().Select(r => (object)r.Field<string>("PartNo")).ToArray());
+                cbMaterial.DisplayMember = "PartNo";
+                cbMaterial.DataSource = Data.GetParts();
             });
         }
 
@@ -109,9 +113,12 @@ namespace FormSystem.Forms
             if (dgv.CurrentRow == null) { Message("A0055", "请选择料仓"); return; }
             if (!Required(cbMaterial, "原料")) return;
             bool taken = true;
-            if (!Try(() => taken = new D_TanksConfig(ConnStr, DBIP).IsBucketGroupExist(Selected(dgv, "id"), Selected(dgv, "BucketGroup"), cbMaterial.Text))) return;
+            // The data access compares a group's bins by material number and name ("M01-Carbon").
+            DataRowView part = (DataRowView)cbMaterial.SelectedItem;
+            string partNo = Convert.ToString(part["PartNo"]);
+            if (!Try(() => taken = new D_TanksConfig(ConnStr, DBIP).IsBucketGroupExist(Selected(dgv, "id"), Selected(dgv, "BucketGroup"), partNo + "-" + Convert.ToString(part["PartName"])))) return;
             if (taken) { Message("A0056", "同组料仓已放其他原料"); return; }
-            Set(cbMaterial.Text);
+            Set(partNo);
         }
 
         private void Set(string materialNo)

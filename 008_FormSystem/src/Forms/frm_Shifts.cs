@@ -29,9 +29,11 @@ namespace FormSystem.Forms
             txtNotes = Field("备注", new TextBox { Name = "txtNotes" });
             Button("btnAdd", "新增", AddShift);
             Button("btnDelete", "删除", DeleteShift);
-            Button("btnDefault", "设为默认", () => ShiftJob(guid => Shifts.SetShiftDefault(guid, true)));
-            Button("btnEffect", "生效", () => ShiftJob(guid => Shifts.SetShiftEffect(guid, true)));
-            Button("btnNoEffect", "失效", () => ShiftJob(guid => Shifts.SetShiftEffect(guid, false)));
+            // The data access acts from the state the shift is in: not default (false) becomes the
+            // default; not in effect (false) comes into effect; in effect (true) goes out of it.
+            Button("btnDefault", "设为默认", () => ShiftJob(guid => Shifts.SetShiftDefault(guid, false)));
+            Button("btnEffect", "生效", () => ShiftJob(guid => Shifts.SetShiftEffect(guid, false)));
+            Button("btnNoEffect", "失效", () => ShiftJob(guid => Shifts.SetShiftEffect(guid, true)));
             dgvEntries = Grid("dgvEntries");
             dgvEntries.ReadOnly = false;
             txtShiftName = Field("时段", new TextBox { Name = "txtShiftName" }, 80);
@@ -106,7 +108,7 @@ namespace FormSystem.Forms
             bool exists = true;
             string guid = ShiftGuid;
             if (!Try(() => exists = Shifts.isShiftNameExisting(guid, txtShiftName.Text.Trim()))) return;
-            if (exists) { Message("A0051", "名称已存在"); return; }
+            if (exists) { Message("A0076", "名称已存在"); return; }
             // A slot that ends before it starts runs over midnight: its end counts on the next day.
             bool morrow = end <= start;
             var entry = new AutoScale.Model.ShiftsEntryModel
