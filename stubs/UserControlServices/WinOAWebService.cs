@@ -1,6 +1,7 @@
 // STAND-IN for the client of the vendor's alarm service (a web service these machines cannot
-// reach). It keeps the alarms it is sent and answers "SUC"; it knows the service numbers listed in
-// the OAServiceTags setting on this machine (comma-separated) and no others.
+// reach). It keeps the alarms it is sent and answers "SUC", and refuses ("ERR") none or an alarm of
+// a service number it does not know; it knows the service numbers listed in the OAServiceTags
+// setting on this machine (comma-separated) and no others.
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
@@ -29,9 +30,10 @@ namespace UserControlServices
             return known.Contains(serviceTag) ? 1 : 0;
         }
 
-        /// <summary>Keeps the alarms; "SUC" when they are taken.</summary>
+        /// <summary>Keeps the alarms; "SUC" when they are taken, "ERR" for none or one of an unknown service number.</summary>
         public string SaveAlarmInfo(oaAlarmModel[] alarms)
         {
+            if (alarms == null || alarms.Length == 0 || alarms.Any(a => GetSrvStatus(a.ServiceTag) != 1)) return "ERR";
             lock (Received) Received.AddRange(alarms);
             return "SUC";
         }

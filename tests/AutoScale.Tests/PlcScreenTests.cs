@@ -69,7 +69,7 @@ namespace AutoScale.Tests
         }
 
         [Fact]
-        public void ChannelSwitchArchiveRestoresTheSavedValuesToThePlc()
+        public void ChannelSwitchArchiveAndFactoryDefaultsGoBackToThePlc()
         {
             Screens.OnUiThread(() =>
             {
@@ -91,6 +91,10 @@ namespace AutoScale.Tests
                     SimulatedPlc.Write(channel3, true);
                     Screens.Menu(grid, "tsmiReset");
                     Screens.Until(() => Equals(SimulatedPlc.Read(channel3), false), "the archived value back in the PLC");
+
+                    // The factory defaults that ship with the program: every channel enabled.
+                    Screens.Menu(grid, "tsmiRevert");
+                    Screens.Until(() => Equals(SimulatedPlc.Read(channel3), true), "the default value in the PLC");
                     form.Close();
                 }
             });

@@ -47,6 +47,7 @@ namespace AutoScale.Tests
             var stop = sent.Single(a => a.AlarmCode == "ALM001");
             Assert.Equal(new[] { "急停", "Emergency stop" }, new[] { stop.AlarmMsg, stop.AlarmMsg_EN });
             Assert.Equal("报警2", sent.Single(a => a.AlarmCode == "ALM002").AlarmMsg_EN);
+            Assert.All(sent, a => Assert.Equal("SRV001", a.ServiceTag));
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace AutoScale.SystemConfig
 
         private static Item LoadItem(XElement i)
         {
-            int size = (int?)i.Attribute("Byte") ?? 1;
+            int size = (int?)i.Attribute("Byte") ?? 1, digits = (int?)i.Attribute("DecimalDigit") ?? 0;
             return new Item
             {
                 NodeId = (string)i.Attribute("NodeId"),
@@ -61,14 +61,26 @@ namespace AutoScale.SystemConfig
                 LanguageCode = (string)i.Attribute("LanguageCode"),
                 Type = (string)i.Attribute("Type") ?? string.Empty,
                 Byte = size,
-                DecimalDigit = (int?)i.Attribute("DecimalDigit") ?? 0,
+                DecimalDigit = digits,
                 SamplingInterval = (double?)i.Attribute("SamplingInterval") ?? 1000d,
                 Path = (string)i.Attribute("Path"),
                 MinValue = (double?)i.Attribute("MinValue") ?? 0d,
                 MaxValue = (double?)i.Attribute("MaxValue") ?? 0d,
                 Value = PlcValue((string)i.Attribute("Value"), size),
-                DefaultValue = PlcValue((string)i.Attribute("DefaultValue") ?? (string)i.Attribute("Value"), size)
+                DefaultValue = ShownDefault((string)i.Attribute("DefaultValue"), (string)i.Attribute("Value"), size, digits)
             };
+        }
+
+        /// <summary>
+        /// The value restoring the defaults shows (UCNumericSetting): DefaultValue as written, in
+        /// shown units; without one, the configured Value scaled by its decimals.
+        /// </summary>
+        private static object ShownDefault(string shown, string raw, int size, int digits)
+        {
+            bool bit;
+            if (shown != null) return bool.TryParse(shown, out bit) ? (object)bit : decimal.Parse(shown, CultureInfo.InvariantCulture);
+            object value = PlcValue(raw, size);
+            return value == null || value is bool ? value : (object)(Convert.ToDecimal(value) / (decimal)Math.Pow(10, digits));
         }
 
         /// <summary>A bit as bool, a word as Int16 (Byte 1) or Int32 (Byte 2), as the PLC holds it.</summary>

@@ -117,7 +117,7 @@ namespace AutoScale.Forms.ScaleConfig
         {
             if (SystemState != null && SystemState.Running)
             {
-                MessageBox.Show(LanguageTips("A602", "机台正在运转"));
+                MessageBox.Show(LanguageTips("A0077", "机台正在运转,无法校验"));
                 return;
             }
             dgv.EndEdit();

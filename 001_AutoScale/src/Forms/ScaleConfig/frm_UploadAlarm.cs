@@ -148,12 +148,10 @@ namespace AutoScale.Forms.ScaleConfig
                 {
                     foreach (var item in allItems)
                     {
-                        // ServiceTag is taken from the machine name at load time, so editing the
-                        // service number box later does not change the rows already built.
+                        // ServiceTag is filled with the checked service number when uploading.
                         model.Add(
                             new oaAlarmModel
                             {
-                                ServiceTag = txtPCName.Text.Trim(),
                                 AlarmGroup = item.Name,
                                 AlarmCode = item.LanguageCode,
                                 AlarmMsg = (GlobalParams.dicLanguages["zh-CN"].ContainsKey(item.LanguageCode) && GlobalParams.dicLanguages["zh-CN"][item.LanguageCode] != null ? GlobalParams.dicLanguages["zh-CN"][item.LanguageCode].ToString() : item.Description).Replace("'", ""),
@@ -198,6 +196,7 @@ namespace AutoScale.Forms.ScaleConfig
                 }
 
                 oaAlarmModel[] models = model.ToArray();
+                foreach (oaAlarmModel alarm in models) alarm.ServiceTag = SrvTag;
 
                 // Sends all rows in one call; the reply text decides success.
                 string value = oaWS.SaveAlarmInfo(models);
