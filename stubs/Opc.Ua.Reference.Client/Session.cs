@@ -80,10 +80,7 @@ namespace Opc.Ua.Reference.Client
     {
         public OpcuaSession(IOpcuaConfig config, Server server, string sessionName) : base(config, server)
         {
-            SessionName = sessionName;
         }
-
-        public string SessionName { get; private set; }
     }
 
     /// <summary>A session over the maker's other transport (CommType 0 and 10 up).</summary>

@@ -41,9 +41,7 @@ namespace AutoScale.Tests
 
         private static CustomMachine Build(Func<Dictionary<string, string>, List<Server>, RedisService.RedisServices, Dictionary<int, Dictionary<string, string>>, Dictionary<string, Hashtable>, CustomMachine> kind, Dictionary<string, string> config = null)
         {
-            var machine = kind(config ?? Config(), Servers, global::AutoScale.SystemConfig.OPCServers.RedisServices, new Dictionary<int, Dictionary<string, string>>(), new Dictionary<string, Hashtable>());
-            Thread.Sleep(300);
-            return machine;
+            return kind(config ?? Config(), Servers, global::AutoScale.SystemConfig.OPCServers.RedisServices, new Dictionary<int, Dictionary<string, string>>(), new Dictionary<string, Hashtable>());
         }
 
         private static string Tag(int server, string group, string name)

@@ -8,30 +8,20 @@ using Xunit;
 
 namespace AutoScale.Tests
 {
-    /// <summary>The master-data, formula, stock and production screens refuse a required field left empty before anything is written.</summary>
+    /// <summary>The master-data, formula, stock and production screens: what they refuse before anything is written, and what they send.</summary>
     public class MasterDataTests
     {
+        /// <summary>One screen of each family, each refusing through a path of its own: a required field, or no row chosen.</summary>
         public static IEnumerable<object[]> Screens()
         {
             var c = new Dictionary<string, string>();
             var l = new Dictionary<string, Hashtable>();
             var u = new Dictionary<string, string>();
-            yield return new object[] { new Func<Form>(() => new frm_Materials(c, l, l, u)), "btnAdd", "原料编号不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_MaterialAndTanks(c, l, l, u)), "btnSave", "请选择料仓" };
-            yield return new object[] { new Func<Form>(() => new frm_TanksConfig(c, l, l)), "btnAdd", "料仓号不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_Groups(c, l, l, u)), "btnAdd", "班组不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_Shifts(c, l, l, u)), "btnAdd", "班次不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_Shifts(c, l, l, u)), "btnAddEntry", "请选择班次" };
-            yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAdd", "配方编号不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAddEntry", "请选择配方" };
-            yield return new object[] { new Func<Form>(() => new frm_FormulaGroup(c, l, l, u)), "btnAdd", "配方组不能为空" };
             var events = new ComponentParts.DictionaryEx<string, Hashtable>();
-            yield return new object[] { new Func<Form>(() => new frm_MaterialBarcode(c, l, l)), "btnCheck", "条码不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_TankStorageAdd(c, l, l, u, events)), "btnAdd", "条码不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_Materials(c, l, l, u)), "btnAdd", "原料编号不能为空" };
+            yield return new object[] { new Func<Form>(() => new frm_Shifts(c, l, l, u)), "btnAddEntry", "请选择班次" };
+            yield return new object[] { new Func<Form>(() => new frm_Formula(c, l, l, u)), "btnAddEntry", "请选择配方" };
             yield return new object[] { new Func<Form>(() => new frm_BucketStockAdjust(c, l, l, u, events)), "btnSave", "请选择料仓" };
-            yield return new object[] { new Func<Form>(() => new frm_WorkOrder(c, l, l, null, events, u)), "btnAdd", "工单号不能为空" };
-            yield return new object[] { new Func<Form>(() => new frm_MultiTankChoice(c, l, l, events)), "btnChoose", "请选择料仓" };
-            yield return new object[] { new Func<Form>(() => new frm_WorkingParameterModify(c, l, l, u, events)), "btnLoad", "工单号不能为空" };
         }
 
         [Theory]

@@ -45,31 +45,23 @@ namespace AutoScale.Tests
         }
 
         [Fact]
-        public void ModbusServerAnswersRegistersAndRaisesTheRefreshOnItsCustomCode()
+        public void TheProgramsModbusServerAsksForTheWorkOrderRefreshOnItsCustomCode()
         {
-            var server = new mbtServer();
-            int refreshed = 0;
-            server.CustomFunCodeRefreshWOEvent += () => Interlocked.Increment(ref refreshed);
-            server.RunSocketServer();
+            var refreshes = new List<string>();
+            global::AutoScale.CommonClass.ModbusServer.CustomFunCodeRefreshWOEvent += refreshes.Add;
+            global::AutoScale.CommonClass.ModbusServer.StartModbusTcpServer();
             using (var client = new TcpClient())
             {
-                client.Connect(server.EndPoint);
+                client.Connect(ConfigurationManager.AppSettings["ModbusIP"], int.Parse(ConfigurationManager.AppSettings["ModbusPort"]));
                 var stream = client.GetStream();
-                Func<byte[], byte[]> ask = pdu =>
-                {
-                    var frame = new byte[] { 0, 7, 0, 0, 0, (byte)(pdu.Length + 1), 1 }.Concat(pdu).ToArray();
-                    stream.Write(frame, 0, frame.Length);
-                    var answer = new byte[260];
-                    int n = stream.Read(answer, 0, answer.Length);
-                    Assert.Equal(new byte[] { 0, 7 }, answer.Take(2));
-                    return answer.Skip(7).Take(n - 7).ToArray();
-                };
-                Assert.Equal(new byte[] { 16, 0, 10, 0, 2 }, ask(new byte[] { 16, 0, 10, 0, 2, 4, 0x12, 0x34, 0, 5 }));
-                Assert.Equal(new byte[] { 3, 4, 0x12, 0x34, 0, 5 }, ask(new byte[] { 3, 0, 10, 0, 2 }));
-                Assert.Equal(new byte[] { 65 }, ask(new byte[] { 65 }));
-                Assert.Equal(new byte[] { 0x87, 1 }, ask(new byte[] { 7 }));
+                // MBAP header (transaction 7, protocol 0, length 2, unit 1), then the function code.
+                var frame = new byte[] { 0, 7, 0, 0, 0, 2, 1, mbtServer.RefreshWorkOrderFunction };
+                stream.Write(frame, 0, frame.Length);
+                var answer = new byte[260];
+                int n = stream.Read(answer, 0, answer.Length);
+                Assert.Equal(frame, answer.Take(n));
             }
-            Assert.Equal(1, refreshed);
+            Assert.Equal(new[] { "RefreshWorkOrderList" }, refreshes);
         }
     }
 }

@@ -51,10 +51,25 @@ namespace AutoScale.Tests
         }
 
         [Fact]
-        public void DataClearDoesNothingWithoutVerifyCapacity()
+        public void DataClearChecksTheDatabaseSizeOnlyWithVerifyCapacity()
         {
-            Assert.Null(new SystemSettings.Class.DataClear(new Dictionary<string, string>(), null, null).Action(""));
-            Assert.Null(new SystemSettings.Class.DataClear(new Dictionary<string, string> { { "VerifyCapacity", "" } }, null, null).Action(""));
+            var sent = new List<string>();
+            System.Action<string> record = sql => { sent.Add(sql); throw new System.InvalidOperationException("no database here"); };
+            var db = new Dictionary<string, string> { { "connstring", "Data Source=nowhere" }, { "DBIP", "nowhere" } };
+            dbHelper.DB.Sending += record;
+            try
+            {
+                Assert.Null(new SystemSettings.Class.DataClear(new Dictionary<string, string>(db), null, null).Action(""));
+                Assert.Null(new SystemSettings.Class.DataClear(new Dictionary<string, string>(db) { { "VerifyCapacity", "" } }, null, null).Action(""));
+                Assert.Empty(sent);
+                // With a limit the size is asked first; without a database nothing is deleted.
+                Assert.Null(new SystemSettings.Class.DataClear(new Dictionary<string, string>(db) { { "VerifyCapacity", "500,30" } }, null, null).Action(""));
+                Assert.Contains("sysfiles", Assert.Single(sent));
+            }
+            finally
+            {
+                dbHelper.DB.Sending -= record;
+            }
         }
     }
 }
