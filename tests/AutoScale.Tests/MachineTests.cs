@@ -339,8 +339,9 @@ namespace AutoScale.Tests
             foreach (int mixer in new[] { 21, 22 })
                 foreach (string name in new[] { "Start", "Reset" }) SimulatedPlc.Write(Tag(mixer, "MixerCommand", name), false);
             SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), true);
+            foreach (int mixer in new[] { 21, 22 }) SimulatedPlc.Write(Tag(mixer, "MixerState", "Auto"), true);
             var machine = Build((c, s, r, a, l) => new TwoHMixerMachine(c, s, r, a, l));
-            Until(() => machine.SystemState.Auto, "the PLC's state");
+            Until(() => machine.SystemState.Auto && machine.MixerMachine1.MixerProperty.Auto && machine.MixerMachine2.MixerProperty.Auto, "the PLCs' states");
 
             machine.Pause(true);
             machine.Restart(false);

@@ -385,9 +385,6 @@ namespace ControllerLib.Business.Component
             byHand?.Fill(Section(CurrentWorkOrder.FormulaDetailModels.Where(l => l.ScaleNo == 0).ToList(), true));
             RefreshWorkOrder?.Invoke(CurrentWorkOrder);
             RefreshScaleMetering?.Invoke(metering);
-            bool nothingToWeigh;
-            lock (weighing) nothingToWeigh = weighing.Count == 0;
-            if (nothingToWeigh) BatchComplete();
         }
 
         /// <summary>
