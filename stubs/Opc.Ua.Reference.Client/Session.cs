@@ -144,6 +144,7 @@ namespace Opc.Ua.Reference.Client
         private readonly List<Item> items;
         private readonly ReceiveEvent.DataChangeEventHandler onDataChange;
         private readonly System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+        private System.Threading.Tasks.Task delivered = System.Threading.Tasks.Task.FromResult(0);
 
         protected Subscription(IOpcuaSession session, List<Item> items, string subscriptionName, ReceiveEvent.DataChangeEventHandler onDataChange)
         {
@@ -156,8 +157,18 @@ namespace Opc.Ua.Reference.Client
             owner?.Subscriptions.Add(this);
             SimulatedPlc.Add(this);
             // As an OPC UA subscription does, the first notification carries every item's value.
-            Item[] first = SimulatedPlc.Fill(this.items.Select(i => i.Copy()).ToArray());
-            SimulatedPlc.Raise(context, () => onDataChange?.Invoke(first, Name));
+            Notify(SimulatedPlc.Fill(this.items.Select(i => i.Copy()).ToArray()));
+        }
+
+        /// <summary>Calls back later, in the order the changes came: on the subscribing screen's thread, or one after another on worker threads.</summary>
+        private void Notify(Item[] values)
+        {
+            if (context != null)
+            {
+                SimulatedPlc.Raise(context, () => onDataChange?.Invoke(values, Name));
+                return;
+            }
+            lock (items) delivered = delivered.ContinueWith(t => onDataChange?.Invoke(values, Name));
         }
 
         public string Name { get; private set; }
@@ -169,8 +180,7 @@ namespace Opc.Ua.Reference.Client
 
         internal void Changed(string nodeId)
         {
-            Item[] changed = SimulatedPlc.Fill(items.Where(i => i.NodeId == nodeId).Select(i => i.Copy()).ToArray());
-            SimulatedPlc.Raise(context, () => onDataChange?.Invoke(changed, Name));
+            Notify(SimulatedPlc.Fill(items.Where(i => i.NodeId == nodeId).Select(i => i.Copy()).ToArray()));
         }
     }
 
