@@ -1,5 +1,5 @@
 // STAND-IN for the maker's PLC client library: sessions, groups and subscriptions over the
-// simulated PLC (SimulatedPlc.cs). Answers arrive later, on the asking screen's thread or a worker thread.
+// simulated PLC (SimulatedPlc.cs). Answers arrive later, in order, on the asking screen's thread or a worker thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +47,8 @@ namespace Opc.Ua.Reference.Client
         public Server Server { get; private set; }
         internal bool Disposed { get; private set; }
         internal readonly List<Subscription> Subscriptions = new List<Subscription>();
+        /// <summary>The session's reads and writes, applied and answered in the order they were made.</summary>
+        internal readonly Sequence Answers = new Sequence();
 
         public event ReceiveEvent.SessionEventArgs ConnectComplete;
 
@@ -113,7 +115,7 @@ namespace Opc.Ua.Reference.Client
         public void AsyncRead(Item[] items, object requestHandle)
         {
             if (session.Disposed) return;
-            SimulatedPlc.Raise(() =>
+            session.Answers.Add(System.Threading.SynchronizationContext.Current, () =>
             {
                 Item[] values = SimulatedPlc.Fill(items ?? new Item[0]);
                 AsyncReadComplete?.Invoke(values, requestHandle);
@@ -125,7 +127,7 @@ namespace Opc.Ua.Reference.Client
             if (session.Disposed) return;
             Item[] written = (items ?? new Item[0]).Where(i => i != null).ToArray();
             object[] values = written.Select(i => i.Value).ToArray();
-            SimulatedPlc.Raise(() =>
+            session.Answers.Add(System.Threading.SynchronizationContext.Current, () =>
             {
                 for (int i = 0; i < written.Length; i++)
                 {
@@ -144,7 +146,7 @@ namespace Opc.Ua.Reference.Client
         private readonly List<Item> items;
         private readonly ReceiveEvent.DataChangeEventHandler onDataChange;
         private readonly System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
-        private System.Threading.Tasks.Task delivered = System.Threading.Tasks.Task.FromResult(0);
+        private readonly Sequence delivered = new Sequence();
 
         protected Subscription(IOpcuaSession session, List<Item> items, string subscriptionName, ReceiveEvent.DataChangeEventHandler onDataChange)
         {
@@ -155,20 +157,14 @@ namespace Opc.Ua.Reference.Client
             Session owner = session as Session;
             if (owner != null && owner.Disposed) return;
             owner?.Subscriptions.Add(this);
-            SimulatedPlc.Add(this);
-            // As an OPC UA subscription does, the first notification carries every item's value.
-            Notify(SimulatedPlc.Fill(this.items.Select(i => i.Copy()).ToArray()));
+            // As an OPC UA subscription does, the first notification carries every item's value, before any change.
+            SimulatedPlc.Add(this, () => Notify(SimulatedPlc.Fill(this.items.Select(i => i.Copy()).ToArray())));
         }
 
-        /// <summary>Calls back later, in the order the changes came: on the subscribing screen's thread, or one after another on worker threads.</summary>
+        /// <summary>Calls back later, one after another in the order the changes came, on the subscribing screen's thread or a worker thread.</summary>
         private void Notify(Item[] values)
         {
-            if (context != null)
-            {
-                SimulatedPlc.Raise(context, () => onDataChange?.Invoke(values, Name));
-                return;
-            }
-            lock (items) delivered = delivered.ContinueWith(t => onDataChange?.Invoke(values, Name));
+            delivered.Add(context, () => onDataChange?.Invoke(values, Name));
         }
 
         public string Name { get; private set; }

@@ -55,11 +55,10 @@ namespace Opc.Ua.Reference.Client
 
         /// <summary>
         /// Sets the tag, converted to the type it already holds, and calls the subscriptions that
-        /// watch it when the value changed.
+        /// watch it when the value changed (each change queued before the next write).
         /// </summary>
         public static void Write(string nodeId, object value)
         {
-            Subscription[] notify;
             lock (locker)
             {
                 object old;
@@ -68,14 +67,18 @@ namespace Opc.Ua.Reference.Client
                     value = Convert.ChangeType(value, old.GetType());
                 tags[nodeId] = value;
                 if (Equals(old, value)) return;
-                notify = subscriptions.Where(s => s.Watches(nodeId)).ToArray();
+                foreach (Subscription s in subscriptions.Where(s => s.Watches(nodeId)).ToArray()) s.Changed(nodeId);
             }
-            foreach (Subscription s in notify) s.Changed(nodeId);
         }
 
-        internal static void Add(Subscription subscription)
+        /// <summary>Adds the subscription and queues its first values before any later change.</summary>
+        internal static void Add(Subscription subscription, Action first)
         {
-            lock (locker) subscriptions.Add(subscription);
+            lock (locker)
+            {
+                subscriptions.Add(subscription);
+                first();
+            }
         }
 
         internal static void Remove(Subscription subscription)
@@ -110,6 +113,46 @@ namespace Opc.Ua.Reference.Client
         {
             if (context != null) context.Post(o => callback(), null);
             else Task.Run(callback);
+        }
+    }
+
+    /// <summary>
+    /// Runs callbacks one at a time in the order they were added, each on the context it was
+    /// added with (a screen's thread) or, without one, on a worker thread.
+    /// </summary>
+    internal sealed class Sequence
+    {
+        private readonly Queue<KeyValuePair<SynchronizationContext, Action>> pending = new Queue<KeyValuePair<SynchronizationContext, Action>>();
+        private bool running;
+
+        internal void Add(SynchronizationContext context, Action callback)
+        {
+            lock (pending)
+            {
+                pending.Enqueue(new KeyValuePair<SynchronizationContext, Action>(context, callback));
+                if (running) return;
+                running = true;
+            }
+            Run(context);
+        }
+
+        private void Run(SynchronizationContext context)
+        {
+            SimulatedPlc.Raise(context, () =>
+            {
+                while (true)
+                {
+                    Action next;
+                    lock (pending)
+                    {
+                        if (pending.Count == 0) { running = false; return; }
+                        if (pending.Peek().Key != context) { Run(pending.Peek().Key); return; }
+                        next = pending.Dequeue().Value;
+                    }
+                    try { next(); }
+                    catch { Run(context); throw; }
+                }
+            });
         }
     }
 }
