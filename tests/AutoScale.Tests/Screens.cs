@@ -15,8 +15,15 @@ namespace AutoScale.Tests
     {
         private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
 
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
         static Screens()
         {
+            // The X server resets when its last client leaves, and a screen that connects during the
+            // reset can't open the display (the drawing library connects and leaves just before the
+            // first screen does): the tests hold one connection for the whole run.
+            for (int i = 0; i < 50 && XOpenDisplay(IntPtr.Zero) == IntPtr.Zero; i++) Thread.Sleep(100);
             // Mono's Windows Forms serves each control on the thread that made it: every screen of
             // the tests lives on this one thread, which keeps serving the PLC's late answers.
             var ui = new Thread(() =>
