@@ -245,13 +245,16 @@ namespace AutoScale.Tests
         private static List<string> Produce(Action<ScheduledMachine> afterStart, params WorkOrderModel[] schedule)
         {
             SimulatedPlc.Write(Tag(100, "SystemState", "Auto"), true);
-            using (new PlayedPlc(ScalePipelineTests.Plc(1)))
+            using (var plc = new PlayedPlc(ScalePipelineTests.Plc(1)))
             using (var machine = new ScheduledMachine(Config("P", "N")))
             {
                 Until(() => machine.SystemState.Auto, "the main PLC's state");
                 foreach (WorkOrderModel order in schedule) machine.Schedule.Enqueue(order);
+                // What follows the start acts during the first batch, as an operator's click does.
+                plc.Held = true;
                 machine.SystemStart();
                 afterStart(machine);
+                plc.Held = false;
                 Until(() => !machine.SystemState.Running, "the machine to stop");
                 Assert.Null(machine.CurrentWorkOrder.WorkOrderNo);
                 return machine.HostScales[0].WeighingRealTimeValues.Select(r => r.WorkOrderNo + "/" + r.Batch).ToList();

@@ -165,6 +165,8 @@ namespace AutoScale.Tests
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
         public int Asks;
         public readonly List<object> Sequences = new List<object>();
+        /// <summary>While set, a run channel is not weighed yet.</summary>
+        public volatile bool Held;
         private readonly IOpcuaSession watch;
 
         public PlayedPlc(Server scalePlc)
@@ -183,7 +185,7 @@ namespace AutoScale.Tests
                     bool start = Equals(SimulatedPlc.Read(ScalePipelineTests.AskStart), true), complete = Equals(SimulatedPlc.Read(ScalePipelineTests.AskComplete), true);
                     if (start && !complete) { Interlocked.Increment(ref Asks); SimulatedPlc.Write(ScalePipelineTests.AskComplete, true); }
                     if (!start && complete) SimulatedPlc.Write(ScalePipelineTests.AskComplete, false);
-                    if (Equals(SimulatedPlc.Read(runStart), true))
+                    if (!Held && Equals(SimulatedPlc.Read(runStart), true))
                     {
                         // The channel runs the sequence written last.
                         short seq = (short)SimulatedPlc.Read(sequence);
