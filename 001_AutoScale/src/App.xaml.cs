@@ -65,7 +65,7 @@ namespace AutoScale
                     {
                         // The assembly location may use forward slashes, so they are turned into
                         // backslashes before it is compared with the process module path.
-                        if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                        if (System.Reflection.Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                         {
                             System.Windows.MessageBox.Show("程序已打开", "P", MessageBoxButton.OK, MessageBoxImage.Hand);
                             // Environment.Exit ends the process at once, without going back
@@ -108,14 +108,16 @@ namespace AutoScale
                     GlobalParams.SQLServerStart();
                 }
                 // StartupUri is set last and only when nothing above threw. If any step throws,
-                // the catch below only logs, no main window is opened, and the loading window
-                // stays up.
+                // the catch below logs it, shows the message and ends the process, as the dongle
+                // check does, since no main window can open.
                 Current.StartupUri = new Uri("MainWindow.xaml", UriKind.RelativeOrAbsolute);
             }
             catch (Exception ex)
             {
                 //记录错误日志
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.OS);
+                System.Windows.MessageBox.Show(ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Hand);
+                Environment.Exit(0);
             }
         }
 

@@ -577,12 +577,11 @@ namespace AutoScale
                             {
                                 p_WorkOrderlist.DataContext = CustomMachine.ScheduleModels;
                                 // Column 3 appears only on multi-line setups, and column 2 only
-                                // when ExistLotNo is "Y". This indexer throws if ExistLotNo is not
-                                // configured.
+                                // when ExistLotNo is "Y"; a missing ExistLotNo keeps it hidden.
                                 if (MachineAttribute.Lines.Count() > 1)
                                     p_WorkOrderlist.Columns[3].Visibility = Visibility.Visible;
 
-                                if (GlobalParams.dicConfig["ExistLotNo"] == "Y")
+                                if (GlobalParams.dicConfig.ContainsKey("ExistLotNo") && GlobalParams.dicConfig["ExistLotNo"] == "Y")
                                     p_WorkOrderlist.Columns[2].Visibility = Visibility.Visible;
                             }
                             if (p_BucketStock != null)

@@ -105,14 +105,17 @@ namespace AutoScale
                             {
                                 if (Mtd.LogoutSecondsDefault == 0)
                                 {
-                                    MenuClick(menuItemLogout);
+                                    // The logout rebuilds the menu and the display, so it runs on
+                                    // the window's thread.
+                                    Dispatcher.Invoke(new Action(() => MenuClick(menuItemLogout)));
                                 }
                                 // The counter ticks once per second and is never clamped, so
                                 // logout fires only on the tick where it equals exactly zero.
                                 // MenuClick resets it to Mtd.LogoutSeconds on every menu action,
                                 // including this logout, so the countdown starts over after each
-                                // automatic logout.
-                                Mtd.LogoutSecondsDefault--;
+                                // automatic logout. The decrement is atomic, so a reset made at
+                                // the same moment on the UI thread is not lost.
+                                Interlocked.Decrement(ref Mtd.LogoutSecondsDefault);
                                 Thread.Sleep(1000);
                             }
                         }

@@ -68,6 +68,19 @@ namespace AutoScale.Tests
         }
 
         [Fact]
+        public void BaseConfigStoresEachScaleAtItsOwnPlace()
+        {
+            Screens.OnUiThread(() =>
+            {
+                var dicConfig = new Dictionary<string, string> { { "ScaleType", "PPL" } };
+                EditAndSave(new BaseConfig(dicConfig, new ConfigModel()), f => Find<CheckBox>(f, "cbselect_2").Checked = false);
+
+                // A letter's place names its scale: "PL" would reload as a liquid deputy scale.
+                Assert.Equal("P", dicConfig["ScaleType"]);
+            });
+        }
+
+        [Fact]
         public void OtherConfigWritesTheMqttServerToMqttIni()
         {
             Screens.OnUiThread(() =>

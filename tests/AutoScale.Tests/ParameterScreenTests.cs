@@ -115,6 +115,30 @@ namespace AutoScale.Tests
         }
 
         [Fact]
+        public void MixerParametersSayAValueTooLargeForThePlcAndArchiveNothing()
+        {
+            string mixingTime = Tag(20, "ScaleParameter", "MixingTime");
+            SimulatedPlc.Write(mixingTime, (short)120);
+            System.IO.File.Delete(Common.Mtd.FilePathDeviceParameters);
+            AutoScale.Tests.Screens.OnUiThread(() =>
+            {
+                using (Form form = new frm_DeviceParameterSetting(Config(), Languages, new Dictionary<string, Hashtable>(), null, new OpcuaConfig(), null, null))
+                {
+                    form.Show();
+                    var grid = AutoScale.Tests.Screens.Find<DataGridView>(Panel<UCDeviceHLMixer>(form), "dgv");
+                    AutoScale.Tests.Screens.Until(() => grid.Rows.Count > 0 && Convert.ToDouble(grid.Rows[0].Cells["IOValue"].Value) == 120d, "the mixing time read");
+
+                    grid.Rows[0].Cells["IOValue"].Value = 40000d;
+                    var shown = AutoScale.Tests.Screens.MessageBoxes(() => AutoScale.Tests.Screens.Menu(grid, "tsmiSave"));
+                    Assert.NotEmpty(shown);
+                    Assert.False(System.IO.File.Exists(Common.Mtd.FilePathDeviceParameters));
+                    Assert.Equal((short)120, SimulatedPlc.Read(mixingTime));
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void ScaleCheckPassesAWeightInsideTheToleranceAndFailsOneOutside()
         {
             SimulatedPlc.Write(Tag(1, "ManualMode", "Weight"), 2040);

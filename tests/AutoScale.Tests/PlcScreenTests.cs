@@ -101,11 +101,11 @@ namespace AutoScale.Tests
         }
 
         [Fact]
-        public void DeviceScaleRefusesAStabilityTimeBelowTwoSecondsAndWritesNothing()
+        public void DeviceScaleRefusesAStabilityTimeBelowTwoSecondsAndWritesTwoDecimalsExactly()
         {
             Screens.OnUiThread(() =>
             {
-                Item stability = Tag(100, "ScaleParameter", 3);
+                Item stability = Tag(100, "ScaleParameter", 3), target = Tag(100, "ScaleParameter", 1);
                 SimulatedPlc.Write(stability.NodeId, (short)3);
                 using (var form = new frm_ChannelSwitchEnable(Config(), Languages(), new Dictionary<string, Hashtable>(), null))
                 {
@@ -122,6 +122,11 @@ namespace AutoScale.Tests
 
                     Assert.Contains("计量稳定时间不能小于2秒", shown);
                     Assert.Equal((short)3, SimulatedPlc.Read(stability.NodeId));
+
+                    grid.Rows[Row(grid, 3)].Cells["IOValue"].Value = 3;
+                    Screens.Edit(grid, Row(grid, 1), "IOValue", 0.29);
+                    Screens.Menu(grid, "tsmiSave");
+                    Screens.Until(() => Equals(SimulatedPlc.Read(target.NodeId), 29), "0.29 kg written as 29 hundredths");
                     form.Close();
                 }
             });

@@ -40,9 +40,8 @@ namespace AutoScale.CommonClass
                 //加载忽略注释的配置文件
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreComments = true;
-                XmlReader reader = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\ScaleSetting.xml", settings);
-
-                xDoc.Load(reader);
+                using (XmlReader reader = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\ScaleSetting.xml", settings))
+                    xDoc.Load(reader);
                 XmlElement xElem = xDoc.DocumentElement;
                 XmlNodeList xNodeL = xElem.GetElementsByTagName("MonitorScalesF");
                 xDoc = null;
@@ -82,9 +81,8 @@ namespace AutoScale.CommonClass
                 //加载忽略注释的配置文件
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreComments = true;
-                XmlReader reader = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\ScaleSetting.xml", settings);
-
-                xDoc.Load(reader);
+                using (XmlReader reader = XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\ScaleSetting.xml", settings))
+                    xDoc.Load(reader);
                 XmlElement xElem = xDoc.DocumentElement;
                 XmlNodeList xNodeL = xElem.GetElementsByTagName("ScreenScales");
                 xDoc = null;

@@ -268,13 +268,13 @@ namespace AutoScale.Forms.MachineConfig
             if (dicConfig.Keys.Contains("BU_Code")) dicConfig["BU_Code"] = txtBU_Code.Text;
             if (dicConfig.Keys.Contains("CommType")) dicConfig["CommType"] = cbCommType.SelectedValue.ToString();
             if (dicConfig.Keys.Contains("Language")) dicConfig["Language"] = cbLanguage.Text;
-            // Each checked scale adds one letter, L for liquid and P otherwise, and an unchecked
-            // scale adds nothing. Example: main and liquid checked, main not marked liquid, gives
-            // "PL".
+            // Each checked scale adds one letter, L for liquid and P otherwise. A letter's position
+            // names its scale, so a scale counts only when the scales before it are checked too.
+            // Example: main and deputy checked, deputy marked liquid, gives "PL".
             if (dicConfig.Keys.Contains("ScaleType")) dicConfig["ScaleType"] = string.Format("{0}{1}{2}"
                 , cbselect_1.Checked ? (cbselect_1_L.Checked ? "L" : "P") : ""
-                , cbselect_2.Checked ? (cbselect_2_L.Checked ? "L" : "P") : ""
-                , cbselect_3.Checked ? "L" : "");
+                , cbselect_1.Checked && cbselect_2.Checked ? (cbselect_2_L.Checked ? "L" : "P") : ""
+                , cbselect_1.Checked && cbselect_2.Checked && cbselect_3.Checked ? "L" : "");
             if (dicConfig.Keys.Contains("MiddleBucket")) dicConfig["MiddleBucket"] = string.Format("{0}{1}{2}"
                 , cbHostMiddleBucket.Checked ? "Y" : "N"
                 , cbDeputyMiddleBucket.Checked ? "Y" : "N"

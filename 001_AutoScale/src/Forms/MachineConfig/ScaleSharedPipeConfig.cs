@@ -33,13 +33,12 @@ namespace AutoScale.Forms.MachineConfig
                 System.Xml.XmlDocument xd = new System.Xml.XmlDocument();
                 System.Xml.XmlReaderSettings settings = new System.Xml.XmlReaderSettings();
                 settings.IgnoreComments = true;//忽略文档里面的注释 
-                System.Xml.XmlReader reader = System.Xml.XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\BucketService.xml", settings);
-                xd.Load(reader);
+                // The reader closes as soon as the document is loaded, or when loading fails, so
+                // the file is never left open.
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\BucketService.xml", settings))
+                    xd.Load(reader);
                 System.Xml.XmlElement root = xd.DocumentElement;
                 System.Xml.XmlNodeList elemList = root.GetElementsByTagName("DeviceService");
-                // The document is already fully loaded, so the reader can close before the nodes
-                // are walked.
-                reader.Close();
                 // If several DeviceService elements carry IP, the last one wins. If none does, the
                 // box stays empty.
                 foreach (System.Xml.XmlNode node in elemList)
@@ -68,12 +67,12 @@ namespace AutoScale.Forms.MachineConfig
                 System.Xml.XmlDocument xd = new System.Xml.XmlDocument();
                 System.Xml.XmlReaderSettings settings = new System.Xml.XmlReaderSettings();
                 settings.IgnoreComments = true;//忽略文档里面的注释 
-                System.Xml.XmlReader reader = System.Xml.XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\BucketService.xml", settings);
-                xd.Load(reader);
+                // Closing the reader after the load, or when it fails, releases the file before
+                // Save writes to the same path.
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(AppDomain.CurrentDomain.BaseDirectory + "\\BucketService.xml", settings))
+                    xd.Load(reader);
                 System.Xml.XmlElement root = xd.DocumentElement;
                 System.Xml.XmlNodeList elemList = root.GetElementsByTagName("DeviceService");
-                // Closing here releases the file before Save writes to the same path.
-                reader.Close();
                 foreach (System.Xml.XmlNode node in elemList)
                 {
                     System.Xml.XmlElement element = (System.Xml.XmlElement)node;

@@ -262,6 +262,8 @@ namespace AutoScale.Forms.Manual
                 if (intBucketStatus == 0 && string.IsNullOrWhiteSpace(strBucketStatus) && strBucketStatus != BucketChannel.BucketChannel)
                 {
                     ScaleChannelController.SetScaleBucketStatus(BucketChannel.BucketChannel, (int)this.ScaleProperty.ScaleType, 10);
+                    // Set before the wait starts, so an exit that comes first still cancels it.
+                    this.IsBucektJudgment = true;
                     AskBucketDelegate DelegateAskBucket = new AskBucketDelegate(AskBucket);
                     IAsyncResult ir = DelegateAskBucket.BeginInvoke(BucketChannel, AskBucketCompleteCallback, null);
                 }
@@ -276,11 +278,11 @@ namespace AutoScale.Forms.Manual
         /// Runs on a pool thread and has two phases. First it keeps writing the request (status 10)
         /// until a read-back shows this channel owns the bucket at status 10. Then it polls until
         /// the controller answers with 20 or 30. Both loops poll every 50 ms and have no timeout.
-        /// Either loop ends early if IsBucektJudgment is cleared, as OffButtonStatus does.
+        /// Either loop ends early if IsBucektJudgment is cleared, as OffButtonStatus does, and a
+        /// wait cleared in the first loop does not start the second.
         /// </summary>
         private BucketChannelModel AskBucket(BucketChannelModel BucketChannel)
         {
-            this.IsBucektJudgment = true;
             try
             {
                 if (BucketChannel != null)
@@ -296,7 +298,7 @@ namespace AutoScale.Forms.Manual
                                 string strBucketStatus;
                                 int intBucketStatus = ScaleChannelController.GetScaleBucketStatus((int)this.ScaleProperty.ScaleType, out strBucketStatus);
                                 if (strBucketStatus == BucketChannel.BucketChannel && intBucketStatus == 10)
-                                    this.IsBucektJudgment = false;
+                                    break;
                             }
                             Thread.Sleep(50);
                         }
@@ -305,9 +307,7 @@ namespace AutoScale.Forms.Manual
                             Common.Log.GetIns().WriteErrorLog(ex);
                         }
                     }
-                    // Sets the flag again so the second loop runs. If OffButtonStatus clears the
-                    // flag between the two loops, this line sets it back and the wait goes on.
-                    this.IsBucektJudgment = true;
+                    // The flag is still set unless OffButtonStatus cleared it, which ends the wait.
                     while (this.IsBucektJudgment)
                     {
                         try
@@ -513,10 +513,11 @@ namespace AutoScale.Forms.Manual
         #region 退出
 
         /// <summary>
-        /// On exit, every item with a handle below 200 is written as false. That includes 117 and
-        /// 118, which are written as false like the valves. The 500 ms pause gives the asynchronous
-        /// write time to leave before the session is disposed. The shared-bucket reservation is
-        /// released only when the scale uses a shared pipeline.
+        /// On exit, every item with a handle below 200 is written as false, except 117 and 118,
+        /// the bucket and area numbers, which are written as 0 in the type ChannelValve uses. With
+        /// no group (not connected, or no ManualMode group) nothing is written. The 500 ms pause
+        /// gives the asynchronous write time to leave before the session is disposed. The
+        /// shared-bucket reservation is released only when the scale uses a shared pipeline.
         /// </summary>
         public virtual void OffButtonStatus()
         {
@@ -526,7 +527,7 @@ namespace AutoScale.Forms.Manual
                 this.IsBucektJudgment = false;
                 List<Item> items = new List<Item>();
                 bool valvestate = false;
-                foreach (Item item in OpcGroup.Items)
+                foreach (Item item in OpcGroup != null ? OpcGroup.Items : new List<Item>())
                 {
                     if (item.ClientHandle < 200)
                     {
@@ -534,7 +535,7 @@ namespace AutoScale.Forms.Manual
                         {
                             NodeId = item.NodeId,
                             ClientHandle = item.ClientHandle,
-                            Value = valvestate
+                            Value = item.ClientHandle != 117 && item.ClientHandle != 118 ? valvestate : item.Byte == 2 ? (object)0 : (short)0
                         });
                     }
                 }

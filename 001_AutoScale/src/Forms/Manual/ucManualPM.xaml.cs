@@ -90,6 +90,7 @@ namespace AutoScale.Forms.Manual
                         return;
                     }
                     short AreaNo = 0, BucketNo = 0;
+                    bool SharedPipeline = false;
                     System.Data.DataTable dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, VNum);
 
                     // Zero or several matching rows both mean the pipe has no unique bucket.
@@ -103,6 +104,7 @@ namespace AutoScale.Forms.Manual
                     // reports it.
                     AreaNo = (short.Parse(dt.Rows[0]["AreaNo"].ToString()));
                     BucketNo = (short.Parse(dt.Rows[0]["PlcBucketNo"].ToString()));
+                    SharedPipeline = bool.Parse(dt.Rows[0]["SharedPipeline"].ToString());
 
                     if (AreaNo < 0 || BucketNo < 1)
                     {
@@ -111,9 +113,9 @@ namespace AutoScale.Forms.Manual
                         return;
                     }
 
-                    // Unlike ucManualP, only the scale's setting is checked here. The row's
-                    // SharedPipeline column is not read.
-                    if (ScaleProperty.SharedPipeline)
+                    // As in ucManualP, the shared-bucket path is taken only when both the scale
+                    // and this pipe's row allow sharing.
+                    if (ScaleProperty.SharedPipeline && SharedPipeline)
                     {
                         ControllerModel.BucketChannelModel temp = new ControllerModel.BucketChannelModel();
                         temp.AreaNo = (int)AreaNo;

@@ -107,6 +107,7 @@ namespace AutoScale.Forms.Manual
                         return;
                     }
                     short AreaNo = 0, PlcBucketNo = 0;
+                    bool SharedPipeline = false;
                     var dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)this.ScaleProperty.ScaleType, VNum);
                     // Exactly one mapping row is required. Zero or several rows show the mapping
                     // error.
@@ -120,6 +121,7 @@ namespace AutoScale.Forms.Manual
 
                     AreaNo = short.Parse(dt.Rows[0]["AreaNo"].ToString());
                     PlcBucketNo = short.Parse(dt.Rows[0]["PlcBucketNo"].ToString());
+                    SharedPipeline = bool.Parse(dt.Rows[0]["SharedPipeline"].ToString());
 
                     // PlcBucketNo starts at 1, and AreaNo must not be negative.
                     if (AreaNo < 0 || PlcBucketNo < 1)
@@ -129,9 +131,9 @@ namespace AutoScale.Forms.Manual
                         MessageBox.Show(tips);
                         return;
                     }
-                    // Here only the scale's SharedPipeline flag decides the path, because this
-                    // variant does not read a per-bucket flag.
-                    if (this.ScaleProperty.SharedPipeline)//公用管道时使用
+                    // As in ucManualP_20, the shared-pipeline path runs only when the scale and
+                    // this bucket's row both have the flag set.
+                    if (this.ScaleProperty.SharedPipeline && SharedPipeline)//公用管道时使用
                     {
                         BucketChannelModel M = new BucketChannelModel();
                         M.AreaNo = AreaNo;

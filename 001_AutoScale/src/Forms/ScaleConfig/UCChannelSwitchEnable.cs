@@ -154,8 +154,8 @@ namespace AutoScale.Forms.ScaleConfig
         {
             try
             {
-                // Rows are matched by ClientHandle. A row missing from the reply keeps its
-                // previous value.
+                // Rows are matched by ClientHandle. A row missing from the reply, or whose item
+                // failed, keeps its previous value.
                 if (ItemValues != null && ItemValues.Where(v => v.ResultID).Count() > 0)
                 {
                     foreach (var item in listIOConfig)
@@ -164,7 +164,7 @@ namespace AutoScale.Forms.ScaleConfig
                         {
                             if (item.ClientHandle == child.ClientHandle)
                             {
-                                item.Value = (bool)child.Value;
+                                if (child.ResultID) item.Value = (bool)child.Value;
                                 break;
                             }
                         }

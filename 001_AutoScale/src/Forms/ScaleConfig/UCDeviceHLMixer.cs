@@ -228,10 +228,10 @@ namespace AutoScale.Forms.ScaleConfig
                 // Validate commits the edit in progress and triggers CellValidated rounding before
                 // the values are read.
                 this.Validate();
-                SaveSystemParameter();
-                // The file is written even when the OPC write failed, because SaveSystemParameter
-                // logs its own exceptions.
-                d_AppConfig.WriteDtToXml (HMixerNo.ToString(), Mtd.FilePathDeviceParameters, dgv);
+                // The file is written only when SaveSystemParameter accepted the values and sent
+                // them; otherwise it has shown the error.
+                if (SaveSystemParameter())
+                    d_AppConfig.WriteDtToXml (HMixerNo.ToString(), Mtd.FilePathDeviceParameters, dgv);
             }
             catch (Exception exp)
             {
@@ -239,7 +239,7 @@ namespace AutoScale.Forms.ScaleConfig
             }
         }
 
-        private void SaveSystemParameter()
+        private bool SaveSystemParameter()
         {
             try
             {
@@ -254,11 +254,11 @@ namespace AutoScale.Forms.ScaleConfig
                             // Scaling is reversed and floored: 12.345 with DecimalDigit 2 becomes
                             // 1234, and -1.5 with 0 digits becomes -2. Parsing uses the current
                             // culture, and a value out of Int16 or Int32 range throws, so nothing
-                            // is written.
+                            // is written and the error is shown.
                             if (item1.Byte == 2)
-                                item1.Value = Convert.ToInt32(Math.Floor(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString()) * Math.Pow(10, item1.DecimalDigit)));
+                                item1.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item1.DecimalDigit)));
                             else
-                                item1.Value = Convert.ToInt16(Math.Floor(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString()) * Math.Pow(10, item1.DecimalDigit)));
+                                item1.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item1.DecimalDigit)));
 
                         }
                     }
@@ -269,10 +269,13 @@ namespace AutoScale.Forms.ScaleConfig
                     // Every item in the group is written, not only the changed rows.
                     OpcGroup.AsyncWrite(item.ToArray(), 0);
                 }
+                return true;
             }
             catch (Exception exp)
             {
+                MessageBox.Show(exp.Message);
                 Log.GetIns().WriteErrorLog(exp, Log.LogType.EnErrFile);
+                return false;
             }
         }
 

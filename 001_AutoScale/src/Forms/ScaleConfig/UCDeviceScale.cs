@@ -349,8 +349,9 @@ namespace AutoScale.Forms.ScaleConfig
                 // Validate commits the cell being edited so its rounding runs before the values
                 // are saved.
                 this.Validate();
-                SaveSystemParameter();
-                d_AppConfig.WriteDtToXml(ScaleFlag.ToString(), Mtd.FilePathDeviceParameters, dgv);
+                // The archive is written only when the values were accepted and sent.
+                if (SaveSystemParameter())
+                    d_AppConfig.WriteDtToXml(ScaleFlag.ToString(), Mtd.FilePathDeviceParameters, dgv);
             }
             catch (Exception ex)
             {
@@ -358,7 +359,7 @@ namespace AutoScale.Forms.ScaleConfig
             }
         }
 
-        private void SaveSystemParameter()
+        private bool SaveSystemParameter()
         {
             try
             {
@@ -378,16 +379,16 @@ namespace AutoScale.Forms.ScaleConfig
                             if (item.Name == "MeteringStabilityTime" && double.Parse(cellValue) < 2d)
                             {
                                 MessageBox.Show(dicLanguages[Mtd.Language]["W1448"].ToString());
-                                return;
+                                return false;
                             }
                             // Scaling back is a floor, not a round: 12.349 with 2 digits gives
-                            // 1234, and -1.5 with 0 digits gives -2. A value outside the Int16 or
-                            // Int32 range throws here, and the catch below skips the write for
-                            // every row.
+                            // 1234, and -1.5 with 0 digits gives -2. It is done in decimal, so
+                            // 12.34 gives exactly 1234. A value outside the Int16 or Int32 range
+                            // throws here, and the catch below skips the write for every row.
                             if (item.Byte == 2)
-                                item.Value = Convert.ToInt32(Math.Floor(double.Parse(cellValue) * Math.Pow(10d, item.DecimalDigit)));
+                                item.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(double.Parse(cellValue)) * (decimal)Math.Pow(10d, item.DecimalDigit)));
                             else
-                                item.Value = Convert.ToInt16(Math.Floor(double.Parse(cellValue) * Math.Pow(10d, item.DecimalDigit)));
+                                item.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(double.Parse(cellValue)) * (decimal)Math.Pow(10d, item.DecimalDigit)));
                         }
                     }
                 }
@@ -396,10 +397,12 @@ namespace AutoScale.Forms.ScaleConfig
                 {
                     OpcGroup.AsyncWrite(items.ToArray(), 0);
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.Error);
+                return false;
             }
         }
 

@@ -298,9 +298,9 @@ namespace AutoScale.Forms.ScaleConfig
                             if (itemValues.ClientHandle == item.ClientHandle)
                             {                             
                                 if (itemValues.Byte == 2)
-                                    itemValues.Value = Convert.ToInt32(Math.Floor(value * Math.Pow(10, itemValues.DecimalDigit)));
+                                    itemValues.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(value) * (decimal)Math.Pow(10, itemValues.DecimalDigit)));
                                 else
-                                    itemValues.Value = Convert.ToInt16(Math.Floor(value * Math.Pow(10, itemValues.DecimalDigit)));
+                                    itemValues.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(value) * (decimal)Math.Pow(10, itemValues.DecimalDigit)));
                                 dicItemNameValue.Add(new KeyValuePair<int, double>(item.ClientHandle, value));
                                 break;
                             }
@@ -324,13 +324,14 @@ namespace AutoScale.Forms.ScaleConfig
                                 if (itemValues.ClientHandle == item.ClientHandle)
                                 {                                  
                                     // Math.Floor truncates toward negative infinity. With
-                                    // DecimalDigit 2, 12.345 is sent as 1234 and -1.555 as -156. A
-                                    // result outside Int16 or Int32 makes Convert throw, the catch
-                                    // logs it, and nothing is written or saved.
+                                    // DecimalDigit 2, 12.345 is sent as 1234 and -1.555 as -156;
+                                    // in decimal, so 0.29 is sent as 29. A result outside Int16 or
+                                    // Int32 makes Convert throw, the catch logs it, and nothing is
+                                    // written or saved.
                                     if (itemValues.Byte == 2)
-                                        itemValues.Value = Convert.ToInt32(Math.Floor(value * Math.Pow(10, itemValues.DecimalDigit)));
+                                        itemValues.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(value) * (decimal)Math.Pow(10, itemValues.DecimalDigit)));
                                     else
-                                        itemValues.Value = Convert.ToInt16(Math.Floor(value * Math.Pow(10, itemValues.DecimalDigit)));
+                                        itemValues.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(value) * (decimal)Math.Pow(10, itemValues.DecimalDigit)));
                                     KeyValuePair<int, double> keyValue = new KeyValuePair<int, double>(item.ClientHandle, value);
                                     // The snapshot stores the entered decimal value keyed by
                                     // ClientHandle, not the scaled integer sent to the controller.

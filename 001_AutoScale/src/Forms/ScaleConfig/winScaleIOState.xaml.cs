@@ -281,12 +281,17 @@ namespace AutoScale.Forms.ScaleConfig
                 ccIOState ct;
                 ccIOStateHead cth;
 
+                // A new connection loads the data again, so the grids start empty each time.
+                inputGridHead.Children.Clear(); inputGridHead.RowDefinitions.Clear();
+                inputGrid.Children.Clear(); inputGrid.RowDefinitions.Clear();
+                outputGridHead.Children.Clear(); outputGridHead.RowDefinitions.Clear();
+                outputGrid.Children.Clear(); outputGrid.RowDefinitions.Clear();
 
-
-                // One header per column, so each half of the grid has its own captions.
+                // One header per column, so each half of the grid has its own captions; they share
+                // the one header row.
                 for (int column = 0; column < this.iColumnCount; column++)
                 {
-                    inputGridHead.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(iHeight, GridUnitType.Pixel) });
+                    if (column == 0) inputGridHead.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(iHeight, GridUnitType.Pixel) });
                     cth = new ccIOStateHead();
                     cth.ContentForeground = fontColor;
 
@@ -304,7 +309,8 @@ namespace AutoScale.Forms.ScaleConfig
 
                 for (int row = 0; row < this.ioStateModel.InputStateNotifys.Length; row++)
                 {
-                    inputGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(iHeight, GridUnitType.Pixel) });
+                    // One grid row holds iColumnCount items.
+                    if (row % iColumnCount == 0) inputGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(iHeight, GridUnitType.Pixel) });
                     ct = new ccIOState();
                     ct.ContentForeground = fontColor;
                     // Lamp images come from the G-off and G-on resources.
@@ -328,7 +334,7 @@ namespace AutoScale.Forms.ScaleConfig
 
                 for (int column = 0; column < this.oColumnCount; column++)
                 {
-                    outputGridHead.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(oHeight, GridUnitType.Pixel) });
+                    if (column == 0) outputGridHead.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(oHeight, GridUnitType.Pixel) });
                     cth = new ccIOStateHead();
                     cth.ContentForeground = fontColor;
 
@@ -344,7 +350,7 @@ namespace AutoScale.Forms.ScaleConfig
 
                 for (int row = 0; row < this.ioStateModel.OutPutStateNotifys.Length; row++)
                 {
-                    outputGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(oHeight, GridUnitType.Pixel) });
+                    if (row % oColumnCount == 0) outputGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(oHeight, GridUnitType.Pixel) });
                     ct = new ccIOState();
                     ct.ContentForeground = fontColor;
                     ct.SetResourceReference(ccIOState.False_ImageProperty, "G-off");
