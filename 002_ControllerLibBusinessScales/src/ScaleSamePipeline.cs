@@ -26,6 +26,7 @@ namespace ControllerLib.Business.Scales
 
         private IOpcuaGroup OpcuaGroupSequence { get; set; }
         private bool isSequenceFlag = true;
+        private readonly object sequenceLock = new object();
         private Dountdown DountdownSequence;
 
 
@@ -243,12 +244,17 @@ namespace ControllerLib.Business.Scales
             {
 
                 // Only one sequence write may be in flight. A call made while isSequenceFlag is
-                // false is dropped, not queued, so the caller's value is lost.
-                if (!isSequenceFlag)
+                // false is dropped, not queued, so the caller's value is lost. The flag is checked
+                // and cleared under one lock, so two calls at once cannot both pass.
+                lock (sequenceLock)
                 {
-                    Common.Log.GetIns().WriteReadmeLog(new ArrayList() { "写入料桶过程中........" }, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
+                    if (!isSequenceFlag)
+                    {
+                        Common.Log.GetIns().WriteReadmeLog(new ArrayList() { "写入料桶过程中........" }, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
-                    return;
+                        return;
+                    }
+                    isSequenceFlag = false;
                 }
 
                 Task ConnTask = new Task(() =>
@@ -259,10 +265,10 @@ namespace ControllerLib.Business.Scales
                         arrLog.Add(string.Format("PC 开始写入序号值{0}", value));
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
-                        // The flag is cleared and the countdown started before AsyncWrite. This
-                        // way a completion or a timeout always has a state to reset. The value
-                        // passed to Start comes back as the timeout argument for the rewrite.
-                        isSequenceFlag = false;
+                        // The flag is cleared (above) and the countdown started before
+                        // AsyncWrite. This way a completion or a timeout always has a state to
+                        // reset. The value passed to Start comes back as the timeout argument for
+                        // the rewrite.
                         DountdownSequence.Start(value);
 
                         short sv = value;
@@ -1304,14 +1310,13 @@ namespace ControllerLib.Business.Scales
                             Records.Add(Record);
                         }
 
-                        arrLog = new ArrayList();
-                        arrLog.Add(string.Format("保存称量纪录"));
-                        Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
-                        // AddWeighingRecord runs inside the loop with the growing list, so earlier
-                        // records are passed again on each later pass.
-                        AddWeighingRecord(Records);
-
                     }
+
+                    arrLog = new ArrayList();
+                    arrLog.Add(string.Format("保存称量纪录"));
+                    Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
+                    // The section's records are saved once, after every line is collected.
+                    AddWeighingRecord(Records);
 
                     // Writing 0 tells the controller that all materials in the section are done.
                     // Its confirmation calls base.OnReceiveUpLoadData.
