@@ -325,9 +325,9 @@ namespace AutoScale.DAL
                 // The script returns '1' if the database already exists and '2' if it was just
                 // created.
                 int CreateDatabaseResults = int.Parse(ExistsQueryResults.ToString());
-                // The table is only created when the database was created in this call (result 2);
-                // an existing database returns false and its tables are not checked.
-                if (CreateDatabaseResults > 1)
+                // The table is then made sure of, whether the database was created in this call
+                // (result 2) or already existed (result 1).
+                if (CreateDatabaseResults >= 1)
                 {
                     sb.Clear();
                     sb.AppendFormat(@"

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Transactions;
 namespace AutoScale.DAL
 {
     public class D_MainForm
@@ -37,29 +38,34 @@ namespace AutoScale.DAL
         {
             try
             {
-                //Clear data first, then save
-                StringBuilder sb = new StringBuilder();
-                if (!DeleteByMachineID)
+                // The emptying and the save share one transaction, so a failed save leaves the
+                // old rows in place.
+                using (TransactionScope scope = new TransactionScope())
                 {
-                    // TRUNCATE removes every row and resets the identity seed; the empty and then
-                    // saved steps do not share one transaction.
-                    sb.AppendFormat("truncate table {0}", TableName);
-                    _db.ExecuteNonQuery(sb.ToString());
-                }
-                else
-                {
-                    sb.AppendFormat("delete from {0} where MachineID={1} and Corp='{2}'", TableName, Mtd.MachineID, Mtd.BU_Code);
-                    _db.ExecuteNonQuery(sb.ToString());
-                }
-                if (string.IsNullOrEmpty(sql))
-                {
-                    // The "where 1=0" select returns no rows and only supplies the column layout
-                    // used to save dt.
-                    _db.SaveDataTableToDB(string.Format("select * from {0} where 1=0", TableName), dt);
-                }
-                else
-                {
-                    _db.SaveDataTableToDB(sql, dt);
+                    //Clear data first, then save
+                    StringBuilder sb = new StringBuilder();
+                    if (!DeleteByMachineID)
+                    {
+                        // TRUNCATE removes every row and resets the identity seed.
+                        sb.AppendFormat("truncate table {0}", TableName);
+                        _db.ExecuteNonQuery(sb.ToString());
+                    }
+                    else
+                    {
+                        sb.AppendFormat("delete from {0} where MachineID={1} and Corp='{2}'", TableName, Mtd.MachineID, Mtd.BU_Code);
+                        _db.ExecuteNonQuery(sb.ToString());
+                    }
+                    if (string.IsNullOrEmpty(sql))
+                    {
+                        // The "where 1=0" select returns no rows and only supplies the column layout
+                        // used to save dt.
+                        _db.SaveDataTableToDB(string.Format("select * from {0} where 1=0", TableName), dt);
+                    }
+                    else
+                    {
+                        _db.SaveDataTableToDB(sql, dt);
+                    }
+                    scope.Complete();
                 }
             }
             catch
@@ -106,7 +112,7 @@ namespace AutoScale.DAL
                     //条码不存在
                     ErrorNo = 91;
                 }
-                else if(int.Parse(dt.Rows[0]["BucketNo"].ToString()) == 0 || int.Parse(dt.Rows[0]["ChannelType"].ToString()) == 0)
+                else if(!dt.Rows.Cast<DataRow>().Any(HasChannel))
                 {
                     //原料未换仓
                     ErrorNo = 92;
@@ -119,6 +125,7 @@ namespace AutoScale.DAL
                     {
                         foreach (DataRow item in dt.Rows)
                         {
+                            if (!HasChannel(item)) continue;
                             model = new BarcodeScanningModel();
                             //根据机台配置名称中首位自动变换
                             int txtChannelType = int.Parse(item["ChannelType"].ToString());
@@ -141,6 +148,7 @@ namespace AutoScale.DAL
                     {
                         foreach (DataRow item in dt.Rows)
                         {
+                            if (!HasChannel(item)) continue;
                             model = new BarcodeScanningModel();
                             //根据机台配置名称中首位自动变换
                             int txtChannelType = int.Parse(item["ChannelType"].ToString());
@@ -157,6 +165,7 @@ namespace AutoScale.DAL
                 {
                     foreach (DataRow item in dt.Rows)
                     {
+                        if (!HasChannel(item)) continue;
                         model = new BarcodeScanningModel();
                         //根据机台配置名称中首位自动变换
                         int txtChannelType = int.Parse(item["ChannelType"].ToString());
@@ -172,6 +181,14 @@ namespace AutoScale.DAL
                 throw;
             }
             return lstModel;
+        }
+        /// <summary>
+        /// A joined row names a bin of the material and a channel of this machine for it; the
+        /// material's other bins come back with 0 for the one or the other.
+        /// </summary>
+        private static bool HasChannel(DataRow row)
+        {
+            return int.Parse(row["BucketNo"].ToString()) != 0 && int.Parse(row["ChannelType"].ToString()) != 0;
         }
         /// <summary>
         /// 添加报警记录
@@ -207,14 +224,14 @@ namespace AutoScale.DAL
                     sb.Clear();
                     sb.AppendLine("insert into Tanks.LineInventory.dbo.t_BAS_BucketStock(MaterialNo,BucketNo,Qty,SignedQty,Barcode,op1) select t1.MaterialNo,t2.BucketNo,UnitBarcodeWeight,UnitBarcodeWeight,Barcode,");
                     // Index {1} (MachineID) is not used in the text. The insert needs BeUsed=0 and
-                    // a matching BucketNo, so if either fails no row is added, yet the barcode is
-                    // still marked used.
+                    // a matching BucketNo; if either fails no row is added, and the barcode is then
+                    // not marked used, so it can be scanned again.
                     sb.AppendLine(string.Format("'{0}' from Tanks.LineInventory.dbo.t_BAS_MaterialBarcode t1 left join t_BAS_Buckets t2 on t1.MaterialNo=t2.MaterialNo  where Barcode='{2}' and BeUsed=0 and BucketNo='{3}'",SqlText(mbm.op1),Mtd.MachineID,SqlText(mbm.Barcode),SqlText(mbm.BucketNo)));
-                    _db.ExecuteNonQuery(sb.ToString());
+                    int added = _db.ExecuteNonQuery(sb.ToString());
                     sb.Clear();
                     sb.AppendFormat("update Tanks.LineInventory.dbo.t_BAS_MaterialBarcode set BeUsed=1 where Barcode='{0}'",SqlText(mbm.Barcode));
                     l.Add(sb.ToString());
-                    _db.ExecuteNonQuery(sb.ToString());
+                    if (added > 0) _db.ExecuteNonQuery(sb.ToString());
                 }
                 else
                 {

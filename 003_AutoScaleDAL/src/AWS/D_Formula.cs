@@ -560,7 +560,7 @@ namespace AutoScale.DAL.AWS
                     l.Add(sbIdbms.ToString());
                     sbIdbms.Clear();
                 }
-                sbIdbms.AppendFormat("exec p_CreateFormulaBlowdownRouting '{0}'", fem.MFormulaGUID);
+                sbIdbms.AppendFormat(Common.Mtd.UseHighMixerControl ? "exec p_CreateHighFormulaBlowdownRouting '{0}'" : "exec p_CreateFormulaBlowdownRouting '{0}'", fem.MFormulaGUID);
                 l.Add(sbIdbms.ToString());
                 sbIdbms.Clear();
                 sbIdbms.AppendFormat("update t_MFG_Formula set MaterialTotalWeight=ISNULL(MaterialTotalWeight,0)-{0} where [GUID]='{1}'",
@@ -787,7 +787,7 @@ namespace AutoScale.DAL.AWS
                     arr.Add(sbIdbms.ToString());
                 }
                 sbIdbms.Clear();
-                sbIdbms.AppendFormat("exec p_CreateFormulaBlowdownRouting '{0}'", fm.GUID);
+                sbIdbms.AppendFormat(Common.Mtd.UseHighMixerControl ? "exec p_CreateHighFormulaBlowdownRouting '{0}'" : "exec p_CreateFormulaBlowdownRouting '{0}'", fm.GUID);
                 arr.Add(sbIdbms.ToString());
             }
             catch { throw; }
@@ -1239,10 +1239,12 @@ namespace AutoScale.DAL.AWS
             {
                 StringBuilder sbIdbms = new StringBuilder();
                 List<string> li = new List<string>();
-                sbIdbms.AppendFormat("delete from t_MFG_FormulaProcess where id={0}", sid);
+                // Only the later steps of the deleted step's own mixer (high or low speed) move
+                // up, so its kind is read before the step is deleted.
+                sbIdbms.AppendFormat("update t_MFG_FormulaProcess set SN=SN-1 where SN>{0} and MFormulaGUID='{1}' and ISNULL(IsLowMixer,0)=(select ISNULL(IsLowMixer,0) from t_MFG_FormulaProcess where id={2})", sn, sGuid, sid);
                 li.Add(sbIdbms.ToString());
                 sbIdbms.Clear();
-                sbIdbms.AppendFormat("update t_MFG_FormulaProcess set SN=SN-1 where SN>{0} and MFormulaGUID='{1}'", sn, sGuid);
+                sbIdbms.AppendFormat("delete from t_MFG_FormulaProcess where id={0}", sid);
                 li.Add(sbIdbms.ToString());
                 sbIdbms.Clear();
                 _db.ExecuteSqlTran(li);
@@ -1470,7 +1472,7 @@ namespace AutoScale.DAL.AWS
                 sbIdbms.AppendLine(" select COUNT(FormulaGroupNo) from t_MFG_Formula");
                 sbIdbms.AppendLine(" where FormulaGroupNo='" + SqlText(GroupNo) + "'");
                 if (Common.Mtd.IntegratedDbMode)
-                    sbIdbms.AppendLine($" and Corp='{Common.Mtd.BU_Code}' and MachineID={Common.Mtd.MachineID}");
+                    sbIdbms.AppendLine($" and Corp='{Common.Mtd.BU_Code}' and MachineCode={Common.Mtd.MachineID}");
                 return Int32.Parse(_db.ExecuteScalar(sbIdbms.ToString()).ToString()) > 0;
             }
             catch { throw; }
@@ -1525,7 +1527,7 @@ namespace AutoScale.DAL.AWS
                 sbIdbms.AppendLine($" set FormulaGroupNo='{SqlText(fm.FormulaGroupNo)}'");
                 sbIdbms.AppendLine($" where FormulaCode='{SqlText(fm.FormulaCode)}'");
                 if (Common.Mtd.IntegratedDbMode) 
-                    sbIdbms.AppendLine($" and Corp='{Common.Mtd.BU_Code}' and MachineID={Common.Mtd.MachineID}");
+                    sbIdbms.AppendLine($" and Corp='{Common.Mtd.BU_Code}' and MachineCode={Common.Mtd.MachineID}");
                 _db.ExecuteNonQuery(sbIdbms.ToString());
             }
             catch { throw; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Transactions;
 using AutoScale.Model;
 using AutoScale.Model.AWS;
 using System.Windows.Forms;
@@ -364,10 +365,16 @@ namespace AutoScale.DAL.AWS
         {
             try
             {
-                StringBuilder sb = new StringBuilder();
-                sb.AppendFormat("truncate table {0}", TableName);
-                _db.ExecuteNonQuery(sb.ToString());
-                _db.SaveDataTableToDB(string.Format("select * from {0} where 1=0",TableName), dt);
+                // The emptying and the insert share one transaction, so a failed insert leaves
+                // the table's old rows in place.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    StringBuilder sb = new StringBuilder();
+                    sb.AppendFormat("truncate table {0}", TableName);
+                    _db.ExecuteNonQuery(sb.ToString());
+                    _db.SaveDataTableToDB(string.Format("select * from {0} where 1=0",TableName), dt);
+                    scope.Complete();
+                }
             }
             catch
             {

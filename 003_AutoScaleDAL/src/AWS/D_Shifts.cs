@@ -231,8 +231,11 @@ namespace AutoScale.DAL.AWS
                     sql.Clear();
                     sql.AppendLine(" update t_BAS_Shifts  ");
                     sql.AppendLine(" set IsDefault= 0 ");
-                    // This clears every other row in the table regardless of company or machine.
+                    // This clears every other row of the list, which in integrated mode is this
+                    // company's and machine's shifts only.
                     sql.AppendLine(string.Format(" where [GUID] != '{0}'", SqlText(ShiftGuid)));
+                    if (Mtd.IntegratedDbMode)
+                        sql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", SqlText(Mtd.BU_Code), Mtd.MachineID));//集成模式下，区分公司，区分机台
 
                     list.Add(sql.ToString());
 
@@ -492,23 +495,28 @@ namespace AutoScale.DAL.AWS
                 // minutes from the hh:mm:ss text; for example 14:35 gives 14*60+35 = 875.
                 sql.AppendLine("	  ,(cast(substring(convert(varchar(20),getdate(),24),0,charindex(':',left(convert(varchar(20),getdate(),24),3))) as int)*60");
                 sql.AppendLine("	  +cast(substring(right(convert(varchar(20),getdate(),24),5),0,charindex(':',right(convert(varchar(20),getdate(),24),5))) as int) ) ShiftTime ");
-                sql.AppendLine("	  from [t_BAS_Shifts] t1 ");
+                // Only active shifts count, in integrated mode this company's and machine's.
+                sql.AppendLine("	  from [t_BAS_Shifts] t1 where IsEffect=1");
+                if (Mtd.IntegratedDbMode)
+                    sql.AppendLine(string.Format("	  and Corp='{0}' and MachineID={1}", SqlText(Mtd.BU_Code), Mtd.MachineID));//集成模式下，区分公司，区分机台
                 sql.AppendLine("	) t1");
                 // Slots are read from history, so only shifts that have been activated at least
                 // once are matched by their current Guid.
                 sql.AppendLine("	left join [t_BAS_ShiftsEntryHistory] t2");
-                // Both bounds are strict, so a time exactly on a slot's start or end minute
-                // matches no slot.
-                sql.AppendLine("	on t2.ShiftGuid =t1.[Guid] and    t2.StartTimeMinutes < t1.ShiftTime and t1.ShiftTime < t2.EndTimeMinutes");
+                // A slot holds its start minute but not its end minute, so the minute a shift
+                // begins belongs to it and not to the one before.
+                sql.AppendLine("	on t2.ShiftGuid =t1.[Guid] and    t2.StartTimeMinutes <= t1.ShiftTime and t1.ShiftTime < t2.EndTimeMinutes");
                 sql.AppendLine(" left join [t_BAS_ShiftsEntryHistory] t3");
                 // Adding 1440 minutes matches slots that run past midnight and are stored with an
                 // end above 1440; for example 01:00 becomes 60+1440 = 1500, which falls inside a
                 // 1200 to 1920 night slot.
-                sql.AppendLine(" on t3.ShiftGuid =t1.[Guid] and t3.StartTimeMinutes < t1.ShiftTime+1440 and t1.ShiftTime+1440 < t3.EndTimeMinutes");
+                sql.AppendLine(" on t3.ShiftGuid =t1.[Guid] and t3.StartTimeMinutes <= t1.ShiftTime+1440 and t1.ShiftTime+1440 < t3.EndTimeMinutes");
+                // Shifts with no slot at this time are left out, so the first row is a match.
+                sql.AppendLine(" where ISNULL(t2.ShiftName,t3.ShiftName) is not null");
 
-                // Only the first row's name is returned; if no row comes back, ExecuteScalar gives
-                // null and ToString throws.
-                return _db.ExecuteScalar(sql.ToString()).ToString();
+                // Only the first row's name is returned; with none (no shift at this time, or an
+                // empty table) the name is empty.
+                return Convert.ToString(_db.ExecuteScalar(sql.ToString()));
             }
             catch
             {

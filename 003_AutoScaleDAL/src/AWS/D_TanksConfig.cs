@@ -318,27 +318,27 @@ namespace AutoScale.DAL.AWS
         {
             try
             {
-                // tableName is passed as a format argument, but none of the format strings below
-                // contain {0} where it would be placed, so it does not reach the SQL.
-                string tableName = Mtd.IntegratedDbMode ? string.Empty : "Tanks.";
+                // tableName prefixes the tables, so the channels are saved where GetChannels read
+                // them: the shared inventory database in integrated mode, this database otherwise.
+                string tableName = Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty;
 
-                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from t_BAS_MachineChannels", tableName), dt, dgv);
+                _db.SaveDgvChg(string.Format("select id,ChannelType,ChannelNo,BucketID,EditTime,SmallFlag from {0}t_BAS_MachineChannels", tableName), dt, dgv);
 
                 //IsEnabled默认取消选择
                 StringBuilder sql = new StringBuilder();
                 // Every channel of this machine is disabled first so that only channels picked by
                 // the next statement end up enabled.
-                sql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", tableName, Mtd.MachineID);
+                sql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=0 where MachineID={1}", tableName, Mtd.MachineID);
                 if(Mtd.IntegratedDbMode)
                     sql.AppendLine(string.Format(" and Corp='{0}'", Mtd.BU_Code));//集成模式下，区分公司
                 _db.ExecuteNonQuery(sql.ToString());
 
                 //自动设置，没有选中时可以手动选择
                 sql.Clear();
-                sql.AppendFormat("update t_BAS_MachineChannels set IsEnabled=1 from ", tableName);
+                sql.AppendFormat("update {0}t_BAS_MachineChannels set IsEnabled=1 from ", tableName);
                 // For each channel type and material, the lowest channel number among channels
                 // whose bin holds a material is enabled, one channel per material per type.
-                sql.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 on t1.BucketID=t2.id ", tableName));
+                sql.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from {0}t_BAS_MachineChannels t1 left join {0}t_BAS_Buckets t2 on t1.BucketID=t2.id ", tableName));
                 sql.AppendFormat("where MachineID={0} and ISNULL(MaterialNo,'')<>'' ", Mtd.MachineID);
                 if(Mtd.IntegratedDbMode)
                     sql.AppendLine(string.Format(" and t1.Corp='{0}'", Mtd.BU_Code));//集成模式下，区分公司
@@ -432,13 +432,18 @@ namespace AutoScale.DAL.AWS
                 // entries reduce it; bins with no stock rows show 0.
                 sql.AppendLine(" select  ChannelType,ChannelNo,BucketID ,t2.BucketNo,(Cast(t2.AreaNo as nvarchar) + '-' + t2.BucketNo) AreaNoBucketNo,t2.PlcBucketNo ");
                 sql.AppendLine(" ,t2.MaterialNo, ISNULL(t3.Qty,0) Qty ");
-                sql.AppendLine(" from t_BAS_MachineChannels  t1 ");
-                sql.AppendLine(" left join t_BAS_Buckets t2 on t2.id = t1.BucketID ");
+                // In integrated mode the channels and bins are the shared inventory database's,
+                // filtered by company, as GetChannelsTanks reads them.
+                string tableName = Mtd.IntegratedDbMode ? "LineInventory.dbo." : string.Empty;
+                sql.AppendLine(string.Format(" from {0}t_BAS_MachineChannels  t1 ", tableName));
+                sql.AppendLine(string.Format(" left join {0}t_BAS_Buckets t2 on t2.id = t1.BucketID ", tableName));
                 sql.AppendLine(" left join (select AreaNo,BucketNo,SUM(SignedQty) Qty from Tanks.LineInventory.dbo.t_BAS_BucketStock where Validflag=1 group by AreaNo,BucketNo) t3 ");
                 sql.AppendLine(" on t3.AreaNo=t2.AreaNo and t3.BucketNo=t2.BucketNo");
                 // Only channel types up to the count of configured scale types are included; for
                 // example with 2 scale types, types 1 and 2 are listed.
                 sql.AppendLine(string.Format(" where MachineID='{0}' and (t2.MaterialNo is not null and t2.MaterialNo<>'') and t1.ChannelType <={1} ", Mtd.MachineID, Mtd.ScaleType.Length));
+                if (Mtd.IntegratedDbMode)
+                    sql.AppendLine(string.Format(" and t1.Corp='{0}'", Mtd.BU_Code));//集成模式下，区分公司
                 sql.AppendLine(" order by ChannelType,CAST(ChannelNo AS int) ");
 
                 return _db.ExecuteDataTable(sql.ToString());
