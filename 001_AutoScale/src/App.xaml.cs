@@ -162,7 +162,7 @@ namespace AutoScale
                 {
                     string message = string.Format("异常类型：{0}{1}来自：{2}{3}异常内容：{4}",
                     item.GetType(), Environment.NewLine, item.Source, Environment.NewLine, item.Message);
-                    Log.GetIns().WriteErrorLog(e.Exception, Log.LogType.OS);
+                    Log.GetIns().WriteErrorLog(new Exception(message, item), Log.LogType.OS);
                 }
                 // SetObserved stops the unobserved task exception from being escalated when the
                 // task is finalized.
@@ -178,7 +178,7 @@ namespace AutoScale
         {
             // This handler cannot stop the process from ending. It only leaves a log entry before
             // the runtime terminates.
-            Log.GetIns().WriteErrorLog(new Exception() { Source = "Unhandled exception." }, Log.LogType.OS);
+            Log.GetIns().WriteErrorLog(e.ExceptionObject as Exception ?? new Exception() { Source = "Unhandled exception." }, Log.LogType.OS);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace AutoScale
                     // Turning off the resolver stops the loader from fetching external DTDs or
                     // entities named in LogDirs.xml.
                     xmlDoc.XmlResolver = null;
-                    using (System.IO.FileStream stream = System.IO.File.Open(AppDomain.CurrentDomain.BaseDirectory + "LogDirs.xml", System.IO.FileMode.Open))
+                    using (System.IO.FileStream stream = System.IO.File.Open(AppDomain.CurrentDomain.BaseDirectory + "LogDirs.xml", System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     {
                         xmlDoc.Load(stream);
                     }
@@ -414,7 +414,7 @@ namespace AutoScale
                         Mtd.IntegratedDbMode = GlobalParams.dicConfig["IntegratedDbMode"] == "Y";
                     }
                     //工单完成记录,默认导入目录名
-                    Mtd.ImportPath = (KeyTips(GlobalParams.dicConfig, "WorkOrderCompletionPath") && GlobalParams.dicConfig["WorkOrderCompletionPath"] != null && !string.IsNullOrWhiteSpace(GlobalParams.dicConfig["WorkOrderCompletionPath"])) ? GlobalParams.dicConfig["WorkOrderCompletionPath"].Trim() : "D\\File";
+                    Mtd.ImportPath = (KeyTips(GlobalParams.dicConfig, "WorkOrderCompletionPath") && GlobalParams.dicConfig["WorkOrderCompletionPath"] != null && !string.IsNullOrWhiteSpace(GlobalParams.dicConfig["WorkOrderCompletionPath"])) ? GlobalParams.dicConfig["WorkOrderCompletionPath"].Trim() : "D:\\File";
                     //是否使用电动阀门到达检测
                     if (KeyTips(GlobalParams.dicConfig, "UseElectValvePosit"))
                     {
@@ -437,13 +437,12 @@ namespace AutoScale
                     if (KeyTips(GlobalParams.dicConfig, "HighLowMixerConfig") && GlobalParams.dicConfig["HighLowMixerConfig"] != null)
                     {
                         string[] highLowMixeConfig = GlobalParams.dicConfig["HighLowMixerConfig"].Split('-');
-                        if (highLowMixeConfig.Count() > 0)
+                        if (highLowMixeConfig.Count() > 3)
                         {
                             Mtd.UseHighMixerControl = highLowMixeConfig[0] == "Y";//使用高速密炼机
                             // The format is four dash-separated fields, for example "Y-N-3-Y":
                             // high-speed on, low-speed off, 3 low-speed batches per high-speed
-                            // discharge, high-speed flag on. Fewer fields throw outside the inner
-                            // try and stop the rest of LoadConfig.
+                            // discharge, high-speed flag on. A value with fewer fields is skipped.
                             Mtd.UseLowMixerControl = highLowMixeConfig[1] == "Y";//使用低速密炼机
                             Mtd.LowMixerBatch = Convert.ToInt32(highLowMixeConfig[2]);//低速机投几批高速机出料
                             Mtd.isHighMixerSpeed = highLowMixeConfig[3] == "Y";
@@ -572,14 +571,17 @@ namespace AutoScale
                     {
                         Mtd.MultiLanguageUseXml = GlobalParams.dicConfig["MultiLanguageUseXml"] == "Y";
                     }
-            // These four keys are read without KeyTips. If one is missing, the indexer throws
-            // KeyNotFoundException, the catch logs it, and no prompt is shown.
-            Mtd.LogoutSeconds = int.Parse(GlobalParams.dicConfig["LogoutSeconds"]);
-            // The default copy keeps the configured value so the running logout countdown can
-            // change LogoutSeconds and then be reset.
-            Mtd.LogoutSecondsDefault = Mtd.LogoutSeconds;
-            Mtd.BeltConveyorExist = GlobalParams.dicConfig["BeltConveyorExist"] == "Y";
-            Mtd.UseAutoLogout = GlobalParams.dicConfig["UseAutoLogout"] == "Y";
+            // These keys are checked with KeyTips like the others, so a missing one is prompted
+            // and leaves only its own setting at its default.
+            if (KeyTips(GlobalParams.dicConfig, "LogoutSeconds"))
+            {
+                Mtd.LogoutSeconds = int.Parse(GlobalParams.dicConfig["LogoutSeconds"]);
+                // The default copy keeps the configured value so the running logout countdown can
+                // change LogoutSeconds and then be reset.
+                Mtd.LogoutSecondsDefault = Mtd.LogoutSeconds;
+            }
+            if (KeyTips(GlobalParams.dicConfig, "BeltConveyorExist")) Mtd.BeltConveyorExist = GlobalParams.dicConfig["BeltConveyorExist"] == "Y";
+            if (KeyTips(GlobalParams.dicConfig, "UseAutoLogout")) Mtd.UseAutoLogout = GlobalParams.dicConfig["UseAutoLogout"] == "Y";
         }
             }
             catch (Exception ex)

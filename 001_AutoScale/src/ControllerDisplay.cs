@@ -1459,10 +1459,10 @@ namespace AutoScale
                 if (GlobalParams.dicConfig.ContainsKey("HighLowMixerConfig") && GlobalParams.dicConfig["HighLowMixerConfig"] != null)
                 {
                     // The parts are: high-mixer flag, low-mixer flag, low-mixer batch and
-                    // high-speed flag. For example, "Y-N-3-Y". Fewer than four parts make indexing
-                    // throw, which skips the settings after this point.
+                    // high-speed flag. For example, "Y-N-3-Y". A value with fewer than four parts
+                    // is skipped.
                     string[] highLowMixerConfigs = GlobalParams.dicConfig["HighLowMixerConfig"].Split(new char[] { '-' });
-                    if (highLowMixerConfigs.Count() > 0)
+                    if (highLowMixerConfigs.Count() > 3)
                     {
                         MachineAttribute.UseHighMixerControl = highLowMixerConfigs[0] == "Y" ? true : false;
                         MachineAttribute.UseLowMixerControl = highLowMixerConfigs[1] == "Y" ? true : false;
@@ -1997,9 +1997,10 @@ namespace AutoScale
             {
                 if (resourceLanguage != null && GlobalParams.dicConfig != null && GlobalParams.dicConfig.ContainsKey("Language"))
                 {
-                    // The last-applied language dictionary is found by its marker key and removed
-                    // before the new one is added, so dictionaries do not pile up.
-                    ResourceDictionary langResource = this.GetThemeDictionary("AutoScaleResourcesDictionary_" + GlobalParams.dicConfig["Language"]);
+                    // The last-applied language dictionary, whatever its language, is found by its
+                    // marker key and removed before the new one is added, so dictionaries do not
+                    // pile up.
+                    ResourceDictionary langResource = this.GetThemeDictionary("AutoScaleResourcesDictionary_Language");
                     if (langResource != null)
                     {
                         // Remove old language.
@@ -2016,7 +2017,7 @@ namespace AutoScale
                             ResourceDictionary Languageresources = new ResourceDictionary();
                             // This marker key lets the next switch find this dictionary and remove
                             // it.
-                            Languageresources.Add("AutoScaleResourcesDictionary_" + GlobalParams.dicConfig["Language"], "ChangeLanguage");
+                            Languageresources.Add("AutoScaleResourcesDictionary_Language", "ChangeLanguage");
 
                             // Every base key gets a value: the configured translation if one
                             // exists, otherwise the base text. The base dictionary's own marker

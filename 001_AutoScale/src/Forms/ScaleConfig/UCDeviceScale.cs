@@ -425,11 +425,18 @@ namespace AutoScale.Forms.ScaleConfig
 
         private void btnSetDefault_Click(object sender, EventArgs e)
         {
-            this.Validate();
-            // Same as restore, but reads from the factory defaults file.
-            d_AppConfig.ReadXmlTodgv(ScaleFlag.ToString(), Mtd.FilePathDefaultScaleConfig, dgv);
-            dgv.EndEdit();
-            SaveSystemParameter();
+            try
+            {
+                this.Validate();
+                // Same as restore, but reads from the factory defaults file.
+                d_AppConfig.ReadXmlTodgv(ScaleFlag.ToString(), Mtd.FilePathDefaultScaleConfig, dgv);
+                dgv.EndEdit();
+                SaveSystemParameter();
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.Error);
+            }
         }
 
         private void OpcGroup_AsyncWriteComplete(Item[] ItemValues, object requestHandle)

@@ -364,6 +364,8 @@ namespace AutoScale.Forms.ScaleConfig
             }
             catch (Exception ex)
             {
+                // Nothing was written or saved; the operator is told why.
+                MessageBox.Show(ex.Message);
                 Log.GetIns().WriteErrorLog(ex);
             }
         }

@@ -287,6 +287,8 @@ namespace AutoScale.Forms.ScaleConfig
             }
             catch (Exception ex)
             {
+                // A save that could not be sent (no group, or a value it can't take) is shown.
+                MessageBox.Show(ex.Message);
                 Log.GetIns().WriteErrorLog(ex,Log.LogType.Runtime);
             }
         }

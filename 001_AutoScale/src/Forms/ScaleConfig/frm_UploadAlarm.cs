@@ -290,8 +290,8 @@ namespace AutoScale.Forms.ScaleConfig
             }
             catch (Exception ex)
             {
-                // Errors here are logged, not shown; msg keeps whatever it held when the error was
-                // thrown.
+                // An error here fails the check: its message goes into msg, so nothing is uploaded.
+                msg = ex.Message;
                 Common.Log.GetIns().WriteErrorLog(ex);
             }
         }

@@ -26,6 +26,8 @@ namespace AutoScale.Forms.UcControl
         private ObservableDataSource<MixerProcessModel> pXMax = new ObservableDataSource<MixerProcessModel>();
         private DispatcherTimer timer = new DispatcherTimer();
         private bool IsLoad = false;
+        /// <summary>Set by ChartRun: the chart redraws whenever it is shown.</summary>
+        private bool IsRun = false;
 
         /// <summary>
         /// Shared with whoever produces the samples; every tick locks on this list, so the producer
@@ -111,6 +113,8 @@ namespace AutoScale.Forms.UcControl
                     timer.Tick += AnimatedPlot;
                     IsLoad = true;
                 }
+                // Shown again (its tab chosen again): a started chart goes on redrawing.
+                if (IsRun) timer.Start();
 
             }
             catch (Exception ex)
@@ -186,11 +190,18 @@ namespace AutoScale.Forms.UcControl
         /// </summary>
         public void ChartRun()
         {
+            IsRun = true;
             if (timer != null)
             {
                 timer.Stop();
                 timer.Start();
             }
+        }
+
+        /// <summary>Hidden (its tab left, or the screen closed): no redraws until it is shown again.</summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            timer.Stop();
         }
     }
 }

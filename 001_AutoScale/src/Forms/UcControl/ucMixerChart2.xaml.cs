@@ -52,6 +52,8 @@ namespace AutoScale.Forms.UcControl
         /// mappings and the Tick handler from being added twice.
         /// </summary>
         bool IsLoad = false;
+        /// <summary>Set by ChartRun: the chart redraws whenever it is shown.</summary>
+        private bool IsRun = false;
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -90,6 +92,8 @@ namespace AutoScale.Forms.UcControl
                     timer.Tick += AnimatedPlot;
                     IsLoad = true;
                 }
+                // Shown again (its tab chosen again): a started chart goes on redrawing.
+                if (IsRun) timer.Start();
             }
             catch (Exception ex)
             {
@@ -151,11 +155,18 @@ namespace AutoScale.Forms.UcControl
         /// </summary>
         public void ChartRun()
         {
+            IsRun = true;
             if (timer != null)
             {
                 timer.Stop();
                 timer.Start();
             }
+        }
+
+        /// <summary>Hidden (its tab left, or the screen closed): no redraws until it is shown again.</summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            timer.Stop();
         }
     }
 }
