@@ -300,7 +300,7 @@ namespace AutoScale
                 MenuRole.Config.ConfigSetting configSetting = new MenuRole.Config.ConfigSetting();
                 // All later settings come from this dictionary. If it is null or empty, every Mtd
                 // value keeps its default.
-                GlobalParams.dicConfig = ((IAppSettingCompose)configSetting).GetAppSettings();
+                GlobalParams.dicConfig = configSetting.GetAppSettings();
                 if (GlobalParams.dicConfig != null && GlobalParams.dicConfig.Count > 0)
                 {
                     //线号
@@ -317,20 +317,19 @@ namespace AutoScale
                         // master "A" and assistant "B". An empty value throws in the else branch.
                         if (strScaleType.Length == 1)
                         {
-                            Mtd.MasterScaleType = strScaleType.Substring(0, 1).ToString();
+                            Mtd.MasterScaleType = strScaleType.Substring(0, 1);
                         }
                         else
                         {
-                            Mtd.MasterScaleType = strScaleType.Substring(0, 1).ToString();
-                            Mtd.AssistantScaleType = strScaleType.Substring(1, 1).ToString();
+                            Mtd.MasterScaleType = strScaleType.Substring(0, 1);
+                            Mtd.AssistantScaleType = strScaleType.Substring(1, 1);
                         }
                         Mtd.ScaleType = strScaleType;
                     }
                     //是否使用自动控制
                     if (KeyTips(GlobalParams.dicConfig, "UseAutomaticControl"))
                     {
-                        bool UseAutomaticControl = GlobalParams.dicConfig["UseAutomaticControl"] == "Y";
-                        Mtd.UseAutomaticControl = UseAutomaticControl;
+                        Mtd.UseAutomaticControl = GlobalParams.dicConfig["UseAutomaticControl"] == "Y";
                     }
                     //是否使用IO控制
                     if (KeyTips(GlobalParams.dicConfig, "CommType"))
@@ -425,8 +424,8 @@ namespace AutoScale
                     {
                         // Only the first dash-separated field is read here. The full five-field
                         // parse for FoolProofing follows further down.
-                        string[] isFoolProofiing = GlobalParams.dicConfig["FoolProofing"].Split('-');
-                        Mtd.FoolProofing = isFoolProofiing[0] == "Y";
+                        string[] foolProofing = GlobalParams.dicConfig["FoolProofing"].Split('-');
+                        Mtd.FoolProofing = foolProofing[0] == "Y";
                     }
                     //是否使用MODBUS接口设备
                     if (KeyTips(GlobalParams.dicConfig, "UseModbusInterface") && GlobalParams.dicConfig["UseModbusInterface"] != null)
@@ -436,16 +435,16 @@ namespace AutoScale
                     //启用高低速密炼机配置
                     if (KeyTips(GlobalParams.dicConfig, "HighLowMixerConfig") && GlobalParams.dicConfig["HighLowMixerConfig"] != null)
                     {
-                        string[] highLowMixeConfig = GlobalParams.dicConfig["HighLowMixerConfig"].Split('-');
-                        if (highLowMixeConfig.Count() > 3)
+                        string[] highLowMixerConfig = GlobalParams.dicConfig["HighLowMixerConfig"].Split('-');
+                        if (highLowMixerConfig.Count() > 3)
                         {
-                            Mtd.UseHighMixerControl = highLowMixeConfig[0] == "Y";//使用高速密炼机
+                            Mtd.UseHighMixerControl = highLowMixerConfig[0] == "Y";//使用高速密炼机
                             // The format is four dash-separated fields, for example "Y-N-3-Y":
                             // high-speed on, low-speed off, 3 low-speed batches per high-speed
                             // discharge, high-speed flag on. A value with fewer fields is skipped.
-                            Mtd.UseLowMixerControl = highLowMixeConfig[1] == "Y";//使用低速密炼机
-                            Mtd.LowMixerBatch = Convert.ToInt32(highLowMixeConfig[2]);//低速机投几批高速机出料
-                            Mtd.isHighMixerSpeed = highLowMixeConfig[3] == "Y";
+                            Mtd.UseLowMixerControl = highLowMixerConfig[1] == "Y";//使用低速密炼机
+                            Mtd.LowMixerBatch = Convert.ToInt32(highLowMixerConfig[2]);//低速机投几批高速机出料
+                            Mtd.isHighMixerSpeed = highLowMixerConfig[3] == "Y";
                         }
                     }
                     //基础数据本地化存储
@@ -523,10 +522,9 @@ namespace AutoScale
                             if (lstFoolProofing.Count == 5)
                             {
                                 Mtd.FoolProofing = lstFoolProofing[0] == "Y";	//启用物料查验
-                                Mtd.BarcodeCheckingType = lstFoolProofing[1].ToString();	//查验方式 T-条码方式 P-频率方式 Q-数量方式（任选一种）
+                                Mtd.BarcodeCheckingType = lstFoolProofing[1];	//查验方式 T-条码方式 P-频率方式 Q-数量方式（任选一种）
                                 Mtd.MaterialNeedExpDate = lstFoolProofing[2] == "Y"; //没有捆包条码是否必须输入生产日期
-                                int.TryParse(lstFoolProofing[3].ToString(), out int _BucketLowGaugeValue);
-                                Mtd.BucketLowGaugeValue = _BucketLowGaugeValue;//弹出提示框的小料斗重量配置
+                                int.TryParse(lstFoolProofing[3], out Mtd.BucketLowGaugeValue);//弹出提示框的小料斗重量配置
                             }
                         }
                         catch
@@ -620,10 +618,10 @@ namespace AutoScale
                 MultilingualSetting multilingualSetting = new MultilingualSetting();
                 // Data-layer texts and screen texts are loaded separately. A failure in the first
                 // skips the second, and both are left as they were.
-                GlobalParams.dicLanguages = ((IActionCompose)multilingualSetting).GetMultilingual();
+                GlobalParams.dicLanguages = multilingualSetting.GetMultilingual();
 
                 //加载画面多语言
-                GlobalParams.dicFormLanguages = ((IActionCompose)multilingualSetting).Action(new object[] { AppsType.ALL }) as Dictionary<string, Hashtable>;
+                GlobalParams.dicFormLanguages = multilingualSetting.Action(new object[] { AppsType.ALL }) as Dictionary<string, Hashtable>;
             }
             catch (Exception ex)
             {
@@ -641,7 +639,7 @@ namespace AutoScale
             {
                 //给菜单实体类赋值
                 MenuData menuData = new MenuData(GlobalParams.dicConfig);
-                GlobalParams.xmlMenuList = ((IActionCompose)menuData).Action(new object[] { string.Empty }) as List<MenuParamModel>;
+                GlobalParams.xmlMenuList = menuData.Action(new object[] { string.Empty }) as List<MenuParamModel>;
             }
             catch (Exception ex)
             {

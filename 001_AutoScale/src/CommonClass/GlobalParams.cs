@@ -264,12 +264,12 @@ namespace AutoScale.CommonClass
             {
                 // connstring is a format string: {0} receives DBIP and {1} receives 15. A missing
                 // key throws and lands in the catch.
-                ControllerDAL.D_AppConfig Config = new ControllerDAL.D_AppConfig(string.Format(
-                    AutoScale.CommonClass.GlobalParams.dicConfig["connstring"],
-                    AutoScale.CommonClass.GlobalParams.dicConfig["DBIP"],
+                ControllerDAL.D_AppConfig appConfig = new ControllerDAL.D_AppConfig(string.Format(
+                    dicConfig["connstring"],
+                    dicConfig["DBIP"],
                     15
                     ));
-                return Config.GetSQLDateTime();
+                return appConfig.GetSQLDateTime();
 
             }
             catch (Exception ex)
