@@ -146,8 +146,8 @@ namespace AutoScale.Forms.MachineConfig
 
         private void btnScaleSharedPipe_Click(object sender, EventArgs e)
         {
-            ScaleSharedPipeConfig tempConfig = new ScaleSharedPipeConfig(dicConfig, ConfigModel);
-            tempConfig.ShowDialog();
+            ScaleSharedPipeConfig scaleSharedPipeConfig = new ScaleSharedPipeConfig(dicConfig, ConfigModel);
+            scaleSharedPipeConfig.ShowDialog();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace AutoScale.Forms.MachineConfig
             this.Name = "ScaleSharedPipeConfig";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "共管服务器配置";
-            this.Load += new System.EventHandler(this.PLCConfig_Load);
+            this.Load += new System.EventHandler(this.ScaleSharedPipeConfig_Load);
             this.groupBox7.ResumeLayout(false);
             this.groupBox7.PerformLayout();
             this.ResumeLayout(false);

@@ -21,7 +21,7 @@ namespace AutoScale.Forms.MachineConfig
         /// Shows the line number read-only and the server IP from BucketService.xml next to the
         /// executable. Any failure is shown in a message box, and the dialog still opens.
         /// </summary>
-        private void PLCConfig_Load(object sender, EventArgs e)
+        private void ScaleSharedPipeConfig_Load(object sender, EventArgs e)
         {
             try
             {
