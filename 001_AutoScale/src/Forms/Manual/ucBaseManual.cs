@@ -46,7 +46,7 @@ namespace AutoScale.Forms.Manual
 
         protected string MachineID = "1";
 
-        private bool IsBucektJudgment = false;
+        private bool IsBucketJudgment = false;
 
         /// <summary>
         /// 添加操作记录数据类
@@ -91,7 +91,7 @@ namespace AutoScale.Forms.Manual
                 // FirstOrDefault can return null. When no server matches the comm type and the
                 // scale-type number, the next line throws, and the constructor only logs the
                 // error. The session, group and log store then stay unset.
-                OpcServer = OPCServers.opcServices.Where(num => num.CommType == MachineAttribute.CommType && num.Num == (int)ScaleProperty.ScaleType).FirstOrDefault();
+                OpcServer = OPCServers.opcServices.Where(server => server.CommType == MachineAttribute.CommType && server.Num == (int)ScaleProperty.ScaleType).FirstOrDefault();
                 // WcfClient, and any comm type numbered above OpcuaClient, uses the ZJ session and
                 // subscription types. Every other comm type uses the standard OPC UA client.
                 // InitHandshakeSubscription must make the same split.
@@ -246,7 +246,7 @@ namespace AutoScale.Forms.Manual
         {
         }
 
-        protected void BucektJudgment(BucketChannelModel BucketChannel)
+        protected void BucketJudgment(BucketChannelModel BucketChannel)
         {
             // Reserves the shared bucket for this scale only when the controller reports it as
             // free. Free means status 0 with no channel recorded. While a reservation is pending,
@@ -263,9 +263,9 @@ namespace AutoScale.Forms.Manual
                 {
                     ScaleChannelController.SetScaleBucketStatus(BucketChannel.BucketChannel, (int)this.ScaleProperty.ScaleType, 10);
                     // Set before the wait starts, so an exit that comes first still cancels it.
-                    this.IsBucektJudgment = true;
+                    this.IsBucketJudgment = true;
                     AskBucketDelegate DelegateAskBucket = new AskBucketDelegate(AskBucket);
-                    IAsyncResult ir = DelegateAskBucket.BeginInvoke(BucketChannel, AskBucketCompleteCallback, null);
+                    DelegateAskBucket.BeginInvoke(BucketChannel, AskBucketCompleteCallback, null);
                 }
             }
             catch (Exception ex)
@@ -278,7 +278,7 @@ namespace AutoScale.Forms.Manual
         /// Runs on a pool thread and has two phases. First it keeps writing the request (status 10)
         /// until a read-back shows this channel owns the bucket at status 10. Then it polls until
         /// the controller answers with 20 or 30. Both loops poll every 50 ms and have no timeout.
-        /// Either loop ends early if IsBucektJudgment is cleared, as OffButtonStatus does, and a
+        /// Either loop ends early if IsBucketJudgment is cleared, as OffButtonStatus does, and a
         /// wait cleared in the first loop does not start the second.
         /// </summary>
         private BucketChannelModel AskBucket(BucketChannelModel BucketChannel)
@@ -289,7 +289,7 @@ namespace AutoScale.Forms.Manual
                 {
                     // An exception inside the loop is logged and the loop keeps polling. So a
                     // controller that keeps failing makes this spin until the flag is cleared.
-                    while (this.IsBucektJudgment)
+                    while (this.IsBucketJudgment)
                     {
                         try
                         {
@@ -308,7 +308,7 @@ namespace AutoScale.Forms.Manual
                         }
                     }
                     // The flag is still set unless OffButtonStatus cleared it, which ends the wait.
-                    while (this.IsBucektJudgment)
+                    while (this.IsBucketJudgment)
                     {
                         try
                         {
@@ -320,7 +320,7 @@ namespace AutoScale.Forms.Manual
                             // handler then does nothing.
                             if (intBucketStatus == 20 || intBucketStatus == 30)
                             {
-                                this.IsBucektJudgment = false;
+                                this.IsBucketJudgment = false;
                             }
                             if (intBucketStatus == 20)
                             {
@@ -359,13 +359,13 @@ namespace AutoScale.Forms.Manual
         /// <summary>
         /// Called on the pool thread that ran AskBucket, not on the UI thread. EndInvoke must be
         /// called to collect the result. Because it is paired with the BeginInvoke in
-        /// BucektJudgment, the cast to the remoting AsyncResult holds.
+        /// BucketJudgment, the cast to the remoting AsyncResult holds.
         /// </summary>
         private void AskBucketCompleteCallback(IAsyncResult ar)
         {
             try
             {
-                IsBucektJudgment = false;
+                IsBucketJudgment = false;
                 if (ar == null) return;
                 System.Runtime.Remoting.Messaging.AsyncResult result = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
                 AskBucketDelegate del = (AskBucketDelegate)result.AsyncDelegate;
@@ -456,12 +456,11 @@ namespace AutoScale.Forms.Manual
                     {
                         if (channelItem.Byte == 2)
                         {
-                            int i = BucketNo;
                             items.Add(new Item()
                             {
                                 NodeId = channelItem.NodeId,
                                 ClientHandle = channelItem.ClientHandle,
-                                Value = i
+                                Value = (int)BucketNo
                             });
                         }
                         else
@@ -478,12 +477,11 @@ namespace AutoScale.Forms.Manual
                     {
                         if (channelItem.Byte == 2)
                         {
-                            int i = AreaNo;
                             items.Add(new Item()
                             {
                                 NodeId = channelItem.NodeId,
                                 ClientHandle = channelItem.ClientHandle,
-                                Value = i
+                                Value = (int)AreaNo
                             });
                         }
                         else
@@ -524,9 +522,8 @@ namespace AutoScale.Forms.Manual
             try
             {
                 // Stops any bucket wait that is still running, so its pool thread can exit.
-                this.IsBucektJudgment = false;
+                this.IsBucketJudgment = false;
                 List<Item> items = new List<Item>();
-                bool valvestate = false;
                 foreach (Item item in OpcGroup != null ? OpcGroup.Items : new List<Item>())
                 {
                     if (item.ClientHandle < 200)
@@ -535,7 +532,7 @@ namespace AutoScale.Forms.Manual
                         {
                             NodeId = item.NodeId,
                             ClientHandle = item.ClientHandle,
-                            Value = item.ClientHandle != 117 && item.ClientHandle != 118 ? valvestate : item.Byte == 2 ? (object)0 : (short)0
+                            Value = item.ClientHandle != 117 && item.ClientHandle != 118 ? false : item.Byte == 2 ? (object)0 : (short)0
                         });
                     }
                 }

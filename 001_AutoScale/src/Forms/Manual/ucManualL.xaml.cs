@@ -64,20 +64,17 @@ namespace AutoScale.Forms.Manual
             // only when no intake valve is open and the channel maps to exactly one valid bucket.
             try
             {
-                // 打开阀门标志给 int类型
-                int VNum = ValveFlag;
                 // 获取 阀值对象
                 Type ValveNotifyType = this.ValveNotify.GetType();
                 // 获取反射 属性
                 System.Reflection.PropertyInfo[] PropertyInfos = ValveNotifyType.GetProperties();
                 // 获取与通道对应的 进料阀 device.item 对象
-                System.Reflection.PropertyInfo opcItem = PropertyInfos.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", VNum));
+                System.Reflection.PropertyInfo opcItem = PropertyInfos.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", ValveFlag));
                 //判断通道 进料阀是否已经打开
-                var chenlVakue = opcItem.GetValue(this.ValveNotify, null);
                 // The state before the click is kept so the log records what the operator changed
                 // from. The Valve_NN property must exist and be bool, or the cast throws.
-                bool current = (bool)chenlVakue;
-                if ((bool)chenlVakue)
+                bool current = (bool)opcItem.GetValue(this.ValveNotify, null);
+                if (current)
                 {
                     if (ScaleProperty.SharedPipeline)
                     {
@@ -86,15 +83,15 @@ namespace AutoScale.Forms.Manual
                         OnClearBucketChannel();
                     }
                     //关闭列表中的进料阀门
-                    ChannelValve(VNum, false, 0, 0);
+                    ChannelValve(ValveFlag, false, 0, 0);
                 }
                 else
                 {
                     //根据 点击的ValveFlag  从 机械配置表中获取与 进料阀对应的 料桶ID
-                    int dvalveassistNum = PropertyInfos.Where(v => (bool)v.GetValue(ValveNotify, null)).Count();
+                    int openValveCount = PropertyInfos.Where(v => (bool)v.GetValue(ValveNotify, null)).Count();
                     // Any open valve blocks the opening, including all bool properties on
                     // ValveNotify. Only one intake valve may be open at a time.
-                    if (dvalveassistNum >= 1)
+                    if (openValveCount >= 1)
                     {
                         string txtAssert = Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : Application.Current.FindResource("A591").ToString();
                         MessageBox.Show(txtAssert);
@@ -106,11 +103,11 @@ namespace AutoScale.Forms.Manual
 
                     // The channel number is matched against the machine configuration for this
                     // machine and scale type. Zero or several rows both count as a mapping error.
-                    var Buckets = materialAndBucket.GetBucketNoForManualMode(MachineID, Convert.ToInt32(ScaleProperty.ScaleType), VNum);
+                    var Buckets = materialAndBucket.GetBucketNoForManualMode(MachineID, Convert.ToInt32(ScaleProperty.ScaleType), ValveFlag);
                     if (Buckets.Rows.Count != 1)
                     {
-                        string txtASSert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
-                        MessageBox.Show(txtASSert);
+                        string txtAssert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        MessageBox.Show(txtAssert);
                         return;
                     }
                     else
@@ -124,22 +121,22 @@ namespace AutoScale.Forms.Manual
                     // Area 0 is accepted, but a bucket number must be 1 or more.
                     if (AreaNo < 0 || BucketNo < 1)
                     {
-                        string txtASSert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
-                        MessageBox.Show(txtASSert);
+                        string txtAssert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        MessageBox.Show(txtAssert);
                         return;
                     }
 
-                    // A shared pipeline passes the pairing to BucektJudgment and does not open the
+                    // A shared pipeline passes the pairing to BucketJudgment and does not open the
                     // valve directly here.
                     if (ScaleProperty.SharedPipeline)
                     {
-                        BucketChannelModel bucketChannel = new BucketChannelModel() { AreaNo = AreaNo, PlcBucketNo = BucketNo, ChannelNo = VNum, BucketChannel = Buckets.Rows[0]["BucketChannel"].ToString() };
-                        BucektJudgment(bucketChannel);
+                        BucketChannelModel bucketChannel = new BucketChannelModel() { AreaNo = AreaNo, PlcBucketNo = BucketNo, ChannelNo = ValveFlag, BucketChannel = Buckets.Rows[0]["BucketChannel"].ToString() };
+                        BucketJudgment(bucketChannel);
                     }
                     else
                     {
                         //打开列表中的进料阀
-                        ChannelValve(VNum, true, AreaNo, BucketNo);
+                        ChannelValve(ValveFlag, true, AreaNo, BucketNo);
                     }
 
                 }
@@ -189,15 +186,15 @@ namespace AutoScale.Forms.Manual
                         break;
                 }
                 // Only the first item with that handle is written.
-                foreach (Item itAA in OpcGroup.Items)
+                foreach (Item item in OpcGroup.Items)
                 {
-                    if (itAA.ClientHandle == ValveFlag)
+                    if (item.ClientHandle == ValveFlag)
                     {
                             
                         opcItemBuff.Add(new Item()
                         {
-                            NodeId = itAA.NodeId,
-                            ClientHandle = itAA.ClientHandle,
+                            NodeId = item.NodeId,
+                            ClientHandle = item.ClientHandle,
                             Value = currentValue
                         });
                         break;

@@ -63,21 +63,17 @@ namespace AutoScale.Forms.Manual
             // least 1.
             try
             {
-                // 打开阀门标志给 int类型
-                int VNum = ValveFlag;
                 // 获取 阀值对象
                 Type ValveNotifyType = this.ValveNotify.GetType();
                 // 获取反射 属性
                 System.Reflection.PropertyInfo[] PropertyInfos = ValveNotifyType.GetProperties();
                 // 获取与通道对应的 进料阀 device.item 对象
-                System.Reflection.PropertyInfo opcItem = PropertyInfos.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", VNum));
+                System.Reflection.PropertyInfo opcItem = PropertyInfos.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", ValveFlag));
                 //判断通道 进料阀是否已经打开
-                var chenlVakue = opcItem.GetValue(this.ValveNotify, null);
                 // The pre-click state is what gets logged. If Valve_NN is missing or not bool, the
                 // cast throws into the catch.
-                bool current = (bool)chenlVakue;
-                List<Item> opcItemBuff = new List<Item>();
-                if ((bool)chenlVakue)
+                bool current = (bool)opcItem.GetValue(this.ValveNotify, null);
+                if (current)
                 {
                     if (ScaleProperty.SharedPipeline)
                     {
@@ -86,15 +82,15 @@ namespace AutoScale.Forms.Manual
                         OnClearBucketChannel();
                     }
                     //关闭列表中的进料阀
-                    ChannelValve(VNum, false, 0, 0);
+                    ChannelValve(ValveFlag, false, 0, 0);
                 }
                 else
                 {
                     //根据 点击的ValveFlag  从 机械配置表中获取与 进料阀对应的 料桶ID
-                    int dvalveassistNum = PropertyInfos.Where(v => (bool)v.GetValue(ValveNotify, null)).Count();
+                    int openValveCount = PropertyInfos.Where(v => (bool)v.GetValue(ValveNotify, null)).Count();
                     // One valve already open blocks the opening. Every bool property of
                     // ValveNotify counts.
-                    if (dvalveassistNum >= 1)
+                    if (openValveCount >= 1)
                     {
                         string txtAssert = Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : Application.Current.FindResource("A591").ToString();
                         MessageBox.Show(txtAssert);
@@ -107,11 +103,11 @@ namespace AutoScale.Forms.Manual
 
                     // A lookup that returns anything other than exactly one row shows the mapping
                     // error and stops.
-                    var Buckets = materialAndBucket.GetBucketNoForManualMode(MachineID, Convert.ToInt32(ScaleProperty.ScaleType), VNum);
+                    var Buckets = materialAndBucket.GetBucketNoForManualMode(MachineID, Convert.ToInt32(ScaleProperty.ScaleType), ValveFlag);
                     if (Buckets.Rows.Count != 1)
                     {
-                        string txtASSert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
-                        MessageBox.Show(txtASSert);
+                        string txtAssert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        MessageBox.Show(txtAssert);
                         return;
                     }
                     else
@@ -125,22 +121,22 @@ namespace AutoScale.Forms.Manual
                     // A bucket number must be at least 1, while area 0 is allowed.
                     if (AreaNo < 0 || BucketNo < 1)
                     {
-                        string txtASSert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
-                        MessageBox.Show(txtASSert);
+                        string txtAssert = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        MessageBox.Show(txtAssert);
                         return;
                     }
 
-                    // On a shared pipeline the opening goes through BucektJudgment with the bucket
+                    // On a shared pipeline the opening goes through BucketJudgment with the bucket
                     // channel string from the row.
                     if (ScaleProperty.SharedPipeline)
                     {
-                        BucketChannelModel bucketChannel = new BucketChannelModel() { AreaNo = AreaNo, PlcBucketNo = BucketNo, ChannelNo = VNum, BucketChannel = Buckets.Rows[0]["BucketChannel"].ToString() };
-                        BucektJudgment(bucketChannel);
+                        BucketChannelModel bucketChannel = new BucketChannelModel() { AreaNo = AreaNo, PlcBucketNo = BucketNo, ChannelNo = ValveFlag, BucketChannel = Buckets.Rows[0]["BucketChannel"].ToString() };
+                        BucketJudgment(bucketChannel);
                     }
                     else
                     {
                         //打开列表中的进料阀
-                        ChannelValve(VNum, true, AreaNo, BucketNo);
+                        ChannelValve(ValveFlag, true, AreaNo, BucketNo);
                     }
                 }
 
@@ -188,14 +184,14 @@ namespace AutoScale.Forms.Manual
                         break;
                 }
                 // The loop stops at the first item whose ClientHandle matches.
-                foreach (Item itAA in OpcGroup.Items)
+                foreach (Item item in OpcGroup.Items)
                 {
-                    if (itAA.ClientHandle == ValveFlag)
+                    if (item.ClientHandle == ValveFlag)
                     {
                         opcItemBuff.Add(new Item()
                         {
-                            NodeId = itAA.NodeId,
-                            ClientHandle = itAA.ClientHandle,
+                            NodeId = item.NodeId,
+                            ClientHandle = item.ClientHandle,
                             Value = currentValue
                         });
                         break;

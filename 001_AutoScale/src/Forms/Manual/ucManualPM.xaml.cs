@@ -66,18 +66,15 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                int VNum = ValveFlag;
-
                 //数据改变
                 Type type = ValveNotify.GetType();
                 System.Reflection.PropertyInfo[] properties = type.GetProperties();
                 // The flag is formatted to two digits to build the property name, so flag 3 looks
                 // up Valve_03. An unknown flag gives null and throws into the catch below.
-                System.Reflection.PropertyInfo propertyInfo = properties.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", VNum));
-                object objvalue = propertyInfo.GetValue(ValveNotify, null);
-                bool booleanvalue = (bool)objvalue;
+                System.Reflection.PropertyInfo propertyInfo = properties.FirstOrDefault(x => x.Name == string.Format("Valve_{0:00}", ValveFlag));
+                bool current = (bool)propertyInfo.GetValue(ValveNotify, null);
 
-                if (!(bool)objvalue)
+                if (!current)
                 {
                     #region 进料 PLC操作
                     // This counts every property of ValveNotify as a valve and casts each to bool.
@@ -85,19 +82,19 @@ namespace AutoScale.Forms.Manual
                     int OpenValve = properties.Where(v => (bool)v.GetValue(ValveNotify, null) == true).Count();
                     if (OpenValve >= 1)
                     {
-                        string Valve = (System.Windows.Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : System.Windows.Application.Current.FindResource("A591").ToString());
-                        MessageBox.Show(Valve);
+                        string message = (System.Windows.Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : System.Windows.Application.Current.FindResource("A591").ToString());
+                        MessageBox.Show(message);
                         return;
                     }
                     short AreaNo = 0, BucketNo = 0;
                     bool SharedPipeline = false;
-                    System.Data.DataTable dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, VNum);
+                    System.Data.DataTable dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, ValveFlag);
 
                     // Zero or several matching rows both mean the pipe has no unique bucket.
                     if (dt.Rows.Count != 1)
                     {
-                        string Areano = (System.Windows.Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : System.Windows.Application.Current.FindResource("A592").ToString());
-                        MessageBox.Show(Areano);
+                        string message = (System.Windows.Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : System.Windows.Application.Current.FindResource("A592").ToString());
+                        MessageBox.Show(message);
                         return;
                     }
                     // These values are parsed from text, so an empty cell throws and the catch
@@ -108,8 +105,8 @@ namespace AutoScale.Forms.Manual
 
                     if (AreaNo < 0 || BucketNo < 1)
                     {
-                        string Areano = (System.Windows.Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : System.Windows.Application.Current.FindResource("A592").ToString());
-                        MessageBox.Show(Areano);
+                        string message = (System.Windows.Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : System.Windows.Application.Current.FindResource("A592").ToString());
+                        MessageBox.Show(message);
                         return;
                     }
 
@@ -117,16 +114,16 @@ namespace AutoScale.Forms.Manual
                     // and this pipe's row allow sharing.
                     if (ScaleProperty.SharedPipeline && SharedPipeline)
                     {
-                        ControllerModel.BucketChannelModel temp = new ControllerModel.BucketChannelModel();
-                        temp.AreaNo = (int)AreaNo;
-                        temp.PlcBucketNo = ((int)BucketNo);
-                        temp.ChannelNo = VNum;
-                        temp.BucketChannel = dt.Rows[0]["BucketChannel"].ToString();
-                        BucektJudgment(temp);
+                        ControllerModel.BucketChannelModel bucketChannel = new ControllerModel.BucketChannelModel();
+                        bucketChannel.AreaNo = AreaNo;
+                        bucketChannel.PlcBucketNo = BucketNo;
+                        bucketChannel.ChannelNo = ValveFlag;
+                        bucketChannel.BucketChannel = dt.Rows[0]["BucketChannel"].ToString();
+                        BucketJudgment(bucketChannel);
                     }
                     else
                     {
-                        ChannelValve(ValveFlag, true, AreaNo, (short)BucketNo);
+                        ChannelValve(ValveFlag, true, AreaNo, BucketNo);
                     }
                     #endregion
                 }
@@ -142,14 +139,13 @@ namespace AutoScale.Forms.Manual
                 }
 
                 //生成操作日志
-                GenerateOperatingLog(true, booleanvalue, ValveFlag);
+                GenerateOperatingLog(true, current, ValveFlag);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
                 Common.Log.GetIns().WriteErrorLog(ex);
             }
-            return;
         }
 
         /// <summary>
@@ -217,7 +213,6 @@ namespace AutoScale.Forms.Manual
                 MessageBox.Show(ex.Message);
                 Common.Log.GetIns().WriteErrorLog(ex);
             }
-            return;
         }
 
         /// <summary>

@@ -216,154 +216,154 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                foreach (var Dan in values)
+                foreach (var item in values)
                 {
                     // Each handle maps to one PLC tag: 1–12 screw high speed, 13 slow-feed valve,
                     // 14 discharge, 15 middle-scale discharge, 21–32 bucket feed valves (bucket +
                     // 20), 37–39 manual suction, 51–62 vibrators (bucket + 50), 73/74 line-switch
                     // valves, 998/999 weights. The click handlers rebuild these handles from the
                     // bucket number, so both sides must change together.
-                    switch (Dan.ClientHandle)
+                    switch (item.ClientHandle)
                     {
                         case 1: //1#铲斗高速状态
                             // Every case casts with (bool), so a non-boolean value throws. The
                             // catch then skips the remaining items of this batch.
-                            BucketRealValue.BucketRealTimeValueNotify_NO_01.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_01.HighSpeed = (bool)item.Value;
                             break;
                         case 2: //2#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_02.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_02.HighSpeed = (bool)item.Value;
                             break;
                         case 3://3#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_03.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_03.HighSpeed = (bool)item.Value;
                             break;
                         case 4://4#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_04.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_04.HighSpeed = (bool)item.Value;
                             break;
                         case 5://5#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_05.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_05.HighSpeed = (bool)item.Value;
                             break;
                         case 6://6#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_06.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_06.HighSpeed = (bool)item.Value;
                             break;
                         case 7://7#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_07.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_07.HighSpeed = (bool)item.Value;
                             break;
                         case 8://8#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_08.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_08.HighSpeed = (bool)item.Value;
                             break;
                         case 9://9#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_09.HighSpeed = (bool)Dan.Value; ;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_09.HighSpeed = (bool)item.Value; ;
                             break;
                         case 10://10#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_10.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_10.HighSpeed = (bool)item.Value;
                             break;
                         case 11://11#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_11.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_11.HighSpeed = (bool)item.Value;
                             break;
                         case 12://12#铲斗高速状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_12.HighSpeed = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_12.HighSpeed = (bool)item.Value;
                             break;
                         case 13://低速投料阀状态
-                            LowSpeedFlagState.Value = (bool)Dan.Value;
+                            LowSpeedFlagState.Value = (bool)item.Value;
                             break;
                         case 51://1#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_01.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_01.Vibration = (bool)item.Value;
                             break;
                         case 52://2#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_02.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_02.Vibration = (bool)item.Value;
                             break;
                         case 53://3#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_03.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_03.Vibration = (bool)item.Value;
                             break;
                         case 54://4#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_04.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_04.Vibration = (bool)item.Value;
                             break;
                         case 55://5#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_05.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_05.Vibration = (bool)item.Value;
                             break;
                         case 56://6#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_06.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_06.Vibration = (bool)item.Value;
                             break;
                         case 57://7#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_07.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_07.Vibration = (bool)item.Value;
                             break;
                         case 58://8#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_08.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_08.Vibration = (bool)item.Value;
                             break;
                         case 59://9#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_09.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_09.Vibration = (bool)item.Value;
                             break;
                         case 60://10#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_10.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_10.Vibration = (bool)item.Value;
                             break;
                         case 61://11#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_11.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_11.Vibration = (bool)item.Value;
                             break;
                         case 62://12#铲斗振动器状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_12.Vibration = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_12.Vibration = (bool)item.Value;
                             break;
 
 
 
                         case 37:
-                            ManualSuction_01_FlagState.Value = (bool)Dan.Value;  
+                            ManualSuction_01_FlagState.Value = (bool)item.Value;  
                             break;
                         case 38:
-                            ManualSuction_02_FlagState.Value = (bool)Dan.Value;
+                            ManualSuction_02_FlagState.Value = (bool)item.Value;
                             break;
                         case 39:
-                            ManualSuction_03_FlagState.Value = (bool)Dan.Value;
+                            ManualSuction_03_FlagState.Value = (bool)item.Value;
                             break;
 
 
                         case 14://放料阀状态
-                            DischargeFlagState.Value = (bool)Dan.Value;
+                            DischargeFlagState.Value = (bool)item.Value;
                             break;
                         case 15://中间磅放料阀状态
-                                MiddleScaleDischargeFlagState.Value = (bool)Dan.Value;     //放料状态
+                                MiddleScaleDischargeFlagState.Value = (bool)item.Value;     //放料状态
                             break;
                         case 73://加料管道到A线
-                            if(OtherValveNotify!=null) OtherValveNotify.ValveToA_P = (bool)Dan.Value;
+                            if(OtherValveNotify!=null) OtherValveNotify.ValveToA_P = (bool)item.Value;
                             break;
                         case 74://加料管到道B线
-                            if (OtherValveNotify != null) OtherValveNotify.ValveToB_P = (bool)Dan.Value;
+                            if (OtherValveNotify != null) OtherValveNotify.ValveToB_P = (bool)item.Value;
                             break;
 
                         case 21://1#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_01.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_01.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 22://2#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_02.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_02.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 23://3#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_03.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_03.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 24://4#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_04.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_04.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 25://5#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_05.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_05.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 26://6#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_06.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_06.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 27://7#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_07.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_07.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 28://8#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_08.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_08.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 29://9#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_09.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_09.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 30://10#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_10.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_10.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 31://11#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_11.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_11.AbsorbingMaterialValve = (bool)item.Value;
                             break;
                         case 32://12#铲斗进料阀状态
-                            BucketRealValue.BucketRealTimeValueNotify_NO_12.AbsorbingMaterialValve = (bool)Dan.Value;
+                            BucketRealValue.BucketRealTimeValueNotify_NO_12.AbsorbingMaterialValve = (bool)item.Value;
                             break;
 
                         case 998:
@@ -372,12 +372,12 @@ namespace AutoScale.Forms.Manual
                             // 123.45 and with zero digits stays 12345. The cast assumes the tag
                             // delivers an int; any other boxed type throws and is logged by the
                             // catch below.
-                            ScaleProperty.ScaleValue = double.Parse((((int)Dan.Value) / (Math.Pow(10, Dan.DecimalDigit))).ToString());
+                            ScaleProperty.ScaleValue = double.Parse((((int)item.Value) / (Math.Pow(10, item.DecimalDigit))).ToString());
                             break;
                         case 999:
                             // Same scaling as handle 998, but for the middle scale: 250 with one
                             // decimal digit becomes 25.0.
-                            ScaleProperty.MiddleScaleValue = double.Parse((((int)Dan.Value) / (Math.Pow(10, Dan.DecimalDigit))).ToString());
+                            ScaleProperty.MiddleScaleValue = double.Parse((((int)item.Value) / (Math.Pow(10, item.DecimalDigit))).ToString());
                             break;
                         default:
                             break;
@@ -405,7 +405,6 @@ namespace AutoScale.Forms.Manual
             {
                 //判断状态
                 var BITRealValue = false;
-                var newDitionary = new Dictionary<int, object>();
                 var Items = new List<Item>();
                 switch (ValveFlag)
                 {
@@ -515,9 +514,8 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                var flag = ValveFlag;
                 var BITRealValue = false;
-                switch (flag)
+                switch (ValveFlag)
                 {
                     case 1:
                         // The feed valve toggles from the state last received through handle
@@ -583,8 +581,6 @@ namespace AutoScale.Forms.Manual
                 //对风机供风系统的加料阀进行处理
                 short nPLCAreaNo = 0;
                 short nPLCBucketNo = 0;
-                int AbsorbingLineNo = 0;
-                int AbsorbingPLCBucketNo = 0;
 
                 // Closing writes only the feed valve bit. The pipeline number tags 71/72 keep
                 // their last value.
@@ -608,7 +604,7 @@ namespace AutoScale.Forms.Manual
                     // Opening needs exactly one bucket row for this machine, scale type and
                     // bucket. Zero rows or several rows both refuse the action before anything is
                     // written.
-                    var newDataTable = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, flag); //计量斗ID
+                    var newDataTable = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, ValveFlag); //计量斗ID
                     if (newDataTable.Rows.Count != 1)
                     {
                         var NullMsg = Application.Current.TryFindResource("A592") == null
@@ -660,12 +656,11 @@ namespace AutoScale.Forms.Manual
                             // only the boxed type written to the PLC differs.
                             if (item.Byte == 2) //适用于2个加料管道，一个料仓管3件物料的情况下
                             {
-                                AbsorbingPLCBucketNo = nPLCBucketNo;
                                  Items.Add(new Item
                                 {
                                     NodeId = item.NodeId,
                                     ClientHandle = item.ClientHandle,
-                                    Value = AbsorbingPLCBucketNo
+                                    Value = (int)nPLCBucketNo
                                 });
                             }
                             else
@@ -684,12 +679,11 @@ namespace AutoScale.Forms.Manual
                             // Same int-versus-short choice as tag 71, here for the area number.
                             if (item.Byte == 2)     //适用于2个加料管道，一个料仓管3件物料的情况下
                             {
-                                AbsorbingLineNo = nPLCAreaNo;
                                 Items.Add(new Item
                                 {
                                     NodeId = item.NodeId,
                                     ClientHandle = item.ClientHandle,
-                                    Value = AbsorbingLineNo
+                                    Value = (int)nPLCAreaNo
                                 });
                             }
                             else
@@ -731,58 +725,57 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                var flag = ValveFlag;
                 var BITRealValue = false;
-                var HIghSpeedValue = false;
-                switch (flag)
+                var HighSpeedValue = false;
+                switch (ValveFlag)
                 {
                     case 1:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_01.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_01.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_01.HighSpeed;
                         break;
                     case 2:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_02.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_02.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_02.HighSpeed;
                         break;
                     case 3:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_03.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_03.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_03.HighSpeed;
                         break;
                     case 4:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_04.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_04.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_04.HighSpeed;
                         break;
                     case 5:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_05.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_05.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_05.HighSpeed;
                         break;
                     case 6:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_06.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_06.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_06.HighSpeed;
                         break;
                     case 7:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_07.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_07.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_07.HighSpeed;
                         break;
                     case 8:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_08.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_08.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_08.HighSpeed;
                         break;
                     case 9:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_09.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_09.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_09.HighSpeed;
                         break;
                     case 10:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_10.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_10.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_10.HighSpeed;
                         break;
                     case 11:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_11.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_11.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_11.HighSpeed;
                         break;
                     case 12:
                         BITRealValue = !BucketRealValue.BucketRealTimeValueNotify_NO_12.Vibration;
-                        HIghSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_12.HighSpeed;
+                        HighSpeedValue = BucketRealValue.BucketRealTimeValueNotify_NO_12.HighSpeed;
                         break;
                 }
 
@@ -790,7 +783,7 @@ namespace AutoScale.Forms.Manual
                 // always allowed.
                 if (BITRealValue)
                 {
-                    if (!HIghSpeedValue)
+                    if (!HighSpeedValue)
                     {
                         var HighSpeedMsg = Application.Current.TryFindResource("A593") == null
                                  ? "请选启动螺旋"

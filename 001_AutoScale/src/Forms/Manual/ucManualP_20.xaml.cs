@@ -80,15 +80,13 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                int VNum = ValveFlag;
                 Type type = this.ValveNotify.GetType();
                 var nProps = type.GetProperties();
-                var nProp = nProps.FirstOrDefault(x => x.Name == $"Valve_{VNum.ToString("00")}");
-                object val = nProp.GetValue(this.ValveNotify, null);
-                bool OldValueV = (bool)val;//旧值
+                var nProp = nProps.FirstOrDefault(x => x.Name == $"Valve_{ValveFlag.ToString("00")}");
+                bool oldValue = (bool)nProp.GetValue(this.ValveNotify, null);//旧值
                 // A valve that is open gets closed. A valve that is closed goes through the checks
                 // below before it is opened.
-                if ((bool)val)//操作阀关闭
+                if (oldValue)//操作阀关闭
                 {
                     // With a shared pipeline, the bucket-channel assignment is cleared before the
                     // valve closes.
@@ -96,7 +94,7 @@ namespace AutoScale.Forms.Manual
                     {
                         OnClearBucketChannel();
                     }
-                    ChannelValve(VNum, false, 0, 0);
+                    ChannelValve(ValveFlag, false, 0, 0);
                 }
                 else
                 {
@@ -105,20 +103,18 @@ namespace AutoScale.Forms.Manual
                     int OpenValveCount = nProps.Where(v => (bool)v.GetValue(this.ValveNotify, null)).Count();
                     if (OpenValveCount >= 1)
                     {
-                        string tips;
-                        tips = Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : Application.Current.FindResource("A591").ToString();
+                        string tips = Application.Current.TryFindResource("A591") == null ? "请先关闭其他打开的进料阀" : Application.Current.FindResource("A591").ToString();
                         MessageBox.Show(tips);
                         return;
                     }
                     short AreaNo = 0, PlcBucketNo = 0;
                     bool SharedPipeline = false;
-                    var dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)this.ScaleProperty.ScaleType, VNum);
+                    var dt = materialAndBucket.GetBucketNoForManualMode(MachineID, (int)this.ScaleProperty.ScaleType, ValveFlag);
                     // The valve must map to exactly one bucket row. No match and duplicate matches
                     // are rejected alike.
                     if (dt.Rows.Count != 1)
                     {
-                        string tips;
-                        tips = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        string tips = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
                         MessageBox.Show(tips);
                         return;
                     }
@@ -131,8 +127,7 @@ namespace AutoScale.Forms.Manual
                     // treated as a mapping error.
                     if (AreaNo < 0 || PlcBucketNo < 1)
                     {
-                        string tips;
-                        tips = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
+                        string tips = Application.Current.TryFindResource("A592") == null ? "进料管道与料桶匹配出错" : Application.Current.FindResource("A592").ToString();
                         MessageBox.Show(tips);
                         return;
                     }
@@ -142,21 +137,21 @@ namespace AutoScale.Forms.Manual
                     // bucket.
                     if (this.ScaleProperty.SharedPipeline && SharedPipeline)//公用管道时使用
                     {
-                        BucketChannelModel M = new BucketChannelModel();
-                        M.AreaNo = AreaNo;
-                        M.PlcBucketNo = PlcBucketNo;
-                        M.ChannelNo = VNum;
-                        M.BucketChannel = dt.Rows[0]["BucketChannel"].ToString();
+                        BucketChannelModel bucketChannel = new BucketChannelModel();
+                        bucketChannel.AreaNo = AreaNo;
+                        bucketChannel.PlcBucketNo = PlcBucketNo;
+                        bucketChannel.ChannelNo = ValveFlag;
+                        bucketChannel.BucketChannel = dt.Rows[0]["BucketChannel"].ToString();
 
-                        BucektJudgment(M);
+                        BucketJudgment(bucketChannel);
                     }
                     else
                     {
-                        ChannelValve(VNum, true, AreaNo, PlcBucketNo);
+                        ChannelValve(ValveFlag, true, AreaNo, PlcBucketNo);
                     }
                 }
                 // The log records the state the valve had before the click.
-                GenerateOperatingLog(true, OldValueV, ValveFlag, false);
+                GenerateOperatingLog(true, oldValue, ValveFlag, false);
             }
             catch (Exception ex)
             {
