@@ -1,3 +1,4 @@
+using ControllerLib.Business;
 using ControllerLib.Business.Component;
 using ControllerLib.Business.Scales;
 using Opc.Ua.Reference.Client;
@@ -378,7 +379,6 @@ namespace AutoScale.Forms.Manual
             {
                 bool writeValue = false;
 
-                Dictionary<int, object> writeDic = new Dictionary<int, object>();
                 List<Item> itemList = new List<Item>();
                 //获取动作值
                 switch (ValveFlag)
@@ -438,7 +438,7 @@ namespace AutoScale.Forms.Manual
 
                 // The operation is logged even when no matching item was found and nothing was
                 // written. Category 1 marks a feed-screw action.
-                GenerateOperatingLog(true, writeValue, ValveFlag, true, 1);
+                GenerateOperatingLog(true, writeValue, ValveFlag, true, (int)EnumComponentDesc.EnumHighSpeed);
             }
             catch (Exception ex)
             {
@@ -455,10 +455,9 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                int ControlFlag = ValveFlag;
                 //获取动作值
                 bool writeValue = false;
-                switch (ControlFlag)
+                switch (ValveFlag)
                 {
                     case 1: writeValue = !BucketRealValue.BucketRealTimeValueNotify_NO_01.AbsorbingMaterialValve; break;
                     case 2: writeValue = !BucketRealValue.BucketRealTimeValueNotify_NO_02.AbsorbingMaterialValve; break;
@@ -493,8 +492,6 @@ namespace AutoScale.Forms.Manual
 
                 short areaNo = 0;
                 short NewPLCBucketNo = 0;
-                int  valve05 = 0;
-                int  valve01 = 0;
                 //当前阀门动作值和打开区域，桶号
                 if (!writeValue)
                 {
@@ -518,7 +515,7 @@ namespace AutoScale.Forms.Manual
                     // Opening a valve needs exactly one bucket mapped to this feed line. Zero or
                     // several rows abort with a mapping error and nothing is written.
                     System.Data.DataTable dt =
-                    materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, ControlFlag);
+                    materialAndBucket.GetBucketNoForManualMode(MachineID, (int)ScaleProperty.ScaleType, ValveFlag);
                     //当前可用原料数只能是一个
                     if (dt.Rows.Count != 1)
                     {
@@ -561,12 +558,11 @@ namespace AutoScale.Forms.Manual
                             // the controller node expects.
                             if (row.Byte == 2)
                             {
-                                valve05 = NewPLCBucketNo;
                                 itemList.Add(new Item()
                                 {
                                     NodeId = row.NodeId,
                                     ClientHandle = row.ClientHandle,
-                                    Value = valve05
+                                    Value = (int)NewPLCBucketNo
                                 });
                             }
                             else
@@ -583,12 +579,11 @@ namespace AutoScale.Forms.Manual
                         {
                             if (row.Byte == 2)
                             {
-                                valve01 = areaNo;
                                 itemList.Add(new Item()
                                 {
                                     NodeId = row.NodeId,
                                     ClientHandle = row.ClientHandle,
-                                    Value = valve01
+                                    Value = (int)areaNo
                                 });
                             }
                             else
@@ -610,7 +605,7 @@ namespace AutoScale.Forms.Manual
                 }
 
                 // Category 2 marks a material-valve action in the operating log.
-                GenerateOperatingLog(true, writeValue, ValveFlag, true, 2);
+                GenerateOperatingLog(true, writeValue, ValveFlag, true, (int)EnumComponentDesc.EnumAbsorbingValve);
             }
             catch (Exception ex)
             {
@@ -626,11 +621,10 @@ namespace AutoScale.Forms.Manual
         {
             try
             {
-                int ControlFlag = ValveFlag;
                 //获取动作值
                 bool result = false;
                 bool isHighSpeed = false;
-                switch (ControlFlag)
+                switch (ValveFlag)
                 {
                     case 1:
                         result = !BucketRealValue.BucketRealTimeValueNotify_NO_01.Vibration; isHighSpeed = BucketRealValue.BucketRealTimeValueNotify_NO_01.HighSpeed; break;
@@ -687,7 +681,7 @@ namespace AutoScale.Forms.Manual
                     OpcGroup.AsyncWrite(itemList.ToArray(), 0);
                 }
                 // Category 3 marks a vibrator action.
-                GenerateOperatingLog(true, result, ValveFlag, true, 3);
+                GenerateOperatingLog(true, result, ValveFlag, true, (int)EnumComponentDesc.EnumVibration);
             }
             catch (Exception ex)
             {
