@@ -77,12 +77,12 @@ namespace AutoScale.Forms.ScaleConfig
 
                 if (OpcServer != null)
                 {
-                    var item = OpcServer.Groups.Where(n => n.Name == "ScaleParameter").FirstOrDefault();
+                    var group = OpcServer.Groups.Where(n => n.Name == "ScaleParameter").FirstOrDefault();
 
-                    if (item != null && item.Items != null)
+                    if (group != null && group.Items != null)
                     {
                         //在此控制是否采用异步读写组工作，所以此处暂未添加同步读取方法
-                        OpcGroup = OpcuaSession.CreateGroup(item);
+                        OpcGroup = OpcuaSession.CreateGroup(group);
                         OpcGroup.AsyncReadComplete += new ReceiveEvent.AsyncReadCompleteEventHandler(OpcGroup_AsyncReadComplete);
                         OpcGroup.AsyncWriteComplete += new ReceiveEvent.AsyncWriteCompleteEventHandler(OpcGroup_AsyncWriteComplete);
 
@@ -108,36 +108,36 @@ namespace AutoScale.Forms.ScaleConfig
 
                 foreach (var item in OpcGroup.Items)
                 {
-                    Item stuWk = new Item();
-                    stuWk.Path = item.Path;
-                    stuWk.NodeId = item.NodeId;
-                    stuWk.LanguageCode = item.LanguageCode;
-                    stuWk.Name = item.Name;
-                    stuWk.SamplingInterval = item.SamplingInterval;
-                    stuWk.ServerHandle = item.ServerHandle;
-                    stuWk.Type = item.Type;
-                    stuWk.Byte = item.Byte;
-                    stuWk.ClientHandle = item.ClientHandle;
-                    stuWk.DecimalDigit = item.DecimalDigit;
+                    Item itemTemp = new Item();
+                    itemTemp.Path = item.Path;
+                    itemTemp.NodeId = item.NodeId;
+                    itemTemp.LanguageCode = item.LanguageCode;
+                    itemTemp.Name = item.Name;
+                    itemTemp.SamplingInterval = item.SamplingInterval;
+                    itemTemp.ServerHandle = item.ServerHandle;
+                    itemTemp.Type = item.Type;
+                    itemTemp.Byte = item.Byte;
+                    itemTemp.ClientHandle = item.ClientHandle;
+                    itemTemp.DecimalDigit = item.DecimalDigit;
                     // The description shown in the grid is the translation of the item's
                     // LanguageCode, falling back to its description.
-                    stuWk.Description = Mtd.LanguageTips(item.LanguageCode, item.Description);
+                    itemTemp.Description = Mtd.LanguageTips(item.LanguageCode, item.Description);
                     if (item.Value != null)
                     {
                         // Raw integers are scaled by 10^DecimalDigit: a raw value of 1234 with
                         // DecimalDigit 2 shows as 12.34. Items with Byte 2 convert through Int32,
                         // all others through Int16.
                         if (item.Byte == 2)
-                            stuWk.Value = Convert.ToDouble(Convert.ToInt32(item.Value)) / Math.Pow(10, item.DecimalDigit);
+                            itemTemp.Value = Convert.ToDouble(Convert.ToInt32(item.Value)) / Math.Pow(10, item.DecimalDigit);
                         else
-                            stuWk.Value = Convert.ToDouble(Convert.ToInt16(item.Value)) / Math.Pow(10,item.DecimalDigit);
+                            itemTemp.Value = Convert.ToDouble(Convert.ToInt16(item.Value)) / Math.Pow(10,item.DecimalDigit);
                     }
                     else
                     {
                         // A null value shows as 0 until the asynchronous read below replaces it.
-                        stuWk.Value = 0;
+                        itemTemp.Value = 0;
                     }
-                    listIOConfig.Add(stuWk);
+                    listIOConfig.Add(itemTemp);
                 }
                 SetDgvDataSource(listIOConfig);
                 OnRefresh();
@@ -153,8 +153,8 @@ namespace AutoScale.Forms.ScaleConfig
             try
             {
                 //在此控制是否采用异步读写组工作，所以此处暂未添加同步读取方法
-                var item = OpcGroup.Items;
-                OpcGroup.AsyncRead(item.ToArray(), 0);
+                var items = OpcGroup.Items;
+                OpcGroup.AsyncRead(items.ToArray(), 0);
             }
             catch (Exception exp)
             {
@@ -170,16 +170,16 @@ namespace AutoScale.Forms.ScaleConfig
                 // its previous values.
                 if (ItemValues != null && ItemValues.Where(v => v.ResultID == false).Count() == 0)
                 {
-                    foreach (var itemc in listIOConfig)
+                    foreach (var configItem in listIOConfig)
                     {
                         foreach (var item in ItemValues)
                         {
-                            if (itemc.ClientHandle == item.ClientHandle)
+                            if (configItem.ClientHandle == item.ClientHandle)
                             {
                                 if (item.Byte == 2)
-                                    itemc.Value = Convert.ToDouble(Convert.ToInt32(item.Value)) / Math.Pow(10, itemc.DecimalDigit);
+                                    configItem.Value = Convert.ToDouble(Convert.ToInt32(item.Value)) / Math.Pow(10, configItem.DecimalDigit);
                                 else
-                                    itemc.Value = Convert.ToDouble(Convert.ToInt16(item.Value)) / Math.Pow(10, itemc.DecimalDigit);
+                                    configItem.Value = Convert.ToDouble(Convert.ToInt16(item.Value)) / Math.Pow(10, configItem.DecimalDigit);
                                 // Only the first item with a matching ClientHandle is used, so
                                 // handles are taken as unique within the group.
                                 break;
@@ -244,30 +244,30 @@ namespace AutoScale.Forms.ScaleConfig
             try
             {
                 dgv.EndEdit();
-                var item = OpcGroup.Items;
+                var items = OpcGroup.Items;
                 foreach (DataGridViewRow row in dgv.Rows)
                 {
-                    foreach (var item1 in item)
+                    foreach (var item in items)
                     {
-                        if (item1.ClientHandle == (int)row.Cells["ClientHandle"].Value)
+                        if (item.ClientHandle == (int)row.Cells["ClientHandle"].Value)
                         {
                             // Scaling is reversed and floored: 12.345 with DecimalDigit 2 becomes
                             // 1234, and -1.5 with 0 digits becomes -2. Parsing uses the current
                             // culture, and a value out of Int16 or Int32 range throws, so nothing
                             // is written and the error is shown.
-                            if (item1.Byte == 2)
-                                item1.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item1.DecimalDigit)));
+                            if (item.Byte == 2)
+                                item.Value = Convert.ToInt32(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item.DecimalDigit)));
                             else
-                                item1.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item1.DecimalDigit)));
+                                item.Value = Convert.ToInt16(Math.Floor(Convert.ToDecimal(double.Parse(row.Cells["IOValue"].Value == null ? "0" : row.Cells["IOValue"].Value.ToString())) * (decimal)Math.Pow(10, item.DecimalDigit)));
 
                         }
                     }
                 }
 
-                if (item.Count > 0)
+                if (items.Count > 0)
                 {
-                    // Every item in the group is written, not only the changed rows.
-                    OpcGroup.AsyncWrite(item.ToArray(), 0);
+                    // Every items in the group is written, not only the changed rows.
+                    OpcGroup.AsyncWrite(items.ToArray(), 0);
                 }
                 return true;
             }

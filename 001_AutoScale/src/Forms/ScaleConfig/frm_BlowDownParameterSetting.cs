@@ -138,7 +138,7 @@ namespace AutoScale.Forms.ScaleConfig
                             // OpcGroup.Items until Save copies them back. A null Value is shown as
                             // false. A non-bool Value throws here, and the catch then abandons the
                             // whole list.
-                            Item I = new Item
+                            Item itemTemp = new Item
                             {
                                 Path = item.Path,
                                 NodeId = item.NodeId,
@@ -153,7 +153,7 @@ namespace AutoScale.Forms.ScaleConfig
                                 Description = LanguageTips(item.LanguageCode, item.Description), // 根据OPC变量的Code取对应的语言，如果没有则读取下位机名称
                                 Value = item.Value != null ? (bool)item.Value : false,
                             };
-                            listIOConfig.Add(I);
+                            listIOConfig.Add(itemTemp);
                         }
                         // The grid first shows the cached values. The AsyncRead below replaces
                         // them with live controller values when it completes.
@@ -181,13 +181,13 @@ namespace AutoScale.Forms.ScaleConfig
                 {
                     foreach (Item item in listIOConfig)
                     {
-                        foreach (Item item2 in ItemValues)
+                        foreach (Item itemValue in ItemValues)
                         {
                             // Rows are matched by ClientHandle. An item with no match in the read
                             // result keeps its previous value.
-                            if (item.ClientHandle == item2.ClientHandle)
+                            if (item.ClientHandle == itemValue.ClientHandle)
                             {
-                                item.Value = item2.Value;
+                                item.Value = itemValue.Value;
                                 break;
                             }
                         }
@@ -264,15 +264,15 @@ namespace AutoScale.Forms.ScaleConfig
                         // Each grid row is tied back to its OPC item through the hidden
                         // ClientHandle column. The whole group is written, not only the changed
                         // rows.
-                        foreach (DataGridViewRow item in dgv.Rows)
+                        foreach (DataGridViewRow row in dgv.Rows)
                         {
-                            foreach (Item item2 in listItem)
+                            foreach (Item item in listItem)
                             {
-                                if (item2.ClientHandle == Convert.ToInt32(item.Cells["ClientHandle"].Value))
+                                if (item.ClientHandle == Convert.ToInt32(row.Cells["ClientHandle"].Value))
                                 {
                                     // The cell value must read as "True" or "False"; any other
                                     // text makes bool.Parse throw.
-                                    item2.Value = bool.Parse(item.Cells["IOValue"].Value.ToString());
+                                    item.Value = bool.Parse(row.Cells["IOValue"].Value.ToString());
                                 }
                             }
                         }
