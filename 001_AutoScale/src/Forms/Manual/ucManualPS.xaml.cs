@@ -17,6 +17,7 @@ using Opc.Ua.Reference.Client.Device;
 using Opc.Ua.Reference.Client.Event;
 using Opc.Ua.Reference.ScanConfig;
 using ControllerLib.Utility;
+using ControllerLib.Business.Enum;
 
 #endregion
 
@@ -181,7 +182,7 @@ namespace AutoScale.Forms.Manual
                     if (group_H != null && group_H.Items != null)
                     {
                         //10000 == CommType ，视为西门子开发包
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             OpcuaHandshakeScalesSubscription = new ZJSubscription(OpcuaSession, group_H.Items,
                                     ScaleProperty.ScaleType.ToString() + "Manual",

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.Manual
 {
@@ -118,7 +119,7 @@ namespace AutoScale.Forms.Manual
                     {
                         // CommType 0 or 10 and above takes the ZJSubscription path, while types
                         // 1-9 use the plain OPC UA subscription.
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                             OpcuaHandshakeScalesSubscription = new ZJSubscription(OpcuaSession, OpcuaGroup.Items, ScaleProperty.ScaleType + "Manual", DataChangeHandshakeSubscription);
                         else
                             OpcuaHandshakeScalesSubscription = new OpcuaSubscription(OpcuaSession, OpcuaGroup.Items, ScaleProperty.ScaleType + "Manual", DataChangeHandshakeSubscription);

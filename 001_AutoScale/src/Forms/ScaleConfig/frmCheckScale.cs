@@ -10,6 +10,7 @@ using Common;
 using ControllerLib.Business.Component;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -97,7 +98,7 @@ namespace AutoScale.Forms.ScaleConfig
                     Server server = global::AutoScale.SystemConfig.OPCServers.opcServices.FirstOrDefault(g => g.Name == "1" && g.CommType == commType && g.Num == scaleNo);
                     Group manual = server == null ? null : server.Groups.FirstOrDefault(g => g.Name == "ManualMode");
                     if (manual == null) continue;
-                    IOpcuaSession session = server.CommType == 0 || server.CommType >= 10 ? (IOpcuaSession)new ZJSession(OPCConfig, server) : new OpcuaSession(OPCConfig, server, "CheckScale" + scaleNo);
+                    IOpcuaSession session = server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient ? (IOpcuaSession)new ZJSession(OPCConfig, server) : new OpcuaSession(OPCConfig, server, "CheckScale" + scaleNo);
                     sessions.Add(session);
                     session.Create();
                     IOpcuaGroup group = session.CreateGroup(manual.Items.Where(it => it.ClientHandle == 998).ToList(), "CheckScale" + scaleNo);

@@ -13,6 +13,7 @@ using System.Drawing;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -76,7 +77,7 @@ namespace AutoScale.Forms.ScaleConfig
                 OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 100).FirstOrDefault();
                 // CommType 0 or any value of 10 and up opens a ZJSession. Every other value opens
                 // an OpcuaSession under the group name "BlowDownParameter".
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     this.OpcuaSession = new Opc.Ua.Reference.Client.ZJSession(OPCConfig, OpcServer);
                     this.OpcuaSession.ConnectComplete += new Opc.Ua.Reference.Client.Event.ReceiveEvent.SessionEventArgs(this.OpcuaSession_ConnectComplete);

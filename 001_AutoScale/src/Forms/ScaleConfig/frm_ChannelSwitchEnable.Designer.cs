@@ -11,6 +11,7 @@ using System.Configuration;
 using System.Linq;
 using System.Windows.Forms;
 using UiBinder;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -210,7 +211,7 @@ namespace AutoScale.Forms.ScaleConfig
                     int.TryParse(dicConfig["CommType"], out CommType);
                 }
                 OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     this.OpcuaSession = new Opc.Ua.Reference.Client.ZJSession(OPCConfig, OpcServer);
                     this.OpcuaSession.ConnectComplete += new Opc.Ua.Reference.Client.Event.ReceiveEvent.SessionEventArgs(this.OpcuaSession_ConnectComplete);

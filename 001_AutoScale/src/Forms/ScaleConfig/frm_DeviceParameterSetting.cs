@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Common;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -58,7 +59,7 @@ namespace AutoScale.Forms.ScaleConfig
 
         private IOpcuaSession Session(IOpcuaConfig config, Server server, string name)
         {
-            IOpcuaSession session = server.CommType == 0 || server.CommType >= 10 ? (IOpcuaSession)new ZJSession(config, server) : new OpcuaSession(config, server, name);
+            IOpcuaSession session = server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient ? (IOpcuaSession)new ZJSession(config, server) : new OpcuaSession(config, server, name);
             sessions.Add(session);
             session.Create();
             return session;

@@ -22,6 +22,7 @@ using FormSystem;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
 using System.Collections;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -208,7 +209,7 @@ namespace AutoScale.Forms.ScaleConfig
                 // 100. The property access then throws, and the catch at the end of Load only logs
                 // it, so no tab after this point gets its control. CommType 0 or 10 and above
                 // selects ZJSession; any other value selects OpcuaSession.
-                if (OpcServer.CommType == 0 || (OpcServer.CommType >= 10))
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new ZJSession(OPCConfig, OpcServer);
                     this.OpcuaSession.ConnectComplete += OpcuaSession_ConnectComplete;
@@ -231,7 +232,7 @@ namespace AutoScale.Forms.ScaleConfig
                         if (dicConfig["UseAutomaticControl"] == "Y")
                         {
                             MixerOpcServer = SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 10).FirstOrDefault();
-                            if (MixerOpcServer.CommType == 0 || (MixerOpcServer.CommType >= 10))
+                            if (MixerOpcServer.CommType == CommTypeEnum.WcfClient || MixerOpcServer.CommType > CommTypeEnum.OpcuaClient)
                             {
                                 OpcuaSession_Mixer = new ZJSession(MixerOpcuaConfig, MixerOpcServer);
                                 this.OpcuaSession_Mixer.ConnectComplete += OpcuaSession_Mixer_ConnectComplete;
@@ -276,7 +277,7 @@ namespace AutoScale.Forms.ScaleConfig
                         HMixerOpcServer = SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 20).FirstOrDefault();
                         // Here only CommType 0 selects ZJSession. A value of 10 or above takes the
                         // OpcuaSession branch, unlike the weighing and internal mixer sessions.
-                        if (HMixerOpcServer.CommType == 0)
+                        if (HMixerOpcServer.CommType == CommTypeEnum.WcfClient)
                         {
                             OpcuaSession_HMixer = new ZJSession(MixerOpcuaConfig, HMixerOpcServer);
                             // Every mixer session shares this handler. Whichever of them connects
@@ -305,7 +306,7 @@ namespace AutoScale.Forms.ScaleConfig
                     {
                         //1#混炼配置
                         HMixerOpcServer1 = SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 21).FirstOrDefault();
-                        if (HMixerOpcServer1.CommType == 0)
+                        if (HMixerOpcServer1.CommType == CommTypeEnum.WcfClient)
                         {
                             OpcuaSession_HMixer1 = new ZJSession(MixerOpcuaConfig1, HMixerOpcServer1);
                             this.OpcuaSession_HMixer1.ConnectComplete += OpcuaSession_Mixer_ConnectComplete;
@@ -323,7 +324,7 @@ namespace AutoScale.Forms.ScaleConfig
                         HLMixerpanel1.Controls.Add(hlMixer1);
 
                         HMixerOpcServer2 = SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 22).FirstOrDefault();
-                        if (HMixerOpcServer2.CommType == 0)
+                        if (HMixerOpcServer2.CommType == CommTypeEnum.WcfClient)
                         {
                             OpcuaSession_HMixer2 = new ZJSession(MixerOpcuaConfig2, HMixerOpcServer2);
                             this.OpcuaSession_HMixer2.ConnectComplete += OpcuaSession_Mixer_ConnectComplete;

@@ -11,6 +11,7 @@ using System.ComponentModel.Composition;
 using System.Configuration;
 using System.Linq;
 using System.Windows.Forms;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -102,7 +103,7 @@ namespace AutoScale.Forms.ScaleConfig
                 OpcServer = SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 100).FirstOrDefault();
                 // A CommType from 1 to 9 opens an OpcuaSession. 0, negative values and 10 or more
                 // use ZJSession instead.
-                if (OpcServer.CommType != 0 && OpcServer.CommType < 10)
+                if (OpcServer.CommType != CommTypeEnum.WcfClient && OpcServer.CommType <= CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new OpcuaSession(OPCConfig, OpcServer, "FeedingMotorParameter");
                     // Subscribed before Create, so a completion raised during Create still reaches

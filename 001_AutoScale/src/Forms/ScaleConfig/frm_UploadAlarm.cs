@@ -106,11 +106,11 @@ namespace AutoScale.Forms.ScaleConfig
                 // given Num (100, 10, 20, 21, 22). If any such server is missing, FirstOrDefault
                 // returns null and the chain throws, so Load stops and shows the message; groups
                 // not yet reached stay null and the list is left incomplete.
-                ScaleGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType & num.Num == 100).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
-                MixerGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType & num.Num == 10).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
-                HMixerGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType & num.Num == 20).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
-                HMixer1Group = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType & num.Num == 21).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
-                HMixer2Group = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType & num.Num == 22).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
+                ScaleGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType & server.Num == 100).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
+                MixerGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType & server.Num == 10).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
+                HMixerGroup = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType & server.Num == 20).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
+                HMixer1Group = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType & server.Num == 21).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
+                HMixer2Group = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType & server.Num == 22).FirstOrDefault().Groups.Where(a => a.Name == "Alarm").FirstOrDefault();
 
                 // Rebuilt on each Load so items from an earlier load are not added twice.
                 allItems = new List<Opc.Ua.Reference.Client.Device.Item>();

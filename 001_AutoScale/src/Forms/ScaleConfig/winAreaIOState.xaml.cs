@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.ScaleConfig
 {
@@ -61,12 +62,12 @@ namespace AutoScale.Forms.ScaleConfig
                 }
                 // Only the server entry numbered 100 with the matching CommType is used. If none
                 // matches, this is null and the next line throws into the catch.
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType && num.Num == 100).FirstOrDefault();
+                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType && server.Num == 100).FirstOrDefault();
 
                 // CommType 0, or 10 and above, selects the ZJ session and subscription. Any other
                 // value uses the standard OPC UA session bound to GroupName. The check in the
                 // callback must select the same kind.
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new ZJSession(OPCConfig, OpcServer);
                     OpcuaSession.ConnectComplete += this.OpcuaSession_ConnectComplete;
@@ -103,7 +104,7 @@ namespace AutoScale.Forms.ScaleConfig
                     var group = OpcServer.Groups.Where(n => n.Name == GroupName).FirstOrDefault();
                     if (group is Group && group.Items != null)
                     {
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             // DataChangeSubscription is handed over as the callback and receives
                             // every value update for the group's items.

@@ -21,6 +21,7 @@ using Opc.Ua.Reference.Client.Event;
 using AutoScale.SystemConfig;
 using Common;
 using ControllerDAL;
+using ControllerLib.Business.Enum;
 using Log = Common.Log;
 
 namespace AutoScale.Forms.ScaleConfig
@@ -93,13 +94,13 @@ namespace AutoScale.Forms.ScaleConfig
                 }
 
                 //当前OPCSVR连接属于 iO或者ZJ
-                OpcServer = OPCServers.opcServices.Where(num => num.CommType == CommType && num.Num == 100).FirstOrDefault();
+                OpcServer = OPCServers.opcServices.Where(server => server.CommType == CommType && server.Num == 100).FirstOrDefault();
 
                 // Only the server entry with Num 100 for this CommType is used. CommType 0 or 10
                 // and above goes through ZJSession, and 1 to 9 through OpcuaSession.
                 // OpcuaSession_ConnectComplete repeats this split for the subscription, so both
                 // tests must stay the same.
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new ZJSession(OPCConfig, OpcServer);
                     OpcuaSession.ConnectComplete += OpcuaSession_ConnectComplete;
@@ -151,7 +152,7 @@ namespace AutoScale.Forms.ScaleConfig
 
                     if (opcgroup != null && opcgroup.Items != null)
                     {
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             OpcuadatachangeSubscription = new ZJSubscription(OpcuaSession, opcgroup.Items, GroupName, new Opc.Ua.Reference.Client.Event.ReceiveEvent.DataChangeEventHandler(DataChangeSubscription));
                         }

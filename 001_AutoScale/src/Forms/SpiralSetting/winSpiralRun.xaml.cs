@@ -17,6 +17,7 @@ using ControllerLib.Business.Component;
 using ComponentParts;
 using Opc.Ua.Reference.Client;
 using System.Data;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.SpiralSetting
 {
@@ -236,9 +237,9 @@ namespace AutoScale.Forms.SpiralSetting
                 // The session is built for the server entry with Num 100 and the configured
                 // CommType, which defaults to 0. When none matches, OpcServer is null and the next
                 // line throws. The error is logged and shown, and no connection is made.
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType && num.Num == 100).FirstOrDefault();
+                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType && server.Num == 100).FirstOrDefault();
                 //添加组件服务连接, 注册连接事件
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new ZJSession(OPCConfig, OpcServer);
                     OpcuaSession.ConnectComplete += OpcuaSession_ConnectComplete;
@@ -277,7 +278,7 @@ namespace AutoScale.Forms.SpiralSetting
                         group.AsyncRead(settingGroup.Items.ToArray(), 0);
 
                         //监听变化
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             OpcuaSettingSubscription = new ZJSubscription(OpcuaSession, settingGroup.Items, "HelixSuctionSetting", SettingChangeSubscription);
                         }
@@ -291,7 +292,7 @@ namespace AutoScale.Forms.SpiralSetting
                     Group runGroup = OpcServer.Groups.Where(n => n.Name == "HelixSuctionRun").FirstOrDefault();
                     if (runGroup != null && runGroup.Items != null)
                     {
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             OpcuaRunSubscription = new ZJSubscription(OpcuaSession, runGroup.Items, "HelixSuctionRun", RunChangeSubscription);
                         }

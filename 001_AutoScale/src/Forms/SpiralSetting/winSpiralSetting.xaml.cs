@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition;
 using System.Windows;
+using ControllerLib.Business.Enum;
 
 namespace AutoScale.Forms.SpiralSetting
 {
@@ -143,10 +144,10 @@ namespace AutoScale.Forms.SpiralSetting
 
                 // Picks the server entry numbered 100 for the configured CommType. If there is no
                 // match the result is null, and the next line throws into the catch.
-                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(num => num.CommType == CommType && num.Num == 100).FirstOrDefault();
+                OpcServer = AutoScale.SystemConfig.OPCServers.opcServices.Where(server => server.CommType == CommType && server.Num == 100).FirstOrDefault();
                 // CommType 0 or 10 and above uses the ZJ session and subscription types. Every
                 // other value uses the standard OPC UA client types.
-                if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                 {
                     OpcuaSession = new ZJSession(OPCConfig, OpcServer);
                     OpcuaSession.ConnectComplete += new Opc.Ua.Reference.Client.Event.ReceiveEvent.SessionEventArgs(OpcuaSession_ConnectComplete);
@@ -181,7 +182,7 @@ namespace AutoScale.Forms.SpiralSetting
                     var Group = OpcServer.Groups.Where(n => n.Name == "HelixSuctionSetting").FirstOrDefault();
                     if (Group != null && Group.Items != null)
                     {
-                        if (OpcServer.CommType == 0 || OpcServer.CommType >= 10)
+                        if (OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient)
                         {
                             OpcuadatachangeSubscription = new ZJSubscription(OpcuaSession, Group.Items, "HelixSuctionSetting", DataChangeSubscription);
                         }
