@@ -452,12 +452,12 @@ namespace AutoScale.Forms.SpiralSetting
                     if (RunItem.ResultID)
                     {
                         // The same handle split applies as in the settings callback: the remainder
-                        // (xishu) is the 1-based bin or loader number, depending on Type. The
+                        // is the 1-based bin or loader number, depending on Type. The
                         // quotient is not used here, so a bin-level item updates that bin under
                         // every loader of its family at once. A ServerHandle of zero throws, and
                         // the outer catch drops the rest of the batch.
-                        int remainder = RunItem.ClientHandle / RunItem.ServerHandle;
-                        int xishu = RunItem.ClientHandle % RunItem.ServerHandle;
+                        int quotient = RunItem.ClientHandle / RunItem.ServerHandle;
+                        int remainder = RunItem.ClientHandle % RunItem.ServerHandle;
                         // Type is the item's category string. Types 2, 3, 5 and 6 are received but
                         // change nothing on screen.
                         switch (RunItem.Type)
@@ -468,7 +468,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < MBlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 MBlowerRunNotifies[i].BucketRunNotifys[j].BucketSelect = (bool)RunItem.Value;
                                             }
@@ -488,7 +488,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < ABlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 ABlowerRunNotifies[i].BucketRunNotifys[j].BucketSelect = (bool)RunItem.Value;
                                             }
@@ -509,7 +509,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < MBlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 // Type 7 feeds HighLevel, and type 8 feeds LowLevel
                                                 // for hopper bins. Types 9 and 10 do the same for
@@ -526,7 +526,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < MBlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 MBlowerRunNotifies[i].BucketRunNotifys[j].LowLevel = (bool)RunItem.Value;
                                             }
@@ -540,7 +540,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < ABlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 ABlowerRunNotifies[i].BucketRunNotifys[j].HighLevel = (bool)RunItem.Value;
                                             }
@@ -555,7 +555,7 @@ namespace AutoScale.Forms.SpiralSetting
                                     {
                                         for (int j = 0; j < ABlowerRunNotifies[i].BucketRunNotifys.Length; j++)
                                         {
-                                            if (xishu == j + 1)
+                                            if (remainder == j + 1)
                                             {
                                                 ABlowerRunNotifies[i].BucketRunNotifys[j].LowLevel = (bool)RunItem.Value;
                                             }
@@ -567,9 +567,9 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < MBlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
-                                            // For loader-level types (11–18) xishu is the 1-based
+                                            // For loader-level types (11–18) the remainder is the 1-based
                                             // loader number, not a bin number.
                                             MBlowerRunNotifies[i].Pause = (bool)RunItem.Value;
                                         }
@@ -580,7 +580,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < ABlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             ABlowerRunNotifies[i].Pause = (bool)RunItem.Value;
                                         }
@@ -591,7 +591,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < MBlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             // Byte == 1 means the controller value is boxed as a
                                             // short; anything else is unboxed as int. Unboxing to
@@ -613,7 +613,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < MBlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             if (RunItem.Byte == 1)//short
                                             {
@@ -631,11 +631,11 @@ namespace AutoScale.Forms.SpiralSetting
                                                         // position, so the highlighted bin is the one
                                                         // configured with that controller number. It may be
                                                         // at a different column.
-                                                        BucketRunNotify bn = MBlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (short)RunItem.Value).FirstOrDefault();
-                                                        if (bn != null)
+                                                        BucketRunNotify bucket = MBlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (short)RunItem.Value).FirstOrDefault();
+                                                        if (bucket != null)
                                                         {
-                                                            bn.AbsorbState = true;
-                                                            bn.BucketNo = (short)RunItem.Value;
+                                                            bucket.AbsorbState = true;
+                                                            bucket.BucketNo = (short)RunItem.Value;
                                                         }                                               
                                                     }
                                                     // All bins other than the active one are cleared, so
@@ -659,11 +659,11 @@ namespace AutoScale.Forms.SpiralSetting
                                                 {
                                                     if ((int)RunItem.Value > 0)
                                                     {
-                                                        BucketRunNotify bn = MBlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (int)RunItem.Value).FirstOrDefault();
-                                                        if (bn != null)
+                                                        BucketRunNotify bucket = MBlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (int)RunItem.Value).FirstOrDefault();
+                                                        if (bucket != null)
                                                         {
-                                                            bn.AbsorbState = true;
-                                                            bn.BucketNo = (int)RunItem.Value;
+                                                            bucket.AbsorbState = true;
+                                                            bucket.BucketNo = (int)RunItem.Value;
                                                         }                                               
                                                     }
                                                     for (int j = 1; j <= MBlowerRunNotifies[i].BucketRunNotifys.Length; j++)
@@ -687,7 +687,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < ABlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             if (RunItem.Byte == 1)
                                             {
@@ -705,7 +705,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < ABlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             if (RunItem.Byte == 1) //short
                                             {
@@ -713,11 +713,11 @@ namespace AutoScale.Forms.SpiralSetting
                                                 {
                                                     if ((short)RunItem.Value > 0)
                                                     {
-                                                        BucketRunNotify bn = ABlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (short)RunItem.Value).FirstOrDefault();
-                                                        if (bn != null)
+                                                        BucketRunNotify bucket = ABlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (short)RunItem.Value).FirstOrDefault();
+                                                        if (bucket != null)
                                                         {
-                                                            bn.AbsorbState = true;
-                                                            bn.BucketNo = (short)RunItem.Value;
+                                                            bucket.AbsorbState = true;
+                                                            bucket.BucketNo = (short)RunItem.Value;
                                                         }                                                
                                                     }
                                                     for (int j = 1; j <= ABlowerRunNotifies[i].BucketRunNotifys.Length; j++)
@@ -736,11 +736,11 @@ namespace AutoScale.Forms.SpiralSetting
                                                 {
                                                     if ((int)RunItem.Value > 0)
                                                     {
-                                                        BucketRunNotify bn = ABlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (int)RunItem.Value).FirstOrDefault();
-                                                        if (bn != null)
+                                                        BucketRunNotify bucket = ABlowerRunNotifies[i].BucketRunNotifys.Where(b => b.PLCBucketNo == (int)RunItem.Value).FirstOrDefault();
+                                                        if (bucket != null)
                                                         {
-                                                            bn.AbsorbState = true;
-                                                            bn.BucketNo = (int)RunItem.Value;
+                                                            bucket.AbsorbState = true;
+                                                            bucket.BucketNo = (int)RunItem.Value;
                                                         }                                                   
                                                     }
                                                     for (int j = 1; j <= ABlowerRunNotifies[i].BucketRunNotifys.Length; j++)
@@ -763,7 +763,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < MBlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             MBlowerRunNotifies[i].SuctionSetting = (bool)RunItem.Value;
                                         }
@@ -774,7 +774,7 @@ namespace AutoScale.Forms.SpiralSetting
                                 {
                                     for (int i = 0; i < ABlowerRunNotifies.Length; i++)
                                     {
-                                        if (xishu == i + 1)
+                                        if (remainder == i + 1)
                                         {
                                             ABlowerRunNotifies[i].SuctionSetting = (bool)RunItem.Value;
                                         }
@@ -850,25 +850,25 @@ namespace AutoScale.Forms.SpiralSetting
                         // ServerHandle 100, handle 203 means loader 2, bin 3. A ServerHandle of
                         // zero throws DivideByZeroException, which the outer catch logs, and the
                         // rest of the batch is dropped.
-                        int remainder = SettingItem.ClientHandle / SettingItem.ServerHandle;
-                        int xishu = SettingItem.ClientHandle % SettingItem.ServerHandle;
+                        int quotient = SettingItem.ClientHandle / SettingItem.ServerHandle;
+                        int remainder = SettingItem.ClientHandle % SettingItem.ServerHandle;
                         // A ServerHandle below 1000 marks a hopper loader setting; 1000 or more
                         // marks a section-bin loader setting. The same divisor that splits the
                         // handle also chooses the family.
                         if (SettingItem.ServerHandle < 1000)
                         {
-                            // Out-of-range loader numbers are skipped, so remainder - 1 below is
+                            // Out-of-range loader numbers are skipped, so quotient - 1 below is
                             // always a valid index into MBlowerRunNotifies.
-                            if (remainder <= 0 || MBlowerRunNotifies.Count() < remainder)
+                            if (quotient <= 0 || MBlowerRunNotifies.Count() < quotient)
                             {
                                 continue;
                             }
 
                             // A bin index of zero or above the loader's bin count still lets the
                             // row layout below be recomputed. It only skips the per-bin update.
-                            if (xishu > 0 && MBlowerRunNotifies[remainder - 1].BucketRunNotifys.Count() >= xishu)
+                            if (remainder > 0 && MBlowerRunNotifies[quotient - 1].BucketRunNotifys.Count() >= remainder)
                             {
-                                MBlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].BucketSetting = (bool)SettingItem.Value;
+                                MBlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].BucketSetting = (bool)SettingItem.Value;
                                 if (ds != null && ds.Tables != null && ds.Tables.Count > 0)
                                 {
                                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
@@ -882,13 +882,13 @@ namespace AutoScale.Forms.SpiralSetting
                                             // int.Parse throws on an empty or non-numeric
                                             // ChannelNo. The outer catch then abandons the
                                             // remaining items of this callback.
-                                            if (xishu == int.Parse(ds.Tables[0].Rows[i]["ChannelNo"].ToString()))
+                                            if (remainder == int.Parse(ds.Tables[0].Rows[i]["ChannelNo"].ToString()))
                                             {
-                                                if (MBlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].BucketSetting)
+                                                if (MBlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].BucketSetting)
                                                 {
-                                                    MBlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].MaterialNo = ds.Tables[0].Rows[i]["MaterialNo"].ToString();
-                                                    MBlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].PLCBucketNo = int.Parse(ds.Tables[0].Rows[i]["PLCBucketNo"].ToString());
-                                                    MBlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].AreaNo = int.Parse(ds.Tables[0].Rows[i]["AreaNo"].ToString());
+                                                    MBlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].MaterialNo = ds.Tables[0].Rows[i]["MaterialNo"].ToString();
+                                                    MBlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].PLCBucketNo = int.Parse(ds.Tables[0].Rows[i]["PLCBucketNo"].ToString());
+                                                    MBlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].AreaNo = int.Parse(ds.Tables[0].Rows[i]["AreaNo"].ToString());
                                                 }
                                             }
                                         }
@@ -900,7 +900,7 @@ namespace AutoScale.Forms.SpiralSetting
                             // counts how many hopper loaders have at least one configured bin. For
                             // example, if loaders 1 and 3 have bins, columns is 2 and the hopper
                             // band of GridBody gets 2*.
-                            int buckets = MBlowerRunNotifies[remainder - 1].BucketRunNotifys.Count(b => b.BucketSetting == true);
+                            int buckets = MBlowerRunNotifies[quotient - 1].BucketRunNotifys.Count(b => b.BucketSetting == true);
                             int columns = MBlowerRunNotifies.Count(b => b.BucketRunNotifys.Count(bs => bs.BucketSetting == true) > 0);
                             // When columns is 0, the whole hopper band collapses to zero height.
                             BlowerGridRowNotifies[1].StretchLenth = new GridLength(columns, GridUnitType.Star);
@@ -908,34 +908,34 @@ namespace AutoScale.Forms.SpiralSetting
                             {
                                 // Loader rows sit at indices 3..5 of BlowerGridRowNotifies, bound
                                 // to GridM's rows. Loader n maps to index n + 2.
-                                if (BlowerGridRowNotifies.Length < remainder + 3)
+                                if (BlowerGridRowNotifies.Length < quotient + 3)
                                 {
                                     continue;
                                 }
                                 // A loader with at least one configured bin gets a 1* row;
                                 // otherwise its row is collapsed to 0*.
-                                BlowerGridRowNotifies[remainder - 1 + 3].StretchLenth = new GridLength(1, GridUnitType.Star);
+                                BlowerGridRowNotifies[quotient - 1 + 3].StretchLenth = new GridLength(1, GridUnitType.Star);
                             }
                             else
                             {
-                                if (BlowerGridRowNotifies.Length < remainder + 3)
+                                if (BlowerGridRowNotifies.Length < quotient + 3)
                                 {
                                     continue;
                                 }
-                                BlowerGridRowNotifies[remainder - 1 + 3].StretchLenth = new GridLength(0, GridUnitType.Star);
+                                BlowerGridRowNotifies[quotient - 1 + 3].StretchLenth = new GridLength(0, GridUnitType.Star);
                             }
                         }
                         else
                         {
                             // Section-bin loaders use the same handle split but are checked
                             // against ABlowerRunNotifies.
-                            if (remainder <= 0 || ABlowerRunNotifies.Count() < remainder)
+                            if (quotient <= 0 || ABlowerRunNotifies.Count() < quotient)
                             {
                                 continue;
                             }
-                            if (xishu > 0 && ABlowerRunNotifies[remainder - 1].BucketRunNotifys.Count() >= xishu)
+                            if (remainder > 0 && ABlowerRunNotifies[quotient - 1].BucketRunNotifys.Count() >= remainder)
                             {
-                                ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].BucketSetting = (bool)SettingItem.Value;
+                                ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].BucketSetting = (bool)SettingItem.Value;
                                 if (ds != null && ds.Tables != null && ds.Tables.Count > 0)
                                 {
                                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
@@ -944,24 +944,24 @@ namespace AutoScale.Forms.SpiralSetting
                                         // here.
                                         if (ds.Tables[0].Rows[i]["ChannelType"].ToString() == "2")
                                         {
-                                            if (xishu == int.Parse(ds.Tables[0].Rows[i]["ChannelNo"].ToString()))
+                                            if (remainder == int.Parse(ds.Tables[0].Rows[i]["ChannelNo"].ToString()))
                                             {
-                                                if (ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].BucketSetting)
+                                                if (ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].BucketSetting)
                                                 {
                                                     // ChannelNo is stored only on the section-bin side,
                                                     // so code that reads it must not rely on it for
                                                     // hopper bins.
-                                                    ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].ChannelNo = xishu;
-                                                    ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].MaterialNo = ds.Tables[0].Rows[i]["MaterialNo"].ToString();
-                                                    ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].PLCBucketNo = int.Parse(ds.Tables[0].Rows[i]["PLCBucketNo"].ToString());
-                                                    ABlowerRunNotifies[remainder - 1].BucketRunNotifys[xishu - 1].AreaNo = int.Parse(ds.Tables[0].Rows[i]["AreaNo"].ToString());
+                                                    ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].ChannelNo = remainder;
+                                                    ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].MaterialNo = ds.Tables[0].Rows[i]["MaterialNo"].ToString();
+                                                    ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].PLCBucketNo = int.Parse(ds.Tables[0].Rows[i]["PLCBucketNo"].ToString());
+                                                    ABlowerRunNotifies[quotient - 1].BucketRunNotifys[remainder - 1].AreaNo = int.Parse(ds.Tables[0].Rows[i]["AreaNo"].ToString());
                                                 }
                                             }
                                         }
                                     }
                                 }
                             }
-                            int buckets = ABlowerRunNotifies[remainder - 1].BucketRunNotifys.Count(b => b.BucketSetting == true);
+                            int buckets = ABlowerRunNotifies[quotient - 1].BucketRunNotifys.Count(b => b.BucketSetting == true);
                             int columns = ABlowerRunNotifies.Count(b => b.BucketRunNotifys.Count(bs => bs.BucketSetting == true) > 0);
                             // Index 2 sizes the section-bin band of GridBody by the number of
                             // section-bin loaders that have any configured bin.
@@ -970,19 +970,19 @@ namespace AutoScale.Forms.SpiralSetting
                             {
                                 // Section-bin loader rows sit at indices 6..8, bound to GridA's
                                 // rows. Loader n maps to index n + 5.
-                                if (BlowerGridRowNotifies.Length < remainder + 6)
+                                if (BlowerGridRowNotifies.Length < quotient + 6)
                                 {
                                     continue;
                                 }
-                                BlowerGridRowNotifies[remainder - 1 + 6].StretchLenth = new GridLength(1, GridUnitType.Star);
+                                BlowerGridRowNotifies[quotient - 1 + 6].StretchLenth = new GridLength(1, GridUnitType.Star);
                             }
                             else
                             {
-                                if (BlowerGridRowNotifies.Length < remainder + 6)
+                                if (BlowerGridRowNotifies.Length < quotient + 6)
                                 {
                                     continue;
                                 }
-                                BlowerGridRowNotifies[remainder - 1 + 6].StretchLenth = new GridLength(0, GridUnitType.Star);
+                                BlowerGridRowNotifies[quotient - 1 + 6].StretchLenth = new GridLength(0, GridUnitType.Star);
                             }
                         }
                     }
@@ -1001,7 +1001,7 @@ namespace AutoScale.Forms.SpiralSetting
         /// <summary>
         /// 料斗料仓按钮
         /// </summary>
-        private void MccHopper_ccClick(int ClientHanle, int BlowerNo, int Index)
+        private void MccHopper_ccClick(int ClientHandle, int BlowerNo, int Index)
         {
             try
             {
@@ -1018,12 +1018,12 @@ namespace AutoScale.Forms.SpiralSetting
                         {
                             foreach (Device.Item item in OpcGroup.Items)
                             {
-                                int xishu = item.ClientHandle % item.ServerHandle;
+                                int remainder = item.ClientHandle % item.ServerHandle;
                                 switch (item.Type)
                                 {
                                     case "1"://料仓预选
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 // The write flips the preselection from the
                                                 // currently displayed BucketSelect. The screen shows
@@ -1035,7 +1035,7 @@ namespace AutoScale.Forms.SpiralSetting
                                         break;
                                     case "2"://区域号
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 if (item.Byte == 1)
                                                 {
@@ -1050,7 +1050,7 @@ namespace AutoScale.Forms.SpiralSetting
                                         break;
                                     case "3"://PLC料仓号
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 if (item.Byte == 1)
                                                 {
@@ -1088,7 +1088,7 @@ namespace AutoScale.Forms.SpiralSetting
         /// <summary>
         /// 段仓按钮
         /// </summary>
-        private void AccHopper_ccClick(int ClientHanle, int BlowerNo, int Index)
+        private void AccHopper_ccClick(int ClientHandle, int BlowerNo, int Index)
         {
             try
             {
@@ -1101,12 +1101,12 @@ namespace AutoScale.Forms.SpiralSetting
                         {
                             foreach (Device.Item item in OpcGroup.Items)
                             {
-                                int xishu = item.ClientHandle % item.ServerHandle;
+                                int remainder = item.ClientHandle % item.ServerHandle;
                                 switch (item.Type)
                                 {
                                     case "4"://料仓预选
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 items.Add(new Device.Item() { NodeId = item.NodeId, ClientHandle = item.ClientHandle, Value = (bool)!ABlowerRunNotifies[BlowerNo - 1].BucketRunNotifys[j].BucketSelect });
                                             }
@@ -1114,7 +1114,7 @@ namespace AutoScale.Forms.SpiralSetting
                                         break;
                                     case "5"://区域号
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 if (item.Byte == 1)
                                                 {
@@ -1129,7 +1129,7 @@ namespace AutoScale.Forms.SpiralSetting
                                         break;
                                     case "6"://PLC料仓号
                                         {
-                                            if (xishu == Index)
+                                            if (remainder == Index)
                                             {
                                                 if (item.Byte == 1)
                                                 {
@@ -1163,7 +1163,7 @@ namespace AutoScale.Forms.SpiralSetting
         /// <summary>
         /// 料斗负压按钮
         /// </summary>
-        private void MCcPump_ccClick(int ClientHanle, int BlowerNo)
+        private void MCcPump_ccClick(int ClientHandle, int BlowerNo)
         {
             try
             {
@@ -1174,8 +1174,8 @@ namespace AutoScale.Forms.SpiralSetting
                     {
                         if (item.Type == "17")
                         {
-                            int xishu = item.ClientHandle % item.ServerHandle;
-                            if (xishu == BlowerNo)
+                            int remainder = item.ClientHandle % item.ServerHandle;
+                            if (remainder == BlowerNo)
                             {
                                 // The write toggles suction for this loader by inverting the last
                                 // value received for type 17. Every matching node is written.
@@ -1199,7 +1199,7 @@ namespace AutoScale.Forms.SpiralSetting
         /// <summary>
         /// 段仓负压按钮
         /// </summary>
-        private void ACcPump_ccClick(int ClientHanle, int BlowerNo)
+        private void ACcPump_ccClick(int ClientHandle, int BlowerNo)
         {
             try
             {
@@ -1210,8 +1210,8 @@ namespace AutoScale.Forms.SpiralSetting
                     {
                         if (item.Type == "18")
                         {
-                            int xishu = item.ClientHandle % item.ServerHandle;
-                            if (xishu == BlowerNo)
+                            int remainder = item.ClientHandle % item.ServerHandle;
+                            if (remainder == BlowerNo)
                             {
                                 items.Add(new Device.Item() { NodeId = item.NodeId, ClientHandle = item.ClientHandle, Value = (bool)!ABlowerRunNotifies[BlowerNo - 1].SuctionSetting });
                             }

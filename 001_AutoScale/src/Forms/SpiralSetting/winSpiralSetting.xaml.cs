@@ -219,8 +219,8 @@ namespace AutoScale.Forms.SpiralSetting
                         // the quotient is the 1-based blower index and the remainder the 1-based
                         // feeder index. For example, ClientHandle 305 with ServerHandle 100 gives
                         // blower 3, feeder 5.
-                        var temp1 = item.ClientHandle / item.ServerHandle;
-                        var temp2 = item.ClientHandle % item.ServerHandle;
+                        var blowerNo = item.ClientHandle / item.ServerHandle;
+                        var feederNo = item.ClientHandle % item.ServerHandle;
 
                         // ServerHandle below 1000 routes the item to the main-pipeline feeders,
                         // and any other value routes it to the auxiliary ones.
@@ -229,25 +229,25 @@ namespace AutoScale.Forms.SpiralSetting
                             // Out-of-range feeder or blower indices are dropped silently, so a
                             // misconfigured handle never throws and simply leaves the screen
                             // unchanged.
-                            if (temp2 > 0 && temp2 <= HostPipelineValves.Count())
+                            if (feederNo > 0 && feederNo <= HostPipelineValves.Count())
                             {
-                                if (temp1 > 0 && temp1 <= HostPipelineValves[temp2 - 1].BlowerValves.Count())
+                                if (blowerNo > 0 && blowerNo <= HostPipelineValves[feederNo - 1].BlowerValves.Count())
                                 {
                                     // The cast assumes the node carries a boolean. Any other type
                                     // throws, and the catch below only logs it, skipping the rest
                                     // of this batch.
-                                    HostPipelineValves[temp2 - 1].BlowerValves[temp1 - 1].Value = (bool)item.Value;
+                                    HostPipelineValves[feederNo - 1].BlowerValves[blowerNo - 1].Value = (bool)item.Value;
                                 }
                             }
                            
                         }
                         else
                         {
-                            if (temp2 > 0 && temp2 <= AssistantPipelineValves.Count())
+                            if (feederNo > 0 && feederNo <= AssistantPipelineValves.Count())
                             {
-                                if (temp1 > 0 && temp1 <= AssistantPipelineValves[temp2 - 1].BlowerValves.Count())
+                                if (blowerNo > 0 && blowerNo <= AssistantPipelineValves[feederNo - 1].BlowerValves.Count())
                                 {
-                                    AssistantPipelineValves[temp2 - 1].BlowerValves[temp1 - 1].Value = (bool)item.Value;
+                                    AssistantPipelineValves[feederNo - 1].BlowerValves[blowerNo - 1].Value = (bool)item.Value;
                                 }                                
                             }
                             
