@@ -162,8 +162,6 @@ namespace AutoScale.Forms.ScaleConfig
                         }
 
                         //加入所有OP事件监控确保无漏信号
-                        int InCount = opcgroup.Items.Where(io => io.Type == "I").Count();
-                        int OutCount = opcgroup.Items.Where(io => io.Type == "O").Count();
 
                         this.ioStateModel = new IOStateModel(
                             opcgroup.Items.Where(io => io.Type == "I").Count(),
@@ -395,8 +393,6 @@ namespace AutoScale.Forms.ScaleConfig
                 openFileDialog.Multiselect = false;
                 if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    string tablesql = string.Empty;
-                    string fileSaveName = string.Empty;
                     DataTable dt = new XLSXFileHelper().GetDataTable(openFileDialog.FileName, 0, true, 8, false);
                 }
             }
