@@ -245,9 +245,9 @@ namespace AutoScale.Forms.ScaleConfig
                                 OpcuaSession_Mixer.Create();
                             }
                             //密炼机
-                            UCFactoryMixer mserverModbusConfig = new UCFactoryMixer(this.OpcuaSession_Mixer, MixerOpcServer, dicConfig, dicLanguages);
-                            mserverModbusConfig.Dock = System.Windows.Forms.DockStyle.Fill;
-                            Mixerpanel.Controls.Add(mserverModbusConfig);
+                            UCFactoryMixer factoryMixer = new UCFactoryMixer(this.OpcuaSession_Mixer, MixerOpcServer, dicConfig, dicLanguages);
+                            factoryMixer.Dock = System.Windows.Forms.DockStyle.Fill;
+                            Mixerpanel.Controls.Add(factoryMixer);
                         }
                         else
                         {

@@ -184,7 +184,6 @@ namespace AutoScale.Forms.ScaleConfig
                 msg = string.Empty;
 
                 string SrvTag = txtPCName.Text.Trim();
-                string UploadPwd = txtUploadPwd.Text.Trim();
 
                 // The check reports only through msg; an empty msg means every step passed.
                 UploadAlarmCheck();
