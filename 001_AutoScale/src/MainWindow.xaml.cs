@@ -22,15 +22,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
-using AutoScale.MenuControl;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using SystemSettings.Class;
 using ControllerLib.Business.Component;
-using AutoScale.ComposeParts;
-using FilesOperation;
 using System.Windows.Interop;
-using CommonControl;
 using Common;
 using Form = System.Windows.Forms.Form;
 using Log = Common.Log;
@@ -77,7 +73,7 @@ namespace AutoScale
             try
             {
                 // The menu gets its data before the login thread starts, because a login refreshes
-                // this menu through MenuRefsh.
+                // this menu through MenuRefresh.
                 mainMenu.xmlMenuList = GlobalParams.xmlMenuList;                
                 mainMenu.dicConfig = GlobalParams.dicConfig;
                 mainMenu.dicLanguages = GlobalParams.dicLanguages;
@@ -86,7 +82,7 @@ namespace AutoScale
                 // Startup work runs on its own STA thread so the window can finish loading while
                 // the database check runs. STA is there because the login form is a Windows Forms
                 // form.
-                threadLogin = new Thread(new ParameterizedThreadStart(InitoLoadThread));
+                threadLogin = new Thread(new ParameterizedThreadStart(InitLoadThread));
                 threadLogin.SetApartmentState(ApartmentState.STA);
                 threadLogin.Start();
                 if(Mtd.UseAutoLogout)
@@ -133,7 +129,7 @@ namespace AutoScale
             }
         }
 
-        private void InitoLoadThread(object obj)
+        private void InitLoadThread(object obj)
         {
             try
             {
@@ -230,15 +226,13 @@ namespace AutoScale
                         // Throws KeyNotFoundException if a part has no "name" metadata. This is
                         // caught below, shown to the user and logged.
                         IDictionary<string, object> metadata = lazy.Metadata;
-                        bool res = IsParts(metadata["name"], menuItem.MenuNo);
-                        if (res)
+                        if (IsParts(metadata["name"], menuItem.MenuNo))
                         {
-                            var model = lazy;
-                            if (model != null)
+                            if (lazy != null)
                             {
                                 // Value creates the part on first access, and later calls return
                                 // the same instance.
-                                IActionCompose plugin = model.Value;
+                                IActionCompose plugin = lazy.Value;
                                 // The plugin is recorded under its menu number in the shared list
                                 // before its Action runs. Only the first matching part is used,
                                 // because the loop returns right after.
@@ -264,8 +258,8 @@ namespace AutoScale
                 {
                     // VerifyCapacity is split on commas and empty entries are dropped, so a value
                     // such as "," or "" counts as absent and no clean-up runs.
-                    string[] limtes = GlobalParams.dicConfig["VerifyCapacity"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (limtes.Count() > 0)
+                    string[] limits = GlobalParams.dicConfig["VerifyCapacity"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (limits.Count() > 0)
                     {
                         dataClear = new SystemSettings.Class.DataClear(GlobalParams.dicConfig, GlobalParams.dicLoginUser, GlobalParams.dicLanguages);
                         // The parsed limits are only checked for being present. DataClear reads
@@ -288,13 +282,11 @@ namespace AutoScale
                     foreach (var lazy in ClassParts.ext_ConfigPartLists)
                     {
                         IDictionary<string, object> metadata = lazy.Metadata;
-                        bool res = IsParts(metadata["name"], menuItem.MenuNo);
-                        if (res)
+                        if (IsParts(metadata["name"], menuItem.MenuNo))
                         {
-                            var model = lazy;
-                            if (model != null)
+                            if (lazy != null)
                             {
-                                IActionCompose plugin = model.Value;
+                                IActionCompose plugin = lazy.Value;
                                 // Same lookup as EquipmentLogin: the first part whose metadata
                                 // names this menu number is registered, then run.
                                 GlobalParams.EquipmentComposes.Add(new KeyValuePair<string, IActionCompose>(menuItem.MenuNo, plugin));
@@ -578,18 +570,18 @@ namespace AutoScale
                         case "MI050206":
                         case "MI050207":
                         case "MI050208":
-                            IActionCompose class2 = new MultilingualSettingsParts(GlobalParams.dicConfig, ClassPartsComplete);
-                            class2.Action(menuItem.MenuNo);
+                            IActionCompose multilingualSettings = new MultilingualSettingsParts(GlobalParams.dicConfig, ClassPartsComplete);
+                            multilingualSettings.Action(menuItem.MenuNo);
                             break;
                         case "MI0107":
-                            IActionCompose class7 = new LogOutParts(GlobalParams.dicConfig, GlobalParams.dicLoginUser, ClassPartsComplete);
+                            IActionCompose logOut = new LogOutParts(GlobalParams.dicConfig, GlobalParams.dicLoginUser, ClassPartsComplete);
                             // The part is given the command "logOut", and it reports back through
                             // ClassPartsComplete with "LogOut".
-                            class7.Action("logOut");
+                            logOut.Action("logOut");
                             break;
                         case "MI0108":
-                            IActionCompose clas8 = new SignOutParts(ClassPartsComplete);
-                            clas8.Action("Exit");
+                            IActionCompose signOut = new SignOutParts(ClassPartsComplete);
+                            signOut.Action("Exit");
                             break;
                     }
                 }
@@ -679,9 +671,9 @@ namespace AutoScale
                     {
                         case "Login":
                             // args[1] is expected to hold the user's menu permissions. If it is
-                            // not a List<MenuParamModel>, null is passed on to MenuRefsh.
+                            // not a List<MenuParamModel>, null is passed on to MenuRefresh.
                             var authModelList = args[1] as List<MenuParamModel>;
-                            MenuRefsh(authModelList);
+                            MenuRefresh(authModelList);
                             if (AutoScaleCompose != null)
                             {
                                 AutoScaleCompose.Action("Login");
@@ -711,7 +703,7 @@ namespace AutoScale
                     {
                         case "LogOut":
                             var logoutModelList = args[1] as List<MenuParamModel>;
-                            MenuRefsh(logoutModelList);
+                            MenuRefresh(logoutModelList);
                             if (AutoScaleCompose != null)
                             {
                                 AutoScaleCompose.Action("Logout");
@@ -761,7 +753,7 @@ namespace AutoScale
                                 try
                                 {
                                     var authModelList = args[1] as List<MenuParamModel>;
-                                    MenuRefsh(authModelList);
+                                    MenuRefresh(authModelList);
                                     if (AutoScaleCompose != null)
                                     {
                                         AutoScaleCompose.Action("Login");
@@ -786,7 +778,7 @@ namespace AutoScale
         /// 菜单刷新
         /// </summary>
         /// <param name="authModelList"></param>
-        private void MenuRefsh(List<MenuParamModel> authModelList)
+        private void MenuRefresh(List<MenuParamModel> authModelList)
         {
             try
             {
