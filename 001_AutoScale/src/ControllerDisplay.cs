@@ -896,9 +896,9 @@ namespace AutoScale
                                 TabItemChart1.Visibility = Visibility.Hidden;
                                 TabItemChart2.Visibility = Visibility.Hidden;
                                 TabItemChart3.Visibility = Visibility.Visible;
-                                ucHMixerChart uchmix = new ucHMixerChart(CustomMachine.MixerMachine.MixerProcessCharts);
-                                uchmix.ChartRun();
-                                TabItemChart3.Content = uchmix;
+                                ucHMixerChart hMixerChart = new ucHMixerChart(CustomMachine.MixerMachine.MixerProcessCharts);
+                                hMixerChart.ChartRun();
+                                TabItemChart3.Content = hMixerChart;
 
                             }
                             // A high mixer on several lines hides the first mixer and shows mixer
@@ -955,9 +955,9 @@ namespace AutoScale
                                 p_Processlist1.Columns[7].Visibility = Visibility.Hidden;
                                 p_Processlist1.Columns[8].Visibility = Visibility.Hidden;
                                 p_Processlist1.Columns[9].Visibility = Visibility.Visible;
-                                ucHMixerChart uclhmix2 = new ucHMixerChart(CustomMachine.MixerMachine1.MixerProcessCharts);
-                                uclhmix2.ChartRun();
-                                TabItemChart4.Content = uclhmix2;
+                                ucHMixerChart hMixerChart1 = new ucHMixerChart(CustomMachine.MixerMachine1.MixerProcessCharts);
+                                hMixerChart1.ChartRun();
+                                TabItemChart4.Content = hMixerChart1;
 
                                 TabItemWOProcess2.Visibility = Visibility.Visible;
                                 TabItemChart5.Visibility = Visibility.Visible;
@@ -987,9 +987,9 @@ namespace AutoScale
                                 p_Processlist2.Columns[7].Visibility = Visibility.Hidden;
                                 p_Processlist2.Columns[8].Visibility = Visibility.Hidden;
                                 p_Processlist2.Columns[9].Visibility = Visibility.Visible;
-                                ucHMixerChart ucl2hmix2 = new ucHMixerChart(CustomMachine.MixerMachine2.MixerProcessCharts);
-                                ucl2hmix2.ChartRun();
-                                TabItemChart5.Content = ucl2hmix2;
+                                ucHMixerChart hMixerChart2 = new ucHMixerChart(CustomMachine.MixerMachine2.MixerProcessCharts);
+                                hMixerChart2.ChartRun();
+                                TabItemChart5.Content = hMixerChart2;
                             }
 
                             //输送带
@@ -2035,11 +2035,11 @@ namespace AutoScale
                                     {
                                         // Alarm texts held per server are updated in place, so the
                                         // machine sees the new language without rebuilding.
-                                        foreach (var ladic in AlarmLanguage.Values)
+                                        foreach (var alarmTexts in AlarmLanguage.Values)
                                         {
-                                            if (ladic != null && ladic.ContainsKey(languageKey.ToString()))
+                                            if (alarmTexts != null && alarmTexts.ContainsKey(languageKey.ToString()))
                                             {
-                                                ladic[languageKey.ToString()] = LanguageConfig[languageKey.ToString()].ToString();
+                                                alarmTexts[languageKey.ToString()] = LanguageConfig[languageKey.ToString()].ToString();
                                             }
                                         }
                                     }
@@ -2083,8 +2083,8 @@ namespace AutoScale
                 {
                     // Only servers of the configured comm type, plus server 1000, supply alarm
                     // texts.
-                    var temp = opcServices.Where(ct => ct.CommType == MachineAttribute.CommType || ct.Num == 1000);
-                    foreach (Opc.Ua.Reference.Client.Device.Server server in temp)
+                    var servers = opcServices.Where(ct => ct.CommType == MachineAttribute.CommType || ct.Num == 1000);
+                    foreach (Opc.Ua.Reference.Client.Device.Server server in servers)
                     {
                         List<Group> alarm = server.Groups.Where(g => g.Name == "Alarm").ToList<Group>();
 
