@@ -76,18 +76,18 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0401")]
     public class frm_Rpt_WeighingRecord : frmReportTemp
     {
-        public frm_Rpt_WeighingRecord(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_WeighingRecord(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_WeighingRecord", "称量记录", "工单/原料", Rows("t_MFG_WeighingRecord", "WeighTime", "WorkOrderNo", "MaterialNo"));
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_WeighingRecord", "称量记录", "工单/原料", Rows("t_MFG_WeighingRecord", "WeighTime", "WorkOrderNo", "MaterialNo"));
         }
     }
 
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0403")]
     public class frm_Rpt_ErrorLog : frmReportTemp
     {
-        public frm_Rpt_ErrorLog(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_ErrorLog(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_ErrorLog", "报警记录", "报警代码/内容", Rows("t_SYS_AlarmLog", "AlarmTime", "AlarmCode", "AlarmMsg"));
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_ErrorLog", "报警记录", "报警代码/内容", Rows("t_SYS_AlarmLog", "AlarmTime", "AlarmCode", "AlarmMsg"));
         }
     }
 
@@ -95,9 +95,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0405")]
     public class frm_Rpt_WorkOrderBatch : frmReportTemp
     {
-        public frm_Rpt_WorkOrderBatch(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F, Dictionary<string, string> U)
+        public frm_Rpt_WorkOrderBatch(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages, Dictionary<string, string> dicLoginUser)
         {
-            Report(C, L, F, "frm_Rpt_WorkOrderBatch", "工单批次", "工单", (from, to, filter) => Select(
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_WorkOrderBatch", "工单批次", "工单", (from, to, filter) => Select(
                 "select r.WorkOrderNo, f.FormulaCode, f.FormulaName, w.TargetBatchNum, r.Batch, COUNT(*) Materials, SUM(r.WeighingValue) Weight, MIN(r.WeighTime) StartTime, MAX(r.WeighTime) EndTime "
                 + "from t_MFG_WeighingRecord r left join t_MFG_WorkOrder w on w.WorkOrderNo=r.WorkOrderNo left join t_MFG_Formula f on f.GUID=w.FormulaGUID",
                 "r.WeighTime", "and r.IsValid=1 group by r.WorkOrderNo, f.FormulaCode, f.FormulaName, w.TargetBatchNum, r.Batch order by r.WorkOrderNo, r.Batch", from, to, filter, "r.WorkOrderNo"));
@@ -107,9 +107,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0406")]
     public class frm_Rpt_WeighingRecheckRecord : frmReportTemp
     {
-        public frm_Rpt_WeighingRecheckRecord(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_WeighingRecheckRecord(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_WeighingRecheckRecord", "复检记录", "工单", Rows("t_MFG_WeighingRecheckRecord", "CreateTime", "WorkOrderNo"));
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_WeighingRecheckRecord", "复检记录", "工单", Rows("t_MFG_WeighingRecheckRecord", "CreateTime", "WorkOrderNo"));
         }
     }
 
@@ -117,9 +117,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0407")]
     public class frm_Rpt_MaterialConsumption : frmReportTemp
     {
-        public frm_Rpt_MaterialConsumption(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_MaterialConsumption(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_MaterialConsumption", "原料消耗", "原料", (from, to, filter) => Select(
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_MaterialConsumption", "原料消耗", "原料", (from, to, filter) => Select(
                 "select r.MaterialNo, p.PartName, COUNT(*) Weighings, SUM(r.WeighingValue) Weight from t_MFG_WeighingRecord r left join t_BAS_Parts p on p.PartNo=r.MaterialNo",
                 "r.WeighTime", "and r.IsValid=1 group by r.MaterialNo, p.PartName order by r.MaterialNo", from, to, filter, "r.MaterialNo", "p.PartName"));
         }
@@ -129,9 +129,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0408")]
     public class frm_Rpt_MaterialStoring : frmReportTemp
     {
-        public frm_Rpt_MaterialStoring(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_MaterialStoring(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_MaterialStoring", "原料入库", "原料/料仓", (from, to, filter) => Select(
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_MaterialStoring", "原料入库", "原料/料仓", (from, to, filter) => Select(
                 "select s.AreaNo, s.BucketNo, s.MaterialNo, s.Barcode, s.Qty, s.op1 Operator, s.CreateTime from"
                 + new AutoScale.DAL.CommonClass.D_Mtd(ConnStr, DBIP).GetTanks() + "LineInventory.dbo.t_BAS_BucketStock s",
                 "s.CreateTime", "and s.Barcode is not null order by s.CreateTime desc", from, to, filter, "s.MaterialNo", "s.BucketNo"));
@@ -142,9 +142,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0409")]
     public class frm_Rpt_DataAnalyse : frmReportTemp
     {
-        public frm_Rpt_DataAnalyse(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_DataAnalyse(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_DataAnalyse", "数据分析", "配方/原料", (from, to, filter) => Select(
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_DataAnalyse", "数据分析", "配方/原料", (from, to, filter) => Select(
                 "select f.FormulaCode, r.MaterialNo, COUNT(*) Weighings, AVG(o.MaterialWeight) SetWeight, AVG(r.WeighingValue) ActualWeight, "
                 + "AVG(r.WeighingValue - o.MaterialWeight) Deviation, MAX(ABS(r.WeighingValue - o.MaterialWeight)) MaxDeviation "
                 + "from t_MFG_WeighingRecord r join t_MFG_WorkOrderFormula o on o.WorkOrderNo=r.WorkOrderNo and o.MaterialNo=r.MaterialNo and ISNULL(o.StepNo,0)=ISNULL(r.StepNo,0) "
@@ -156,9 +156,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0411")]
     public class frm_Rpt_AutoCalibrateRecord : frmReportTemp
     {
-        public frm_Rpt_AutoCalibrateRecord(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F, Dictionary<string, string> U)
+        public frm_Rpt_AutoCalibrateRecord(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages, Dictionary<string, string> dicLoginUser)
         {
-            Report(C, L, F, "frm_Rpt_AutoCalibrateRecord", "自动标定记录", null, Rows("t_MFG_AutoCalibrateRecord", "CheckTime"));
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_AutoCalibrateRecord", "自动标定记录", null, Rows("t_MFG_AutoCalibrateRecord", "CheckTime"));
         }
     }
 
@@ -166,10 +166,10 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0412")]
     public class frm_Rpt_OperationLog : frmReportTemp
     {
-        public frm_Rpt_OperationLog(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_OperationLog(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
             ComboBox cbForm = Field("画面", new ComboBox { Name = "cbForm", DropDownStyle = ComboBoxStyle.DropDownList }, 160);
-            Report(C, L, F, "frm_Rpt_OperationLog", "操作日志", null, (from, to, filter) => Select("select * from t_SYS_OperationLog", "OperatingTime",
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_OperationLog", "操作日志", null, (from, to, filter) => Select("select * from t_SYS_OperationLog", "OperatingTime",
                 "order by OperatingTime desc", from, to, Convert.ToString(cbForm.SelectedValue), "OperatingForm"));
             Load += (s, e) => Try(() =>
             {
@@ -188,9 +188,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0413")]
     public class frm_Rpt_ProductionStatistics : frmReportTemp
     {
-        public frm_Rpt_ProductionStatistics(Dictionary<string, string> C, Dictionary<string, string> U, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_ProductionStatistics(Dictionary<string, string> dicConfig, Dictionary<string, string> dicLoginUser, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_ProductionStatistics", "生产统计", null,
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_ProductionStatistics", "生产统计", null,
                 (from, to, filter) => new AutoScale.DAL.Forms.D_Rpt_WeighingRecord(ConnStr, DBIP).GetProductionStatistics(from, to.AddDays(-1)));
         }
     }
@@ -199,9 +199,9 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0414")]
     public class frm_Rpt_DischargeCompleteRecord : frmReportTemp
     {
-        public frm_Rpt_DischargeCompleteRecord(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_Rpt_DischargeCompleteRecord(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Report(C, L, F, "frm_Rpt_DischargeCompleteRecord", "排胶完成记录", "工单/条码", Rows("t_MFG_WorkOrderCompletionBarcode", "CreateTime", "WorkOrderNo", "Barcode"));
+            Report(dicConfig, dicLanguages, dicFormLanguages, "frm_Rpt_DischargeCompleteRecord", "排胶完成记录", "工单/条码", Rows("t_MFG_WorkOrderCompletionBarcode", "CreateTime", "WorkOrderNo", "Barcode"));
         }
     }
 
@@ -209,23 +209,23 @@ namespace FormSystem.Forms
     [Export(typeof(IFormManageCompose)), ExportMetadata("name", "MI0510")]
     public class frm_ReportView : frmListTemp
     {
-        public frm_ReportView(Dictionary<string, string> C, Dictionary<string, Hashtable> L, Dictionary<string, Hashtable> F)
+        public frm_ReportView(Dictionary<string, string> dicConfig, Dictionary<string, Hashtable> dicLanguages, Dictionary<string, Hashtable> dicFormLanguages)
         {
-            Init(C, L, F, "frm_ReportView", "报表查看");
-            var U = new Dictionary<string, string>();
+            Init(dicConfig, dicLanguages, dicFormLanguages, "frm_ReportView", "报表查看");
+            var dicLoginUser = new Dictionary<string, string>();
             var reports = new List<KeyValuePair<string, Func<Form>>>
             {
-                new KeyValuePair<string, Func<Form>>("称量记录", () => new frm_Rpt_WeighingRecord(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("报警记录", () => new frm_Rpt_ErrorLog(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("工单批次", () => new frm_Rpt_WorkOrderBatch(C, L, F, U)),
-                new KeyValuePair<string, Func<Form>>("复检记录", () => new frm_Rpt_WeighingRecheckRecord(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("原料消耗", () => new frm_Rpt_MaterialConsumption(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("原料入库", () => new frm_Rpt_MaterialStoring(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("数据分析", () => new frm_Rpt_DataAnalyse(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("自动标定记录", () => new frm_Rpt_AutoCalibrateRecord(C, L, F, U)),
-                new KeyValuePair<string, Func<Form>>("操作日志", () => new frm_Rpt_OperationLog(C, L, F)),
-                new KeyValuePair<string, Func<Form>>("生产统计", () => new frm_Rpt_ProductionStatistics(C, U, L, F)),
-                new KeyValuePair<string, Func<Form>>("排胶完成记录", () => new frm_Rpt_DischargeCompleteRecord(C, L, F))
+                new KeyValuePair<string, Func<Form>>("称量记录", () => new frm_Rpt_WeighingRecord(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("报警记录", () => new frm_Rpt_ErrorLog(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("工单批次", () => new frm_Rpt_WorkOrderBatch(dicConfig, dicLanguages, dicFormLanguages, dicLoginUser)),
+                new KeyValuePair<string, Func<Form>>("复检记录", () => new frm_Rpt_WeighingRecheckRecord(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("原料消耗", () => new frm_Rpt_MaterialConsumption(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("原料入库", () => new frm_Rpt_MaterialStoring(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("数据分析", () => new frm_Rpt_DataAnalyse(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("自动标定记录", () => new frm_Rpt_AutoCalibrateRecord(dicConfig, dicLanguages, dicFormLanguages, dicLoginUser)),
+                new KeyValuePair<string, Func<Form>>("操作日志", () => new frm_Rpt_OperationLog(dicConfig, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("生产统计", () => new frm_Rpt_ProductionStatistics(dicConfig, dicLoginUser, dicLanguages, dicFormLanguages)),
+                new KeyValuePair<string, Func<Form>>("排胶完成记录", () => new frm_Rpt_DischargeCompleteRecord(dicConfig, dicLanguages, dicFormLanguages))
             };
             ListBox list = Field(null, new ListBox { Name = "lbReports", Height = 300 }, 300);
             list.Items.AddRange(reports.Select(r => (object)r.Key).ToArray());
