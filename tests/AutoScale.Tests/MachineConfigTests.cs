@@ -128,7 +128,7 @@ namespace AutoScale.Tests
                 form.ConfigModel.IsSave = false;
                 form.Dispose();
 
-                string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "001_AutoScale", "App.config");
+                string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "AutoScale", "App.config");
                 var keys = XDocument.Load(shipped).Descendants("add").Select(a => (string)a.Attribute("key")).ToList();
                 Assert.NotEmpty(keys);
                 Assert.Equal(keys.OrderBy(k => k), dicConfig.Keys.OrderBy(k => k));
