@@ -234,16 +234,16 @@ namespace AutoScale.Forms.ScaleConfig
                         else
                         {
                             OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 2).FirstOrDefault();
-                            UCChannelSwitchEnable ucScal = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "2");
-                            ucScal.Dock = DockStyle.Fill;
-                            DeputyScalepanel.Controls.Add(ucScal);
+                            UCChannelSwitchEnable deputyScale = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "2");
+                            deputyScale.Dock = DockStyle.Fill;
+                            DeputyScalepanel.Controls.Add(deputyScale);
                         }
                     }
                 }
                 OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType && g.Num == 1).FirstOrDefault();
-                UCChannelSwitchEnable uc = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "1");
-                uc.Dock = DockStyle.Fill;
-                HostScalepanel.Controls.Add(uc);
+                UCChannelSwitchEnable hostScale = new UCChannelSwitchEnable(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, "1");
+                hostScale.Dock = DockStyle.Fill;
+                HostScalepanel.Controls.Add(hostScale);
 
                 OpcServer = global::AutoScale.SystemConfig.OPCServers.opcServices.Where(g => g.Name == "1" && g.CommType == CommType&&g.Num==100).FirstOrDefault();
                 UCDeviceScale ucDevice = new UCDeviceScale(this.OpcuaSession, OpcServer, dicConfig, dicLanguages, 4);
