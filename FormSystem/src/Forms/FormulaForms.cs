@@ -97,8 +97,8 @@ namespace FormSystem.Forms
             chkLowMixer.CheckedChanged += (s, e) => Try(LoadDetails);
             Button("btnAddProcess", "新增步骤", AddProcess);
             Button("btnDelProcess", "删除步骤", DelProcess);
-            Button("btnUp", "上移", () => Move(-1));
-            Button("btnDown", "下移", () => Move(1));
+            Button("btnUp", "上移", () => MoveProcess(-1));
+            Button("btnDown", "下移", () => MoveProcess(1));
             Button("btnSaveProcess", "保存步骤", SaveProcess);
             dgvRouting = Grid("dgvRouting", 25F);
             dgvRouting.ReadOnly = false;
@@ -277,7 +277,7 @@ namespace FormSystem.Forms
             if (Confirm("A0054", "确认删除?")) FormulaJob(guid => Formula.DeleteFormulaProcess(id, sn, guid));
         }
 
-        private void Move(int by)
+        private void MoveProcess(int by)
         {
             if (dgvProcess.CurrentRow == null) return;
             int index = dgvProcess.CurrentRow.Index, other = index + by;
