@@ -31,9 +31,9 @@ namespace ControllerLib.Business.Scales
 
 
 
-        private IOpcuaGroup OpcuaGroupBuceketNo { get; set; }
+        private IOpcuaGroup OpcuaGroupBucketNo { get; set; }
         private bool isBucketNoFlag = true;
-        private Dountdown DountdownBuceketNo;
+        private Dountdown DountdownBucketNo;
 
         private IPCRequestHandshake PCRequestHandshakeBucketEnable;
 
@@ -76,7 +76,7 @@ namespace ControllerLib.Business.Scales
                 // CommType 0 selects the ZJ session, subscription and handshake classes. Any other
                 // value uses the standard OPC UA ones, and the same choice is repeated in each
                 // Init method.
-                if (OpcAreaServer.CommType == 0)
+                if (OpcAreaServer.CommType == CommTypeEnum.WcfClient)
                 {
                     OpcuaAreaSession = new ZJSession(OPCAreaConfig, OpcAreaServer);
                     OpcuaAreaSession.ConnectComplete += new ReceiveEvent.SessionEventArgs(OpcuaAreaSession_ConnectComplete);
@@ -140,7 +140,7 @@ namespace ControllerLib.Business.Scales
                     if ((AskSubscriptionItems != null) && (AskSubscriptionItems.Items != null))
                     {
 
-                        if (OpcAreaServer.CommType == 0)
+                        if (OpcAreaServer.CommType == CommTypeEnum.WcfClient)
                         {
                             OpcuaHandshakeAreaSubscription = new ZJSubscription(OpcuaAreaSession, AskSubscriptionItems.Items, ScaleProperty.ScaleType.ToString() + "HandshakeArea",
                                          new ReceiveEvent.DataChangeEventHandler(DataChangeHandshakeAreaSubscription));
@@ -315,14 +315,13 @@ namespace ControllerLib.Business.Scales
                 // The request handle carries the written value, because SequenceWrite passes
                 // `value` as the AsyncWrite handle. If it fails to parse, the step cannot be
                 // retried.
-                bool bl = short.TryParse(requestHandle.ToString(), out segNo);
-                if (bl)
+                if (short.TryParse(requestHandle.ToString(), out segNo))
                 {
 
                     if (ItemValues.Where(b => !b.ResultID).Count() == 0)
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("PC 写入序号完成"));
+                        arrLog.Add("PC 写入序号完成");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 
@@ -332,7 +331,7 @@ namespace ControllerLib.Business.Scales
                         if (segNo == 0)
                         {
                             arrLog = new ArrayList();
-                            arrLog.Add(string.Format("序号为0 所有料计量结束"));
+                            arrLog.Add("序号为0 所有料计量结束");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                             base.OnReceiveUpLoadData();
@@ -341,13 +340,13 @@ namespace ControllerLib.Business.Scales
                         else if (segNo == 20)//0x14
                         {
                             arrLog = new ArrayList();
-                            arrLog.Add(string.Format("序号为20 等待其他线计量"));
+                            arrLog.Add("序号为20 等待其他线计量");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                             //PC 询问料桶不可用时
                             //10s  后进行下一次询问 
                             arrLog = new ArrayList();
-                            arrLog.Add(string.Format("不可用,10s 再次询问"));
+                            arrLog.Add("不可用,10s 再次询问");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                             DountdownNextAsk.Start();
                         }
@@ -357,13 +356,13 @@ namespace ControllerLib.Business.Scales
                             arrLog.Add(string.Format("启动管道计量交握,计量序号{0}", segNo));
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
-                            ChanneRun();
+                            ChannelRun();
 
                         }
                         else
                         {
                             arrLog = new ArrayList();
-                            arrLog.Add(string.Format("非法序号"));
+                            arrLog.Add("非法序号");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                         }
 
@@ -371,7 +370,7 @@ namespace ControllerLib.Business.Scales
                     else
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("PC 写入序号失败"));
+                        arrLog.Add("PC 写入序号失败");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                         arrLog = new ArrayList();
@@ -383,7 +382,7 @@ namespace ControllerLib.Business.Scales
 
                         //重复写入
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("重新写入序号"));
+                        arrLog.Add("重新写入序号");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                         // A failed item write is retried with the same sequence, with no retry
                         // limit.
@@ -394,7 +393,7 @@ namespace ControllerLib.Business.Scales
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("序号参数异常，程序逻辑有问题"));
+                    arrLog.Add("序号参数异常，程序逻辑有问题");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                 }
 
@@ -415,7 +414,7 @@ namespace ControllerLib.Business.Scales
             {
 
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 写入序号超时"));
+                arrLog.Add("PC 写入序号超时");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 // The flag is reset before rewriting. Without it, SequenceWrite would reject the
@@ -429,7 +428,7 @@ namespace ControllerLib.Business.Scales
                 if (ActionEventArgs != null && ActionEventArgs.Count() > 0 && short.TryParse(ActionEventArgs[0].ToString(), out segNo))
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 重新写入序号"));
+                    arrLog.Add("PC 重新写入序号");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     SequenceWrite(segNo);
 
@@ -438,7 +437,7 @@ namespace ControllerLib.Business.Scales
                 {
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 序号参数异常，程序逻辑有问题"));
+                    arrLog.Add("PC 序号参数异常，程序逻辑有问题");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                 }
 
@@ -463,7 +462,7 @@ namespace ControllerLib.Business.Scales
             {
 
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("配方写入完成，开始询问"));
+                arrLog.Add("配方写入完成，开始询问");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 BucketAskJudge();
@@ -521,14 +520,14 @@ namespace ControllerLib.Business.Scales
                     else
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("程序逻辑异常"));
+                        arrLog.Add("程序逻辑异常");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     }
                 }
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("程序逻辑异常"));
+                    arrLog.Add("程序逻辑异常");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                 }
             }
@@ -553,7 +552,7 @@ namespace ControllerLib.Business.Scales
                 {
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("可用"));
+                    arrLog.Add("可用");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 
@@ -577,7 +576,7 @@ namespace ControllerLib.Business.Scales
                         else
                         {
                             arrLog = new ArrayList();
-                            arrLog.Add(string.Format("程序逻辑异常"));
+                            arrLog.Add("程序逻辑异常");
                             Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                         }
                         // Asking is cleared on every line whether or not one was found, so a stale
@@ -588,7 +587,7 @@ namespace ControllerLib.Business.Scales
                     else
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("程序逻辑异常"));
+                        arrLog.Add("程序逻辑异常");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     }
 
@@ -596,7 +595,7 @@ namespace ControllerLib.Business.Scales
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("当前不可用"));
+                    arrLog.Add("当前不可用");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     //PC 询问料桶不可用时，写入状态 0x14 (20)
@@ -619,7 +618,7 @@ namespace ControllerLib.Business.Scales
 
                 //重新询问
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("时间到，开始询问"));
+                arrLog.Add("时间到，开始询问");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 BucketAskJudge();
@@ -642,17 +641,17 @@ namespace ControllerLib.Business.Scales
             {
 
                 //下料桶码
-                OpcuaGroupBuceketNo = OpcuaAreaSession.CreateGroup(
+                OpcuaGroupBucketNo = OpcuaAreaSession.CreateGroup(
                            OpcAreaServer.Groups.Where(n => n.Name == "BucketNo" &&
                                                            n.Num == (int)ScaleProperty.ScaleType).
                            FirstOrDefault());
-                OpcuaGroupBuceketNo.AsyncWriteComplete += new ReceiveEvent.AsyncWriteCompleteEventHandler(OpcuaGroupBuceketNo_AsyncWriteComplete);
+                OpcuaGroupBucketNo.AsyncWriteComplete += new ReceiveEvent.AsyncWriteCompleteEventHandler(OpcuaGroupBucketNo_AsyncWriteComplete);
 
 
                 // This is the write timeout for the bucket number. When it elapses, the same
                 // number is rewritten.
-                DountdownBuceketNo = new Dountdown(5);
-                DountdownBuceketNo.TimeElapsedComplete += new ReceiveEvent.DountdownEventArgs(DountdownBuceketNo_TimeElapsedComplete);
+                DountdownBucketNo = new Dountdown(5);
+                DountdownBucketNo.TimeElapsedComplete += new ReceiveEvent.DountdownEventArgs(DountdownBucketNo_TimeElapsedComplete);
 
 
 
@@ -690,13 +689,13 @@ namespace ControllerLib.Business.Scales
                         // The busy flag and countdown are set before AsyncWrite, as in
                         // SequenceWrite.
                         isBucketNoFlag = false;
-                        DountdownBuceketNo.Start(value);
+                        DountdownBucketNo.Start(value);
 
                         short sv = value;
                         int iv = value;
-                        OpcuaGroupBuceketNo.Items.ForEach(v => v.Value = v.Byte == 1 ? sv : iv);
+                        OpcuaGroupBucketNo.Items.ForEach(v => v.Value = v.Byte == 1 ? sv : iv);
 
-                        OpcuaGroupBuceketNo.AsyncWrite(OpcuaGroupBuceketNo.Items.ToArray(), value);
+                        OpcuaGroupBucketNo.AsyncWrite(OpcuaGroupBucketNo.Items.ToArray(), value);
 
                         arrLog = new ArrayList();
                         arrLog.Add(string.Format("PC 写入料桶值{0}结束", value));
@@ -719,7 +718,7 @@ namespace ControllerLib.Business.Scales
         }
 
 
-        private void OpcuaGroupBuceketNo_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
+        private void OpcuaGroupBucketNo_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
 
             try
@@ -728,13 +727,13 @@ namespace ControllerLib.Business.Scales
                 // The flag is released before the checks, so the retry below is not rejected as
                 // busy.
                 isBucketNoFlag = true;
-                DountdownBuceketNo.Stop();
+                DountdownBucketNo.Stop();
 
 
                 if (ItemValues.Where(b => !b.ResultID).Count() == 0)
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 写入料桶完成"));
+                    arrLog.Add("PC 写入料桶完成");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 
@@ -745,7 +744,7 @@ namespace ControllerLib.Business.Scales
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 写入料桶失败"));
+                    arrLog.Add("PC 写入料桶失败");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     arrLog = new ArrayList();
@@ -762,14 +761,14 @@ namespace ControllerLib.Business.Scales
                     if (short.TryParse(requestHandle.ToString(), out BucketNo))
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("重新写入料桶"));
+                        arrLog.Add("重新写入料桶");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                         BucketNoWrite(BucketNo);
                     }
                     else
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("料桶参数异常，程序逻辑有问题"));
+                        arrLog.Add("料桶参数异常，程序逻辑有问题");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     }
                 }
@@ -784,23 +783,23 @@ namespace ControllerLib.Business.Scales
 
         }
 
-        private void DountdownBuceketNo_TimeElapsedComplete(object[] ActionEventArgs)
+        private void DountdownBucketNo_TimeElapsedComplete(object[] ActionEventArgs)
         {
             try
             {
 
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 写入料桶超时"));
+                arrLog.Add("PC 写入料桶超时");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 isBucketNoFlag = true;
-                DountdownBuceketNo.Stop();
+                DountdownBucketNo.Stop();
 
                 short BucketNo;
                 if (ActionEventArgs != null && ActionEventArgs.Count() > 0 && short.TryParse(ActionEventArgs[0].ToString(), out BucketNo))
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 重新写入料桶"));
+                    arrLog.Add("PC 重新写入料桶");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     BucketNoWrite(BucketNo);
 
@@ -809,7 +808,7 @@ namespace ControllerLib.Business.Scales
                 {
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("PC 料桶参数异常，程序逻辑有问题"));
+                    arrLog.Add("PC 料桶参数异常，程序逻辑有问题");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                 }
 
@@ -827,7 +826,7 @@ namespace ControllerLib.Business.Scales
             try
             {
 
-                if (OpcAreaServer.CommType == 0)
+                if (OpcAreaServer.CommType == CommTypeEnum.WcfClient)
                 {
                     // Both branches use the per-scale "Ask" group, which also feeds the
                     // subscription handler.
@@ -859,7 +858,7 @@ namespace ControllerLib.Business.Scales
             {
 
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 料桶是否使用判断交握 Start"));
+                arrLog.Add("PC 料桶是否使用判断交握 Start");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 if (PCRequestHandshakeBucketEnable != null)
@@ -881,7 +880,7 @@ namespace ControllerLib.Business.Scales
             try
             {
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 料桶是否使用判断交握 Complete"));
+                arrLog.Add("PC 料桶是否使用判断交握 Complete");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 // The handshake result is not taken from its own values. Availability is decided
@@ -942,7 +941,7 @@ namespace ControllerLib.Business.Scales
                     try
                     {
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("开始读取占用旗标"));
+                        arrLog.Add("开始读取占用旗标");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                         isHoldFlagRead = false;
@@ -953,7 +952,7 @@ namespace ControllerLib.Business.Scales
                         OpcuaGroupHoldFlag.AsyncRead(OpcuaGroupHoldFlag.Items.ToArray(), 0);
 
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("读取占用旗标结束"));
+                        arrLog.Add("读取占用旗标结束");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     }
                     catch (Exception ex)
@@ -988,7 +987,7 @@ namespace ControllerLib.Business.Scales
                 if ((ItemValues != null) && (ItemValues.Where(b => !b.ResultID).Count() == 0))
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("获取占用旗标成功"));
+                    arrLog.Add("获取占用旗标成功");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     // Only the first item matters, and a value of 1 means the bucket is free. The
@@ -1001,7 +1000,7 @@ namespace ControllerLib.Business.Scales
                 {
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("获取占用旗标失败，重新获取"));
+                    arrLog.Add("获取占用旗标失败，重新获取");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     // A failed read is retried at once with no limit. The flag was reset above, so
                     // GetHoldFlag accepts the call.
@@ -1029,7 +1028,7 @@ namespace ControllerLib.Business.Scales
                 isHoldFlagRead = true;
 
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 读取占用旗标失败,重写占用旗标纪录,读取超时"));
+                arrLog.Add("PC 读取占用旗标失败,重写占用旗标纪录,读取超时");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                 GetHoldFlag();
@@ -1100,7 +1099,7 @@ namespace ControllerLib.Business.Scales
                     {
 
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("开始读取共管称量数据,管道顺序:" + ConduitNo.ToString()));
+                        arrLog.Add("开始读取共管称量数据,管道顺序:" + ConduitNo.ToString());
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 
@@ -1115,7 +1114,7 @@ namespace ControllerLib.Business.Scales
 
 
                         arrLog = new ArrayList();
-                        arrLog.Add(string.Format("读取共管称量数据结束"));
+                        arrLog.Add("读取共管称量数据结束");
                         Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     }
@@ -1155,13 +1154,12 @@ namespace ControllerLib.Business.Scales
                 if ((ItemValues != null) && (ItemValues.Where(b => !b.ResultID).Count() == 0))
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("获取共管重量成功"));
+                    arrLog.Add("获取共管重量成功");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 
                     if (MeasuringSection != null && MeasuringSection.FormulaDetailModels != null)
                     {
-                        List<WeighingRecordModel> Records = new List<WeighingRecordModel>();
                         foreach (FormulaDetailModel Model in MeasuringSection.FormulaDetailModels.Where(s => s.Sequence == handle))
                         {
 
@@ -1252,7 +1250,7 @@ namespace ControllerLib.Business.Scales
                 {
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("获取共管重量失败，重新获取"));
+                    arrLog.Add("获取共管重量失败，重新获取");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     // On failure the read is repeated through GetDataUpload. It needs a line still
                     // in Metering state.
@@ -1280,7 +1278,7 @@ namespace ControllerLib.Business.Scales
                     MeasuringSection.FormulaDetailModels.Where(s => s.MeteringEnum == MeteringEnum.WaitMetering).Count() == 0)
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("所有原料计量结束"));
+                    arrLog.Add("所有原料计量结束");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     List<WeighingRecordModel> Records = new List<WeighingRecordModel>();
@@ -1313,7 +1311,7 @@ namespace ControllerLib.Business.Scales
                     }
 
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("保存称量纪录"));
+                    arrLog.Add("保存称量纪录");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
                     // The section's records are saved once, after every line is collected.
                     AddWeighingRecord(Records);
@@ -1325,7 +1323,7 @@ namespace ControllerLib.Business.Scales
                 else
                 {
                     arrLog = new ArrayList();
-                    arrLog.Add(string.Format("轮询下一个需要计量的料"));
+                    arrLog.Add("轮询下一个需要计量的料");
                     Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
                     BucketAskJudge();
@@ -1353,7 +1351,7 @@ namespace ControllerLib.Business.Scales
                 isWeighingRead = true;
                 //重读长管称量纪录
                 arrLog = new ArrayList();
-                arrLog.Add(string.Format("PC 读取共管称量纪录失败,重写读取称量纪录,读取超时"));
+                arrLog.Add("PC 读取共管称量纪录失败,重写读取称量纪录,读取超时");
                 Common.Log.GetIns().WriteReadmeLog(arrLog, Common.Log.LogType.Errorlog, ScaleProperty.ScaleType.ToString());
 
 

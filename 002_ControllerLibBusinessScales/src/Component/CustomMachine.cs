@@ -95,7 +95,7 @@ namespace ControllerLib.Business.Component
 
         private IOpcuaSession Session(Server server, string name)
         {
-            IOpcuaSession session = server.CommType == 0 || server.CommType >= 10 ? (IOpcuaSession)new ZJSession(OpcuaConfig, server) : new OpcuaSession(OpcuaConfig, server, name);
+            IOpcuaSession session = server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient ? (IOpcuaSession)new ZJSession(OpcuaConfig, server) : new OpcuaSession(OpcuaConfig, server, name);
             lock (sessions) sessions.Add(session);
             return session;
         }
@@ -103,7 +103,7 @@ namespace ControllerLib.Business.Component
         private static void Subscribe(IOpcuaSession session, Server server, Group group, Opc.Ua.Reference.Client.Event.ReceiveEvent.DataChangeEventHandler handler)
         {
             if (group == null || group.Items == null) return;
-            if (server.CommType == 0 || server.CommType >= 10) new ZJSubscription(session, group.Items, group.Name, handler);
+            if (server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient) new ZJSubscription(session, group.Items, group.Name, handler);
             else new OpcuaSubscription(session, group.Items, group.Name, handler);
         }
 

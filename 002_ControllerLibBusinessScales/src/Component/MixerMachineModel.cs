@@ -4,6 +4,7 @@ using System.Linq;
 using ControllerLib.Business.Model;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
+using ControllerLib.Business.Enum;
 
 namespace ControllerLib.Business.Component
 {
@@ -23,7 +24,7 @@ namespace ControllerLib.Business.Component
             OPCConfig = opcConfig;
             this.server = server;
             if (server == null) return;
-            session = server.CommType == 0 || server.CommType >= 10 ? (IOpcuaSession)new ZJSession(opcConfig, server) : new OpcuaSession(opcConfig, server, "Mixer" + server.Num);
+            session = server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient ? (IOpcuaSession)new ZJSession(opcConfig, server) : new OpcuaSession(opcConfig, server, "Mixer" + server.Num);
             session.ConnectComplete += Connected;
             session.Create();
         }
@@ -49,7 +50,7 @@ namespace ControllerLib.Business.Component
             {
                 Group group = ServerGroup(name);
                 if (group == null || group.Items == null) continue;
-                if (server.CommType == 0 || server.CommType >= 10) new ZJSubscription(session, group.Items, name, Changed);
+                if (server.CommType == CommTypeEnum.WcfClient || server.CommType > CommTypeEnum.OpcuaClient) new ZJSubscription(session, group.Items, name, Changed);
                 else new OpcuaSubscription(session, group.Items, name, Changed);
             }
         }

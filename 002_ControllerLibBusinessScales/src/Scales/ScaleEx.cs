@@ -68,7 +68,7 @@ namespace ControllerLib.Business.Scales
             };
             if (OpcServer != null)
             {
-                OpcuaSession = OpcServer.CommType == 0 || OpcServer.CommType >= 10
+                OpcuaSession = OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient
                     ? (IOpcuaSession)new ZJSession(OPCConfig, OpcServer)
                     : new OpcuaSession(OPCConfig, OpcServer, ScaleProperty.ScaleType.ToString());
                 OpcuaSession.ConnectComplete += OpcuaSession_ConnectComplete;
@@ -115,7 +115,7 @@ namespace ControllerLib.Business.Scales
         /// <summary>Subscribes to the items over the scale's session (its transport's kind of subscription).</summary>
         protected IOpcuaSubscription Subscribe(List<Item> items, string name, ReceiveEvent.DataChangeEventHandler handler)
         {
-            return OpcServer.CommType == 0 || OpcServer.CommType >= 10
+            return OpcServer.CommType == CommTypeEnum.WcfClient || OpcServer.CommType > CommTypeEnum.OpcuaClient
                 ? (IOpcuaSubscription)new ZJSubscription(OpcuaSession, items, name, handler)
                 : new OpcuaSubscription(OpcuaSession, items, name, handler);
         }
@@ -185,7 +185,7 @@ namespace ControllerLib.Business.Scales
         }
 
         /// <summary>Runs the channel: the PLC starts weighing the sequence written last (DataUpload Start).</summary>
-        protected void ChanneRun()
+        protected void ChannelRun()
         {
             Item start = OpcuaGroupDataUpload.Items.FirstOrDefault(i => i.ClientHandle == 1);
             if (start != null)
@@ -239,7 +239,7 @@ namespace ControllerLib.Business.Scales
             sequenceGroup = OpcuaSession.CreateGroup(ServerGroup("SequenceFlag"));
             sequenceGroup.AsyncWriteComplete += (items, handle) =>
             {
-                if (items.All(i => i.ResultID)) ChanneRun();
+                if (items.All(i => i.ResultID)) ChannelRun();
                 else WriteSequence(Convert.ToInt32(handle));
             };
         }
