@@ -235,7 +235,7 @@ namespace AutoScale.DAL
                 // For each ChannelType and material, only the channel with the lowest ChannelNo
                 // gets IsEnabled=1. Example: material A on channels 2 and 5 of type 1 enables only
                 // channel 2.
-                sb.AppendLine(string.Format("(select ChannelType ct,MIN(ChannelNo) cn from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 on t1.BucketID=t2.id "));
+                sb.AppendLine("(select ChannelType ct,MIN(ChannelNo) cn from t_BAS_MachineChannels t1 left join t_BAS_Buckets t2 on t1.BucketID=t2.id ");
                 // Channels with no material or an empty MaterialNo fall out of the grouping and
                 // stay disabled.
                 sb.AppendFormat(" where ISNULL(MaterialNo,'')<>'' ");

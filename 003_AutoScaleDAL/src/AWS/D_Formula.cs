@@ -527,35 +527,35 @@ namespace AutoScale.DAL.AWS
             try
             {
                 DataTable dt = _db.ExecuteDataTable("select MFormulaGUID,ScaleNo,StepNo from t_MFG_FormulaEntry where id=" + fem.id);
-                int iscl = dt.Rows.Count > 0 ? int.Parse(dt.Rows[0]["ScaleNo"].ToString()) : -1;
-                int istp = dt.Rows.Count > 0 ? int.Parse(dt.Rows[0]["StepNo"].ToString()) : 0;
+                int scaleNo = dt.Rows.Count > 0 ? int.Parse(dt.Rows[0]["ScaleNo"].ToString()) : -1;
+                int stepNo = dt.Rows.Count > 0 ? int.Parse(dt.Rows[0]["StepNo"].ToString()) : 0;
                 string strGUID = dt.Rows.Count > 0 ? dt.Rows[0]["MFormulaGUID"].ToString() : "";
-                string strDT = iscl == 0 ? "ScaleNo=0" : "ScaleNo>0";
-                int tpc = int.Parse(_db.ExecuteScalar("select count(id) from t_MFG_FormulaEntry where MFormulaGUID='" + strGUID + "' and " + strDT +
-                    " and StepNo=" + istp).ToString());
+                string strDT = scaleNo == 0 ? "ScaleNo=0" : "ScaleNo>0";
+                int stepEntryCount = int.Parse(_db.ExecuteScalar("select count(id) from t_MFG_FormulaEntry where MFormulaGUID='" + strGUID + "' and " + strDT +
+                    " and StepNo=" + stepNo).ToString());
                 List<string> l = new List<string>();
                 StringBuilder sbIdbms = new StringBuilder();
                 sbIdbms.AppendFormat("DELETE FROM t_MFG_FormulaEntry WHERE id={0}", fem.id);
                 l.Add(sbIdbms.ToString());
                 sbIdbms.Clear();
-                if (tpc == 1)
+                if (stepEntryCount == 1)
                 {
-                    string strIn = iscl == 0 ? "IN0" : "IN1";
-                    sbIdbms.AppendFormat("update t_MFG_FormulaEntry set StepNo=StepNo-1 where MFormulaGUID='{0}' and {1} and StepNo>{2}", strGUID, strDT, istp);
+                    string strIn = scaleNo == 0 ? "IN0" : "IN1";
+                    sbIdbms.AppendFormat("update t_MFG_FormulaEntry set StepNo=StepNo-1 where MFormulaGUID='{0}' and {1} and StepNo>{2}", strGUID, strDT, stepNo);
                     l.Add(sbIdbms.ToString());
                     sbIdbms.Clear();
-                    sbIdbms.AppendFormat("update t_MFG_FormulaProcess set StepNo=StepNo-1 where MFormulaGUID='{0}' and ConfigCode='{1}' and StepNo>{2}", strGUID, strIn, istp);
+                    sbIdbms.AppendFormat("update t_MFG_FormulaProcess set StepNo=StepNo-1 where MFormulaGUID='{0}' and ConfigCode='{1}' and StepNo>{2}", strGUID, strIn, stepNo);
                     l.Add(sbIdbms.ToString());
                     sbIdbms.Clear();
-                    if (iscl == 0)
+                    if (scaleNo == 0)
                     {
                         sbIdbms.AppendFormat("update t_MFG_FormulaEntry set ProcessID=t1.id from (select id,StepNo from t_MFG_FormulaProcess where MFormulaGUID='{0}' and ConfigCode='IN0') t1 " +
-                            "where MFormulaGUID='{1}' and ScaleNo=0 and t_MFG_FormulaEntry.StepNo>={2} and t_MFG_FormulaEntry.StepNo=t1.StepNo", strGUID, strGUID, istp);
+                            "where MFormulaGUID='{1}' and ScaleNo=0 and t_MFG_FormulaEntry.StepNo>={2} and t_MFG_FormulaEntry.StepNo=t1.StepNo", strGUID, strGUID, stepNo);
                     }
                     else
                     {
                         sbIdbms.AppendFormat("update t_MFG_FormulaEntry set ProcessID=t1.id from (select id,StepNo from t_MFG_FormulaProcess where MFormulaGUID='{0}' and ConfigCode='IN1') t1 " +
-                            "where MFormulaGUID='{1}' and ScaleNo>0 and t_MFG_FormulaEntry.StepNo>={2} and t_MFG_FormulaEntry.StepNo=t1.StepNo", strGUID, strGUID, istp);
+                            "where MFormulaGUID='{1}' and ScaleNo>0 and t_MFG_FormulaEntry.StepNo>={2} and t_MFG_FormulaEntry.StepNo=t1.StepNo", strGUID, strGUID, stepNo);
                     }
                     l.Add(sbIdbms.ToString());
                     sbIdbms.Clear();
