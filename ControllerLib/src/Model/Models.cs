@@ -123,10 +123,7 @@ namespace ControllerLib.Business.Model
         /// <summary>The weight is outside the line's tolerance (an NG batch in the production statistics).</summary>
         public bool IsError { get; set; }
     }
-}
 
-namespace ControllerLib.Business.Model
-{
     /// <summary>One sample of a mixing curve.</summary>
     public class MixerProcessModel
     {
