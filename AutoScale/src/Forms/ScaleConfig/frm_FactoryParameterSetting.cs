@@ -545,23 +545,23 @@ namespace AutoScale.Forms.ScaleConfig
             {
                 if (this.OpcuaSession != null)
                 {
-                    ((IDisposable)this.OpcuaSession).Dispose();
+                    this.OpcuaSession.Dispose();
                 }
                 if (this.OpcuaSession_Mixer != null)
                 {
-                    ((IDisposable)this.OpcuaSession_Mixer).Dispose();
+                    this.OpcuaSession_Mixer.Dispose();
                 }
                 if (this.OpcuaSession_HMixer != null)
                 {
-                    ((IDisposable)this.OpcuaSession_HMixer).Dispose();
+                    this.OpcuaSession_HMixer.Dispose();
                 }
                 if (this.OpcuaSession_HMixer1 != null)
                 {
-                    ((IDisposable)this.OpcuaSession_HMixer1).Dispose();
+                    this.OpcuaSession_HMixer1.Dispose();
                 }
                 if (this.OpcuaSession_HMixer2 != null)
                 {
-                    ((IDisposable)this.OpcuaSession_HMixer2).Dispose();
+                    this.OpcuaSession_HMixer2.Dispose();
                 }
             }
             catch (Exception ex)

@@ -289,7 +289,7 @@ namespace AutoScale.Forms.ScaleConfig
             {
                 if (OpcuaSession != null)
                 {
-                    ((IDisposable)OpcuaSession).Dispose();
+                    OpcuaSession.Dispose();
                 }
             }
             catch (Exception ex)

@@ -1239,7 +1239,7 @@ namespace AutoScale.Forms.SpiralSetting
                 // the write group depend on.
                 if (OpcuaSession != null)
                 {
-                    ((IDisposable)OpcuaSession).Dispose();
+                    OpcuaSession.Dispose();
                 }
             }
             catch (Exception ex)

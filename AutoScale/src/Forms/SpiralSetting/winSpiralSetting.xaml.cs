@@ -404,7 +404,7 @@ namespace AutoScale.Forms.SpiralSetting
                 // every load.
                 if (OpcuaSession != null)
                 {
-                    ((IDisposable)OpcuaSession).Dispose();
+                    OpcuaSession.Dispose();
                 }
             }
             catch (Exception ex)
