@@ -566,14 +566,14 @@ namespace AutoScale.Forms.Manual
                     var PInfos = type.GetProperties();
                     // The same one-at-a-time rule applies to feed valves. Opening a second one is
                     // refused until the open one is closed.
-                    var ValveHighSpeed = PInfos.Where(c =>
+                    var openValveCount = PInfos.Where(c =>
                             ((BucketRealTimeValueNotify)c.GetValue(BucketRealValue, null)).AbsorbingMaterialValve==true).Count();
-                    if (ValveHighSpeed > 0)
+                    if (openValveCount > 0)
                     {
-                        var HighSpeedMsg = Application.Current.TryFindResource("A591") == null
+                        var message = Application.Current.TryFindResource("A591") == null
                             ? "请先关闭其他打开的进料阀"
                             : Application.Current.FindResource("A591").ToString();
-                        MessageBox.Show(HighSpeedMsg);
+                        MessageBox.Show(message);
                         return;
                     }
                 } 
