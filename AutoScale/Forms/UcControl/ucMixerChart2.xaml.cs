@@ -80,10 +80,10 @@ namespace AutoScale.Forms.UcControl
                     this.lineGraphMaxX.StrokeThickness = 0;
                     this.lineGraphMaxX.DataSource = pXMax;
 
-                    this.pCurrent.SetXYMapping(p => new Point(TimeSpanAxis.ConvertToDouble(p.OrderRankTimeSpan), (double)p.ActualCurrent));
+                    this.pCurrent.SetXYMapping(p => new Point(TimeSpanAxis.ConvertToDouble(p.OrderRankTimeSpan), p.ActualCurrent));
                     lineGraphCurrent.LinePen = new Pen(new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 60, 157)), 1.5);
                     this.lineGraphCurrent.DataSource = pCurrent;
-                    this.pPower.SetXYMapping(p => new Point(TimeSpanAxis.ConvertToDouble(p.OrderRankTimeSpan), (double)p.ActualPower));
+                    this.pPower.SetXYMapping(p => new Point(TimeSpanAxis.ConvertToDouble(p.OrderRankTimeSpan), p.ActualPower));
                     lineGraphPower.LinePen = new Pen(new SolidColorBrush(System.Windows.Media.Colors.Black), 1.5);
                     this.lineGraphPower.DataSource = pPower;
 
